@@ -1,0 +1,12 @@
+using System;
+
+namespace GameState
+{
+	[System.Serializable]
+	public class GameStateIdle : AbstractGameState
+	{
+		public GameStateIdle()
+		{
+		}
+	}
+}

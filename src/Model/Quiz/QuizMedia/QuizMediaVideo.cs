@@ -1,0 +1,7 @@
+namespace Model.Quiz.QuizMedia
+{
+    public class QuizMediaVideo
+    {
+        public object video;
+    }
+}

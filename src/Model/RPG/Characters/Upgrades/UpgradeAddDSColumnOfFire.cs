@@ -1,0 +1,28 @@
+using Model.RPG.Characters;
+using Model.RPG.Characters.Skills;
+
+namespace Model.RPG.Characters.Upgrades
+{
+    /// <summary>
+    /// Offers the column-of-fire skill at three points and one damage.
+    /// </summary>
+    internal class UpgradeAddDSColumnOfFire : UpgradeAddDSAbstract
+    {
+        private const int GP_COST = 3;
+        private const int DAMAGE = 1;
+
+        public UpgradeAddDSColumnOfFire() : base()
+        {
+            /* NOP */
+        }
+
+        public override void Init()
+        {
+            _gpBaseCost = 3;
+            // Arguments match the cost and damage shown in the parameter text.
+            _skill = new DungeonSkillColumnOfFire(3, 1);
+            SetParameters("combat");
+            _parameters = Localization.Get("skill.cost") + 3 + "GP  " + Localization.Get("skill.damage") + 1 + "HP";
+        }
+    }
+}

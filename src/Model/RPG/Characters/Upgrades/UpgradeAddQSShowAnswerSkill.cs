@@ -1,0 +1,25 @@
+using Model.RPG.Characters.Skills;
+
+namespace Model.RPG.Characters.Upgrades
+{
+    /// <summary>
+    /// Offers the show-answer quiz skill at five points, the highest quiz cost here.
+    /// </summary>
+    internal class UpgradeAddQSShowAnswerSkill : UpgradeAddQSAbstract
+    {
+        private const int GP_COST = 5;
+
+        public UpgradeAddQSShowAnswerSkill()
+        {
+            /* NOP */
+        }
+
+        public override void Init()
+        {
+            _gpBaseCost = 5;
+            _skill = new Model.RPG.Characters.Skills.QuestionSkillShowAnswer(5);
+            SetParameters("quiz");
+            _parameters = Localization.Get("skill.cost") + 5 + "GP";
+        }
+    }
+}
