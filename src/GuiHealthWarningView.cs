@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using Adapter.Dungeon;
 using Core;
-using View.Audio;
 using View.Dungeon;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
-using PathologicalGames;
 	using Model.RPG.Characters;
 using Adapter;
-using Adapter.Utilities;
 
 	public class GuiIngameScore : MonoBehaviour {
 		

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-using Model.RPG.Characters.Attributes;
 using Model.RPG.Characters.Values;
 
-using Common.Logic.Maze;
 
 public class MovieCameraMotion : MonoBehaviour{
 	// Movie Camera

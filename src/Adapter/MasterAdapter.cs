@@ -3,10 +3,7 @@ using Adapter.Floors;
 using MathExtension;
 using Model.Dungeon;
 using View.Dungeon;
-using Adapter.RPG.Characters;
-using Adapter.Monsters;
 using Adapter.Characters;
-using Common.Networking;
 using Adapter.Server;
 
 namespace Adapter

@@ -4,12 +4,12 @@ using Adapter;
 using Adapter.Characters;
 using Adapter.Floors;
 using Common;
-using Core.Events;
+using QRDebug = Common.QRDebug;
+using Events;
 using Gui;
 using Gui.Combat;
 using Gui.Menu.Package;
 using Gui.PlayerInfo.FinalResult;
-using MasterManager;
 using Model.Dungeon;
 using Model.Quiz;
 using Model.RPG.Characters;
@@ -768,7 +768,7 @@ namespace Core
             InitGame();
             // _playerType is used as an index into the player template list, so ResumeGame (100)
             // must never reach this point.
-            _dungeonFloorAdapter._dungeonFloor.CreatePlayerOnStairs(MasterPool.CharacterTemplatePool.GetPlayerList[(int)_settings._playerType]);
+            _dungeonFloorAdapter._dungeonFloor.CreatePlayerOnStairs(MasterPool.CharacterTemplatePool.GetPlayerList[(int)_settings._playerType], false);
             
             _dungeonFloorAdapter.PopulateDungeon();
             _dungeonFloorAdapter.UpdateVisibility();

@@ -4,24 +4,19 @@ using System;
 using System.IO;
 using MathExtension;
 using Common;
+using QRDebug = Common.QRDebug;
 using Model.RPG.Items;
 using Model.Dungeon;
 using Core;
 using Adapter;
-using Adapter.Dungeon;
 using Adapter.Floors;
-using Tools.Deckbuilding;
 using Tools.IO;
 using Model.RPG.Characters;
 using Model.Quiz;
 using Adapter.Characters;
 using Model.RPG.Characters.Skills;
 using Tools;
-using Model.Dungeon.TerrisMonsters;
 using Model.RPG.Characters.Upgrades;
-using Core.Platform;
-using Model.Dungeon.Meta;
-using Model.RPG.Characters.ItemSlots;
 
 namespace GameData
 {

@@ -1,16 +1,12 @@
 using UnityEngine;
 using Common;
+using QRDebug = Common.QRDebug;
 using Core;
 using Adapter;
 using Model.Dungeon;
 using Model.Quiz;
 using Tools;
 using Tools.IO;
-using Tools.Deckbuilding;
-using Model.Dungeon.TerrisMonsters;
-using Model.CharCustomization;
-using Core.Platform;
-using Tools.Deckbuilding.MovementPattern;
 
 namespace GameData
 {

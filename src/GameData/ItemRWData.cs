@@ -2,9 +2,6 @@ using MathExtension;
 using Tools.IO;
 using Tools;
 using Model.RPG.Items;
-using Model.Equipment;
-using Model.Equipment.Chests;
-using Model.Dungeon.TerrisMonsters;
 using Model.Dungeon;
 
 namespace GameData

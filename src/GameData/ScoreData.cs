@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Model.Quiz;
+using QuizSelection = Model.Quiz.QuizSelection;
 using Core;
 
 namespace GameData

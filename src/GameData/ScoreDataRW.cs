@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Tools.IO;
-using Tools.Deckbuilding;
 using Model.Quiz;
+using QuizSelection = Model.Quiz.QuizSelection;
 
 namespace GameData
 {

@@ -4,7 +4,6 @@ using Model;
 using MathExtension;
 using Tools;
 using Model.Quiz;
-using Model.RPG.Skill;
 using View;
 using View.Camera;
 using Core;

@@ -7,7 +7,6 @@ namespace GameState
 {
 	using Core;
 	using Gui;
-	using Gui.GuiGameMessages;
 	using Gui.Menu;
 	using Adapter.Characters;
 	using Model.Dungeon;

@@ -32,7 +32,7 @@ public class GuiServerMessage : MonoBehaviour
 		NGUITools.SetActive(gameObject, true);
 	}
 
-	public void ShowPopupMessage(string message, Color color, float duration)
+	public void ShowPopupMessage(string message, Color color, float duration = 1)
 	{
 		_time = duration;
 		SetActive(_popUpMessage);

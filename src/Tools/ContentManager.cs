@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using Common.QRDebug;
 
-using MasterManager.Packages;
 using Tools.Languages;
 using Events;
 using Adapter;
@@ -181,7 +180,7 @@ namespace Tools {
 				
 				// Download content if it is not available for this language.
 				var language = GamePrefs.GetString("Language", string.Empty);
-				if( !RemotePackagePool.CheckContentAvailability(language) ) {
+				if( !MasterManager.Packages.RemotePackagePool.CheckContentAvailability(language) ) {
 				    _serverMessage.ShowConnection(true, 2f);
 
 					// Wait, give it a minimum time to start and show
@@ -251,8 +250,8 @@ namespace Tools {
 			var language = GamePrefs.GetString("Language", string.Empty);
 			// Failed download sets content unavailable and returns at once, skipping the local
 			// file checks.
-			if( !RemotePackagePool.CheckContentAvailability(language) ) {
-				if ( !RemotePackagePool.DownloadAndSaveRemoteContent( language )) {
+			if( !MasterManager.Packages.RemotePackagePool.CheckContentAvailability(language) ) {
+				if ( !MasterManager.Packages.RemotePackagePool.DownloadAndSaveRemoteContent( language )) {
 					_serverMessage.ShowConnection( false, 5f );
 					
 					_contentAvailable = false;
@@ -288,7 +287,7 @@ namespace Tools {
 			var language = GamePrefs.GetString("Language", string.Empty);
 			// Unlike the startup path, nothing is downloaded here; missing content just marks it
 			// unavailable.
-			if( !RemotePackagePool.CheckContentAvailability(language) ) {
+			if( !MasterManager.Packages.RemotePackagePool.CheckContentAvailability(language) ) {
 				_contentAvailable = false;
 				return _contentAvailable;
 			}

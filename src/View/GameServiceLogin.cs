@@ -2,7 +2,6 @@ using UnityEngine;
 using SA.GameServices;
 using Core;
 using Gui;
-using Utils;
 
 namespace View
 {

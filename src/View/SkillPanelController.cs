@@ -3,17 +3,13 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Model.RPG.Characters;
-using Model.RPG.BonusTimes;
 using Model.RPG.Characters.Skills;
 using Model.Quiz;
-using Model.Quiz.Querys;
 using Core;
 using Events;
-using Gui.Session;
 using Gui.Combat;
 using Gui.Quiz;
 using Gui;
-using Utils;
 
 namespace View
 {

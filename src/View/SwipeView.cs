@@ -4,7 +4,6 @@ using Core;
 using Model;
 using View;
 using Events;
-using Gui.Dungeon;
 
 namespace View 
 {
@@ -33,7 +32,7 @@ public class SwipeView : MonoBehaviour
 	public Vector3 _deltaTouch;
 	public VoidVoidDelegate _onFinishCallback;
 
-	private Camera _camera;
+	private UnityEngine.Camera _camera;
 	
     private void Awake()
 	{
@@ -54,7 +53,7 @@ public class SwipeView : MonoBehaviour
 		// Picks the first camera with a UICamera component, and does nothing if there is none.
 		if (_camera == null)
 		{
-			 foreach (Camera c in Camera.allCameras)
+			 foreach (UnityEngine.Camera c in UnityEngine.Camera.allCameras)
         	{
             	if (c.GetComponent<UICamera>() != null)
             	{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Gui.Quiz;
-using GameState.GameStates;
 using Gui.Menu;
 using Core;
 

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using Core;
-using DarkTonic.MasterAudio;
 using Model;
 using Model.Dungeon;
 using Model.RPG.Characters;
 using Model.RPG.Items;
 using UnityEngine;
 using View.VisualEffects;
-using View.Common;
 using View;
 using Adapter.Floors;
 using View.Characters;

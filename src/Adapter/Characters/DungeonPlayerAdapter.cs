@@ -10,8 +10,6 @@ using Adapter.Floors;
 using View.Characters;
 using View.Dungeon;
 using UnityEngine;
-using DarkTonic.MasterAudio;
-using View.Common;
 
 namespace Adapter.Characters
 {

@@ -7,7 +7,6 @@ using MathExtension;
 using Adapter.Floors;
 using View;
 using View.Dungeon;
-using View.Common;
 
 namespace Adapter.Characters
 {

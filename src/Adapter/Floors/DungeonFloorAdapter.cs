@@ -4,9 +4,9 @@ using UnityEngine;
 
 using Adapter.Characters;
 using Adapter.Items;
-using Adapter.RPG.Attacks;
 
 using Common;
+using QRDebug = Common.QRDebug;
 using Core;
 using Events;
 using GameState;
@@ -15,7 +15,6 @@ using Model.Dungeon;
 using Model.RPG.Characters;
 using View.Camera;
 using View.Dungeon;
-using View.Talents;
 
 // this is the frontend-adapter for all things that has to do with
 // the current floor layout. It handles movement and activities

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Core;
 using UnityEngine;
-using Hospital;
 using Model.RPG.Characters;
 using Model.RPG.Characters.Skills;
 

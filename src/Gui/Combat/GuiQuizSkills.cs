@@ -1,5 +1,4 @@
 using Core;
-using Hospital;
 using UnityEngine;
 
 namespace Gui.Combat

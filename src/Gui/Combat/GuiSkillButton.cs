@@ -2,7 +2,6 @@ using Core;
 using Model.RPG.Characters;
 using Model.RPG.Characters.Skills;
 using UnityEngine;
-using Hospital;
 using MathExtension;
 
 namespace Gui.Combat

@@ -1,6 +1,5 @@
 using System.Collections;
 using Core;
-using Hospital;
 using UnityEngine;
 
 namespace Gui.Menu

@@ -2,12 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Events;
 using Gui.Quiz;
-using Model.Logic;
 using Model.Quiz;
 using UnityEngine;
-using View.Quiz;
 using VoidVoidDelegate = Events.VoidVoidDelegate;
-using Question = Model.Quiz.Question;
 
 namespace Gui.Menu
 {

@@ -9,10 +9,10 @@ using Model.Dungeon.AI;
 using Model.RPG.Characters;
 using Model.RPG.Characters.AttackAbilities;
 using Model.RPG.Items;
-using Model.RPG.Stats;
 
 namespace Model.Dungeon
 {
+	using Game = Core.Game;
 	/// <summary>
 	/// Holds one generated floor: the map, the local player, beasts, obstacles, items, rooms and
 	/// doors, each indexed by position and by model object.

@@ -5,12 +5,12 @@ using System.Collections.Generic;
 using Common;
 using Core;
 using Model.RPG.Characters;
-using Model.RPG.Stats;
 using MathExtension;
 
 
 namespace Model.Dungeon
 {
+	using Game = Core.Game;
 
 	[Serializable]
 	public class DungeonFloorSettings

@@ -15,6 +15,7 @@ using Tools;
 
 namespace Model.Quiz
 {
+    using Game = Core.Game;
     public class QuizManager
     {
         /// <summary>
@@ -47,7 +48,7 @@ namespace Model.Quiz
         #region INDEX_ACCESS
         public QuizCard GetCard(QuizcardId index)
         {
-            return CurrentPackage.Cards[index];
+            return CurrentPackage.Cards[(int)index];
         }
 
         /// <summary>
@@ -571,7 +572,7 @@ namespace Model.Quiz
                         {
                             // Distractors are drawn from the first tag of the first picked card,
                             // so that they look like the answer.
-                            int[] indices = CurrentPackage.Cards[_internalIndices[0]].TagIndices;
+                            int[] indices = CurrentPackage.Cards[(int)_internalIndices[0]].TagIndices;
                             if (indices.Length > 0)
                             {
                                 int index = UnityEngine.Random.Range(	0, 
@@ -614,7 +615,7 @@ namespace Model.Quiz
             // check on ambiguity
             if (!b && !allowAmbiguity)
             {
-                QuizCard card = CurrentPackage.Cards[index];
+                QuizCard card = CurrentPackage.Cards[(int)index];
 
                 foreach (int i in indices)
                 {
@@ -636,7 +637,7 @@ namespace Model.Quiz
             return	_quizcardPool.IsUntested(selectionIndex);
         }
 
-        public void UpdateStatistics(QuizcardId cardIndex, bool correct, float answerTime)
+        public void UpdateStatistics(QuizcardId cardIndex, bool correct, float answerTime = -1.0F)
         {
             // Answer time is discarded for a card's first test, except in trivia mode.
             bool isUntested = Core.Game.Instance.CurrentDifficulty._trivia == false && IsUntested(cardIndex);

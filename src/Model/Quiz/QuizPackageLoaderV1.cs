@@ -4,6 +4,7 @@ using Tools.IO;
 using System.IO;
 using System.Text;
 using Common;
+using QRDebug = Common.QRDebug;
 
 namespace Model.Quiz
 {
@@ -304,7 +305,7 @@ namespace Model.Quiz
 			int image = reader.ReadInt16 ();
 			int audio = reader.ReadInt16 ();
 			
-			QuizMediaCompound mediaCompound = new QuizMediaCompound(text, image, audio);
+			QuizMediaCompound mediaCompound = new QuizMediaCompound(text, audio, image);
 			return mediaCompound;
 		}
 		

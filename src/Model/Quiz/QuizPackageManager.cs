@@ -4,6 +4,7 @@ using System;
 using System.Text;
 using Tools.IO;
 using Common;
+using QRDebug = Common.QRDebug;
 
 namespace Model.Quiz
 {

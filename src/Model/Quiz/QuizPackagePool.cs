@@ -266,7 +266,7 @@ namespace Model.Quiz
 					
 					// Encoding reads the memory stream, so it must run before the writer is closed
 					// and disposes the stream.
-					DecoderEncoder.Encode(stream, path, rand);
+					DecoderEncoder.Encode(stream, path, rand, 0);
 					writer.Close();
 				}
 			}
@@ -288,7 +288,7 @@ namespace Model.Quiz
 				if (File.Exists(path))
 				{
 					int[] buffer;
-					DecoderEncoder.Decode(path, out buffer);                    
+					DecoderEncoder.Decode(path, out buffer, null, 0);                    
 
 					// The decoder yields ints; they are written back as big-endian bytes to
 					// rebuild the byte stream the reader expects.

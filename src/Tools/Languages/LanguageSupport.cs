@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using Adapter;
 using Common;
+using QRDebug = Common.QRDebug;
 using Tools.IO;
 using UnityEngine;
 using MiniJSON;
 
 namespace Tools.Languages
 {
+	using Convert = System.Convert;
 	/// <summary>
 	/// Static cache of supported languages: a bundled resource list that a decoded, downloaded
 	/// babel index overrides.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Core;
 
 namespace View.Camera
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Tools;
+using MeshTools = Tools.MeshTools;
 using Tools.LevelGenerator;
 using Model.RPG.Characters;
 using Model.RPG.Items;
@@ -84,8 +85,8 @@ namespace View.Dungeon
 				MeshCollider mc = goqad.GetComponent<MeshCollider>();
 				GameObject.DestroyImmediate(mc);
 				// reorient the prim
-				MeshFilter mf = goqad.GetComponent<MeshFilter>();
-				Vector3[] v = mf.mesh.vertices;
+				MeshFilter quadFilter = goqad.GetComponent<MeshFilter>();
+				Vector3[] v = quadFilter.mesh.vertices;
 				for (int ii = 0; ii < v.Length; ii++)
 				{
 					Vector3 p = v[ii];
@@ -95,7 +96,7 @@ namespace View.Dungeon
 					float t=p.z;p.z=p.y;p.y=t;
 					v[ii] = p;
 				}
-				mf.mesh.vertices = v;
+				quadFilter.mesh.vertices = v;
 			
 				_goRefQuad = goqad;
 				_goRefQuad.transform.parent = _goRootCharacter.transform;
@@ -194,7 +195,7 @@ namespace View.Dungeon
 
 			// Scales the 0..1 colour channels to 0..255 so they fit Color32 bytes; alpha carries
 			// the visibility state instead of opacity.
-			Color tile_color = Camera.main.backgroundColor*255.0f;
+			Color tile_color = UnityEngine.Camera.main.backgroundColor*255.0f;
 			Color32 default_color_32 = new Color32((byte)tile_color.r, (byte)tile_color.g, (byte)tile_color.b, (byte)Color32Map.Visibility.Unknown );
 			_visibilityColorMap = new Color32Map(floor._map);
 			_visibilityColorMap.ClearValue( default_color_32 );

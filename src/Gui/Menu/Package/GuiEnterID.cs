@@ -1,5 +1,4 @@
 using UnityEngine;
-using Controller;
 using Model;
 
 namespace Gui.Menu.Package

@@ -4,9 +4,7 @@ using UnityEngine;
 using View;
 using GameState;
 using Core;
-using Common.Resource;
 
-using Common.EnumHelpersStatusAndType;
 
 
 namespace Gui.Menu.Package

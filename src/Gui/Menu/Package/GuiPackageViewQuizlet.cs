@@ -5,7 +5,6 @@ using UnityEngine;
 using View;
 using View.Tools;
 using NGUIExtension;
-using Common.EnumHelpersStatusAndType;
 
 namespace Gui.Menu.Package
 {

@@ -1,4 +1,3 @@
-using Common.EnumHelpersStatusAndType;
 using UnityEngine;
 using View;
 using Core;

@@ -18,7 +18,7 @@ namespace Gui.PlayerInfo.FinalResult {
 		
 		void Update() {
 			UM_ConnectionState connectionState = SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate;
-			bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == Gui.View.GameServiceLogin.EConnectionStates.Success;
+			bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == View.GameServiceLogin.EConnectionStates.Success;
 			
 			// While the timer is still 0, each frame retries connecting to game services until
 			// login succeeds and the service is connected.

@@ -44,7 +44,7 @@ public class GuiPlayerSubmitScore : MonoBehaviour {
 			return;
 		}
 
-        bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == Gui.View.GameServiceLogin.EConnectionStates.Success;
+        bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == View.GameServiceLogin.EConnectionStates.Success;
         // Connection is retried each frame until login succeeds and the service is connected.
         if (_timer == 0) {
             if ((loginSuccess && SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTED) || (!loginSuccess)) {

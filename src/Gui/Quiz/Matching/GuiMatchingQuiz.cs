@@ -130,7 +130,7 @@ namespace Gui.Quiz.Matching
                     {
                         QuizFinished();
                     }
-                    DarkTonic.MasterAudio.MasterAudio.PlaySound("QuestionCorrect");
+                    MasterAudio.PlaySound("QuestionCorrect");
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace Gui.Quiz.Matching
                     // moves progress from 0.6 to 0.5.
                     float penalty = Core.Game.Instance._settings._difficultySettings[_settingIndex]._timePercentPenalty;
                     _playerTimeBar.SetProgress(_playerTimeBar.Progress - penalty);
-                    DarkTonic.MasterAudio.MasterAudio.PlaySound("QuestionWrong");
+                    MasterAudio.PlaySound("QuestionWrong");
                     ShakeQuizCamera();
                 }
                 // Both sides are cleared after every check, so the next press starts a new pair.
@@ -187,7 +187,7 @@ namespace Gui.Quiz.Matching
         public void OnTimeOut()
         {
             ShowTimeUp(true);
-            DarkTonic.MasterAudio.MasterAudio.PlaySound("QuestionWrong");
+            MasterAudio.PlaySound("QuestionWrong");
             StartCoroutine(TimeUpCoroutine());
         }
 
@@ -242,7 +242,7 @@ namespace Gui.Quiz.Matching
             // The flip side is chosen before questions are generated, so FlippedFront and
             // FlippedBack below follow that choice.
             Model.Quiz.QuizCard.FlipCard(MasterManager.Quiz.FlipSideOnChance);
-            var indices = MasterManager.Quiz.GenerateNewQuestions(halfButtons, halfButtons);
+            var indices = MasterManager.Quiz.GenerateNewQuestions(halfButtons, halfButtons, false, false);
             for (int i = 0; i < halfButtons; ++i)
             {
                 Model.Quiz.QuizcardId index = indices[i];
@@ -256,7 +256,7 @@ namespace Gui.Quiz.Matching
                     // Picks an even index, meaning a left slot; the loop retries until it finds a
                     // slot whose _cardIndex is still -1 from ResetButtonHighlight.
                     li = Random.Range(0, halfButtons) << 1;
-                } while ((_buttons[li]._cardIndex >= 0) && (safetyCount > 0));
+                } while (((int)_buttons[li]._cardIndex >= 0) && (safetyCount > 0));
                 if (safetyCount <= 0)
                 {
                     UnityEngine.Debug.Log("mq.left failed");
@@ -270,7 +270,7 @@ namespace Gui.Quiz.Matching
                     // Picks an odd index, meaning a right slot. This loop has no retry cap, so it
                     // relies on a free slot existing.
                     ri = (Random.Range(0, halfButtons) << 1) + 1;
-                } while (_buttons[ri]._cardIndex >= 0);
+                } while ((int)_buttons[ri]._cardIndex >= 0);
                 if (safetyCount <= 0)
                 {
                     UnityEngine.Debug.Log("mq.right failed");

@@ -162,7 +162,7 @@ namespace Gui.Quiz.OneOfFour
             StopSpecialEffectCoroutines();
             if (answerIsCorrect)
             {
-                DarkTonic.MasterAudio.MasterAudio.PlaySound("QuestionCorrect");
+                MasterAudio.PlaySound("QuestionCorrect");
                 // This branch is reached only with a pushed button, since answerIsCorrect stays
                 // false when the button is null.
                 buttonPushed.PlayAudio();
@@ -171,7 +171,7 @@ namespace Gui.Quiz.OneOfFour
             }
             else
             {
-                DarkTonic.MasterAudio.MasterAudio.PlaySound("QuestionWrong");
+                MasterAudio.PlaySound("QuestionWrong");
                 ShakeQuizCamera();
                 if (buttonPushed != null)
                 {

@@ -120,7 +120,7 @@ namespace Model.RPG.Characters
 			}
 
 			// The whole list is registered on each call, not only the templates added just now.
-			Core.GameData.TemplatePoolData.AddCharacterRange(characters);
+			GameData.TemplatePoolData.AddCharacterRange(characters);
 		}
 	}
 }

@@ -8,7 +8,6 @@ using MathExtension;
 using Model.Quiz;
 using Model.RPG.Characters.AttackAbilities;
 using Model.RPG.Characters.Effects;
-using Model.RPG.Characters.EnemyAI;
 using Model.RPG.Characters.Skills;
 using Model.RPG.Characters.Upgrades;
 using Model.RPG.Characters.Values;
@@ -17,6 +16,7 @@ using View.VisualEffects;
 
 namespace Model.RPG.Characters
 {
+	using Game = Core.Game;
 	public class Player : Character
 	{
 		public enum ERemoveSkillPosition

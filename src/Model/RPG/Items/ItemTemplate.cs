@@ -6,7 +6,6 @@ using MathExtension;
 using MiniJSON;
 using UnityEngine;
 
-using Model.RPG.Characters.Attributes;
 using Model.RPG.Characters.Values;
 
 namespace Model.RPG.Items {

@@ -1,12 +1,10 @@
 using UnityEngine;
 using Model.RPG.Characters.Effects;
 using View.Camera;
-using View.Character;
 
 using Model.Dungeon;
 using Adapter.Characters;
 using Adapter.Floors;
-using View.VisualEffects.Stars;
 using MathExtension;
 using Core;
 

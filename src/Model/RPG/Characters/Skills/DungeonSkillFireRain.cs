@@ -1,4 +1,4 @@
-using Model.Adapter.Floors;
+using Adapter.Floors;
 using Model.Dungeon;
 using Core;
 using System;
@@ -9,6 +9,7 @@ using View.VisualEffects;
 
 namespace Model.RPG.Characters.Skills
 {
+	using Game = Core.Game;
 	public class DungeonSkillFireRain : DungeonSkill, ISkillInt1, ISkillInt2
 	{
 		/// <summary>

@@ -1,4 +1,3 @@
-using Model.Adapter.Floors;
 using Model.Dungeon;
 using UnityEngine;
 

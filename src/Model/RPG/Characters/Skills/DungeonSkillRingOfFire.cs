@@ -3,6 +3,7 @@ using Model.RPG.Characters;
 using View.VisualEffects;
 using UnityEngine;
 using Adapter;
+using MathExtension;
 
 
 namespace Model.RPG.Characters.Skills

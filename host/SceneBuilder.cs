@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Small helpers to make the objects a scene would hold. Fill is the one reflective helper:
+    /// it gives each empty widget or object field of a component a child object to point at, as
+    /// a scene's author would have dragged one in.
+    /// </summary>
+    public static class SceneBuilder
+    {
+        /// <summary>Components that exist once in the scene; a field of that type points at it.</summary>
+        public static readonly Dictionary<Type, Component> Shared = new Dictionary<Type, Component>();
+
+        public static GameObject Child(Transform parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        public static Component Child(Transform parent, string name, Type type)
+        {
+            GameObject go = Child(parent, name);
+            if (typeof(Gui.GuiButton).IsAssignableFrom(type) || type == typeof(UIButton))
+            {
+                go.AddComponent<UISprite>();
+                go.AddComponent<UIButton>();
+                Child(go.transform, "Label").AddComponent<UILabel>();
+                Child(go.transform, "Icon").AddComponent<UISprite>();
+            }
+            Component component = go.GetComponent(type) ?? go.AddComponent(type);
+            if (component is Gui.AbstractGuiPanel panel)
+            {
+                panel._uiPanel = go.GetComponent<UIPanel>() ?? go.AddComponent<UIPanel>();
+            }
+            return component;
+        }
+
+        public static T Child<T>(Transform parent, string name) where T : Component
+        {
+            T component = (T)Child(parent, name, typeof(T));
+            Fill(component);
+            return component;
+        }
+
+        /// <summary>A button named after the handler it calls, with a label that shows the handler's localisation key.</summary>
+        public static UIButton Button(Transform parent, MonoBehaviour target, string handler)
+        {
+            UIButton button = (UIButton)Child(parent, handler, typeof(UIButton));
+            button.onClick.Add(new EventDelegate(target, handler));
+            UILabel label = button.GetComponentInChildren<UILabel>(true);
+            label.gameObject.AddComponent<UILocalize>().key = handler;
+            return button;
+        }
+
+        public static void Buttons(Transform parent, MonoBehaviour target, params string[] handlers)
+        {
+            foreach (string handler in handlers)
+            {
+                Button(parent, target, handler);
+            }
+        }
+
+        /// <summary>Points each empty object or widget field of the component at a new child (or the shared one of its type).</summary>
+        public static void Fill(Component component, int depth = 0)
+        {
+            for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                    {
+                        continue;
+                    }
+                    object value = field.GetValue(component);
+                    if (value is UnityEngine.Object unityObject ? unityObject : value != null)
+                    {
+                        continue;
+                    }
+                    Type fieldType = field.FieldType;
+                    if (fieldType == typeof(GameObject))
+                    {
+                        field.SetValue(component, Child(component.transform, field.Name));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                    {
+                        if (Shared.TryGetValue(fieldType, out Component shared))
+                        {
+                            field.SetValue(component, shared);
+                        }
+                        else if (depth < 3)
+                        {
+                            Component child = Child(component.transform, field.Name, fieldType);
+                            field.SetValue(component, child);
+                            Fill(child, depth + 1);
+                        }
+                    }
+                    else if (fieldType.IsArray)
+                    {
+                        field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
+                    }
+                    else if (fieldType == typeof(EventDelegate))
+                    {
+                        field.SetValue(component, new EventDelegate());
+                    }
+                    else if (fieldType == typeof(AnimationCurve))
+                    {
+                        field.SetValue(component, AnimationCurve.Linear(0f, 0f, 1f, 1f));
+                    }
+                }
+            }
+        }
+
+        public static T[] Children<T>(Transform parent, string name, int count) where T : Component
+        {
+            T[] result = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                result[i] = Child<T>(parent, name + i);
+            }
+            return result;
+        }
+    }
+}

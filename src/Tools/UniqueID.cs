@@ -1,0 +1,93 @@
+using System;
+using System.Text;
+
+namespace Tools
+{
+    /// <summary>
+    /// A 128-bit template ID kept in saves and used as a dictionary key. From a string of 32 hex
+    /// digits (dashes and braces allowed, as in a GUID) the digits are the value, upper half
+    /// first; any other string gets a fixed 128-bit hash of its text. Null is all zero.
+    /// </summary>
+    [Serializable]
+    public struct UniqueID : IEquatable<UniqueID>
+    {
+        public static readonly UniqueID Null = new UniqueID(0UL, 0UL);
+
+        private ulong _upper;
+        private ulong _lower;
+
+        /// <summary>The halves in the order BigEndianWriter writes them: upper, then lower.</summary>
+        public UniqueID(ulong upper, ulong lower)
+        {
+            _upper = upper;
+            _lower = lower;
+        }
+
+        public UniqueID(string id)
+        {
+            string hex = (id ?? string.Empty).Trim().Replace("-", "").Replace("{", "").Replace("}", "");
+            ulong upper, lower;
+            if (hex.Length == 32
+                && ulong.TryParse(hex.Substring(0, 16), System.Globalization.NumberStyles.HexNumber, null, out upper)
+                && ulong.TryParse(hex.Substring(16), System.Globalization.NumberStyles.HexNumber, null, out lower))
+            {
+                _upper = upper;
+                _lower = lower;
+                return;
+            }
+            byte[] hash = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(id ?? string.Empty));
+            _upper = ReadUInt64(hash, 0);
+            _lower = ReadUInt64(hash, 8);
+        }
+
+        public ulong GetUpper
+        {
+            get { return _upper; }
+        }
+
+        public ulong GetLower
+        {
+            get { return _lower; }
+        }
+
+        private static ulong ReadUInt64(byte[] bytes, int start)
+        {
+            ulong value = 0;
+            for (int i = 0; i < 8; ++i)
+            {
+                value = (value << 8) | bytes[start + i];
+            }
+            return value;
+        }
+
+        public static bool operator ==(UniqueID a, UniqueID b)
+        {
+            return a._upper == b._upper && a._lower == b._lower;
+        }
+
+        public static bool operator !=(UniqueID a, UniqueID b)
+        {
+            return !(a == b);
+        }
+
+        public bool Equals(UniqueID other)
+        {
+            return this == other;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is UniqueID && this == (UniqueID)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return (_upper ^ _lower).GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return _upper.ToString("x16") + _lower.ToString("x16");
+        }
+    }
+}

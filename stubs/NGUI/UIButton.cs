@@ -1,0 +1,75 @@
+// Stand-in for NGUI's UIButton: a clickable object whose click runs onClick and sends "OnClick" to its object.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+    /// <summary>The button being clicked, while its handlers run.</summary>
+    public static UIButton current;
+
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+    public Color defaultColor = Color.white;
+    public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+
+    [SerializeField] bool mIsEnabled = true;
+    [SerializeField] string mNormalSprite;
+    bool mClicking;
+
+    /// <summary>Whether the button takes clicks (the component must be enabled too).</summary>
+    public bool isEnabled
+    {
+        get { return enabled && mIsEnabled; }
+        set { mIsEnabled = value; }
+    }
+
+    /// <summary>The sprite shown when idle; setting it also sets the UISprite on the object.</summary>
+    public string normalSprite
+    {
+        get { return mNormalSprite; }
+        set
+        {
+            mNormalSprite = value;
+            UISprite sprite = GetComponent<UISprite>();
+            if (sprite != null && isEnabled)
+            {
+                sprite.spriteName = value;
+            }
+        }
+    }
+
+    /// <summary>A click: with current set to this button, runs onClick, then sends "OnClick" to the
+    /// object's components. Does nothing while the button is disabled or its object inactive.</summary>
+    public void Click()
+    {
+        if (!isEnabled || !gameObject.activeInHierarchy) return;
+        UIButton previous = current;
+        current = this;
+        mClicking = true;
+        try
+        {
+            EventDelegate.Execute(onClick);
+            gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        }
+        finally
+        {
+            mClicking = false;
+            current = previous;
+        }
+    }
+
+    // An "OnClick" message sent by others clicks the button too; during Click it is ours, already handled.
+    void OnClick()
+    {
+        if (mClicking || !isEnabled) return;
+        UIButton previous = current;
+        current = this;
+        try
+        {
+            EventDelegate.Execute(onClick);
+        }
+        finally
+        {
+            current = previous;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for NGUI's UITexture: a widget showing a whole texture.
+using UnityEngine;
+
+public class UITexture : UIWidget
+{
+    [SerializeField] Texture mTexture;
+
+    /// <summary>Keep the texture's width to height ratio.</summary>
+    public bool fixedAspect;
+
+    public Texture mainTexture
+    {
+        get { return mTexture; }
+        set { mTexture = value; }
+    }
+}

@@ -1,0 +1,179 @@
+// Stand-in for the Unity engine's Input, KeyCode and Touch (UnityEngine): keys, mouse buttons, axes and touches set by the host for one frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadEnter = 271,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        Menu = 319,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325,
+    }
+
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4,
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
+        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
+        private static Touch[] _touches = new Touch[0];
+
+        public static bool GetKey(KeyCode key)
+        {
+            return _held.Contains(key) || _down.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return _down.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return _up.Contains(key);
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return GetKey(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return GetKeyDown(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return GetKeyUp(KeyCode.Mouse0 + button);
+        }
+
+        // Kept until the host moves it.
+        public static Vector3 mousePosition { get; set; }
+
+        public static float GetAxis(string axisName)
+        {
+            return _axes.TryGetValue(axisName, out float v) ? v : 0f;
+        }
+
+        public static int touchCount
+        {
+            get { return _touches.Length; }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return _touches[index];
+        }
+
+        public static Touch[] touches
+        {
+            get { return (Touch[])_touches.Clone(); }
+        }
+
+        // --- set by the host for the next frame; cleared after EngineLoop.Step ---
+
+        // Pressed this frame (GetKeyDown and GetKey true).
+        public static void SetKeyDown(KeyCode key)
+        {
+            _down.Add(key);
+        }
+
+        // Held this frame (GetKey true).
+        public static void SetKey(KeyCode key)
+        {
+            _held.Add(key);
+        }
+
+        // Released this frame (GetKeyUp true).
+        public static void SetKeyUp(KeyCode key)
+        {
+            _up.Add(key);
+        }
+
+        public static void SetMouseButtonDown(int button)
+        {
+            SetKeyDown(KeyCode.Mouse0 + button);
+        }
+
+        public static void SetMouseButton(int button)
+        {
+            SetKey(KeyCode.Mouse0 + button);
+        }
+
+        public static void SetMouseButtonUp(int button)
+        {
+            SetKeyUp(KeyCode.Mouse0 + button);
+        }
+
+        public static void SetAxis(string axisName, float value)
+        {
+            _axes[axisName] = value;
+        }
+
+        public static void SetTouches(params Touch[] touches)
+        {
+            _touches = touches == null ? new Touch[0] : (Touch[])touches.Clone();
+        }
+
+        internal static void EndFrame()
+        {
+            _held.Clear();
+            _down.Clear();
+            _up.Clear();
+            _axes.Clear();
+            _touches = new Touch[0];
+        }
+
+        internal static void Reset()
+        {
+            EndFrame();
+            mousePosition = Vector3.zero;
+        }
+    }
+}

@@ -1,0 +1,143 @@
+// Stand-in for the Unity engine's WWW (UnityEngine): http(s) downloads in the background through one HttpClient, file:// reads from disk.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IDisposable
+    {
+        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        private static int _pending;
+
+        private volatile bool _isDone;
+        private byte[] _bytes = new byte[0];
+        private string _error;
+
+        // Downloads not finished yet, for a host that waits for the network.
+        public static int PendingCount
+        {
+            get { return Volatile.Read(ref _pending); }
+        }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                Interlocked.Increment(ref _pending);
+                Task.Run(() => Download(url));
+            }
+            else
+            {
+                ReadFile(url);
+            }
+        }
+
+        public string url { get; private set; }
+
+        public bool isDone
+        {
+            get { return _isDone; }
+        }
+
+        public float progress
+        {
+            get { return _isDone ? 1f : 0f; }
+        }
+
+        // null while loading and when all went well.
+        public string error
+        {
+            get { return _isDone ? _error : null; }
+        }
+
+        public byte[] bytes
+        {
+            get { return _isDone ? _bytes : new byte[0]; }
+        }
+
+        public string text
+        {
+            get
+            {
+                byte[] b = bytes;
+                int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+            }
+        }
+
+        // A clip named after the file; nothing is decoded.
+        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
+        {
+            return new AudioClip(Path.GetFileNameWithoutExtension(url));
+        }
+
+        public AudioClip GetAudioClip(bool threeD, bool stream)
+        {
+            return GetAudioClip(threeD, stream, AudioType.UNKNOWN);
+        }
+
+        public AudioClip GetAudioClip(bool threeD)
+        {
+            return GetAudioClip(threeD, false, AudioType.UNKNOWN);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private async Task Download(string address)
+        {
+            try
+            {
+                using (HttpResponseMessage response = await Client.GetAsync(address))
+                {
+                    byte[] body = await response.Content.ReadAsByteArrayAsync();
+                    if (response.IsSuccessStatusCode)
+                    {
+                        _bytes = body;
+                    }
+                    else
+                    {
+                        _error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                _error = e is TaskCanceledException ? "Timed out" : e.InnerException?.Message ?? e.Message;
+            }
+            finally
+            {
+                _isDone = true;
+                Interlocked.Decrement(ref _pending);
+            }
+        }
+
+        private void ReadFile(string address)
+        {
+            try
+            {
+                string path = address;
+                if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    path = Uri.UnescapeDataString(path.Substring("file://".Length));
+                    while (path.StartsWith("//"))
+                    {
+                        path = path.Substring(1);
+                    }
+                }
+                _bytes = File.ReadAllBytes(path);
+            }
+            catch (Exception e)
+            {
+                _error = "Couldn't open file " + address + ": " + e.Message;
+            }
+            _isDone = true;
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Adapter.Floors;
+using MathExtension;
+using Model.Dungeon;
+using Model.Dungeon.AI;
+using Model.Quiz;
+using Model.RPG.Characters;
+using Model.RPG.Characters.AttackAbilities;
+using Model.RPG.Characters.Effects;
+using Tools.LevelGenerator;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The templates from src/Resources and a Game holding only what fights read (difficulty,
+    /// current floor, score data). To be replaced by the host's set-up once it exists.
+    /// </summary>
+    internal static class CharacterWorld
+    {
+        private static bool _loaded;
+
+        public static Core.Game MakeGame(float percentNormalDamage, int floor)
+        {
+            var go = new GameObject("Game");
+            go.SetActive(false);
+            var game = go.AddComponent<Core.Game>();
+            typeof(Core.Game).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, game);
+            game._settings._difficultySettings = new[] { new Core.Game.DifficultySettings { _percentNormalDamage = percentNormalDamage } };
+            var adapter = (DungeonFloorAdapter)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DungeonFloorAdapter));
+            adapter._dungeonFloor = new DungeonFloor { _currentFloor = floor };
+            typeof(Core.Game).GetField("_dungeonFloorAdapter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, adapter);
+            Core.Game.GetScoreData.ResetForNewFloor(floor);
+            return game;
+        }
+
+        public static CharacterTemplate Hero()
+        {
+            Load();
+            return MasterPool.CharacterTemplatePool.GetPlayerList[0];
+        }
+
+        public static CharacterTemplate Beast(string type)
+        {
+            Load();
+            return MasterPool.CharacterTemplatePool.GetBestiaryByType(type)[0];
+        }
+
+        private static void Load()
+        {
+            if (_loaded)
+                return;
+            AbilityFactory.ResetFactory();
+            MasterPool.CharacterTemplatePool.LoadPlayers();
+            MasterPool.CharacterTemplatePool.LoadMonsters();
+            AbilityFactory.FinishFactory();
+            _loaded = true;
+        }
+
+        /// <summary>A walled 7x7 floor with no views: the events only need listeners.</summary>
+        public static DungeonFloor MakeFloor()
+        {
+            var floor = new DungeonFloor();
+            floor._map = new Map(7, 7, 1);
+            floor._map.Clear(Map.Tile.DirtFloor);
+            floor._map.SetBorder(Map.Tile.StoneWall);
+            floor.HandleDungeonCharacterCreated += c => { };
+            floor.HandleDungeonPlayerCreated += c => { };
+            floor.HandleDungeonCharacterMove += c => { };
+            floor.HandleDungeonCharacterRemoved += c => { };
+            return floor;
+        }
+
+        public static DungeonCharacter Place(Character character, int x, int y)
+        {
+            var dc = new DungeonCharacter(character, new int2(x, y));
+            dc.HandleDungeonCharacterTurn += immediate => { };
+            dc.HandleDungeonCharacterMove += () => { };
+            dc._age = 1;
+            return dc;
+        }
+
+        public static QuizResult Answer(bool right, float timeLeft)
+        {
+            return new QuizResult { didSucceed = right, questionTimer = timeLeft };
+        }
+    }
+
+    [Collection("Game")]
+    public class CharacterCombatTests
+    {
+        [Fact]
+        public void ARightAnswerHurtsCriticallyWhenFastAndAWrongOneIsBlocked()
+        {
+            CharacterWorld.MakeGame(0.5f, 1);
+            var hero = new Player(CharacterWorld.Hero());
+            var snail = new Character(CharacterWorld.Beast("Snail"));
+            var heard = new List<(int, int)>();
+            snail.HandleHitpointsChanged += (c, delta, changed) => heard.Add((delta, changed));
+
+            Assert.False(hero.Attacks(snail, CharacterWorld.Answer(true, 0.9f)));
+            Assert.Equal(4 - hero.Damage._critical, snail.Hitpoints.Current);
+            hero.Attacks(snail, CharacterWorld.Answer(true, 0.1f));
+            Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
+            hero.Attacks(snail, CharacterWorld.Answer(false, 0f));
+            Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
+            // the block arrives as a blow without change
+            Assert.Equal(0, heard[2].Item2);
+            Assert.True(heard[2].Item1 < 0);
+        }
+
+        [Fact]
+        public void AKillGivesExperienceLevelScoreAndAnimalsFreed()
+        {
+            CharacterWorld.MakeGame(0.5f, 2);
+            var hero = new Player(CharacterWorld.Hero());
+            var troll = new Character(CharacterWorld.Beast("Troll"));
+            troll.Hitpoints.SetValue(1, 8);
+
+            Assert.True(hero.Attacks(troll, CharacterWorld.Answer(true, 0.1f)));
+            Assert.True(troll.IsDefeated());
+            Assert.Equal(troll.Experience._current, hero.Experience._current);
+            Assert.Equal(2, hero.Level);
+            Assert.Equal(8 * 2, hero.Score);
+            Assert.Equal(1, hero.AnimalsFreed);
+        }
+
+        [Fact]
+        public void AMonsterHitsTheHeroWithItsNormalDamage()
+        {
+            var hero = new Player(CharacterWorld.Hero());
+            var beetle = new Character(CharacterWorld.Beast("Beetle"));
+            Assert.False(beetle.Attacks(hero, CharacterWorld.Answer(true, 0f)));
+            Assert.Equal(hero.Hitpoints.Max - beetle.Damage._normal, hero.Hitpoints.Current);
+        }
+    }
+
+    [Collection("Game")]
+    public class MonsterTurnTests
+    {
+        [Fact]
+        public void AFrozenMonsterWaitsUntilTheFreezeRunsOut()
+        {
+            var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Maki")), 2, 2);
+            maki._character._effects.AddSpecialEffectValue(CharacterEffectFreeze.Name, new CharacterEffectFreeze { _roundCountdown = 2 });
+
+            Assert.False(maki.NextRound());
+            Assert.False(maki.NextRound());
+            Assert.True(maki.NextRound());
+        }
+
+        [Fact]
+        public void ASleepingMonsterWaitsUntilItIsHurt()
+        {
+            var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 2, 2);
+            DungeonAIFactory.CreateAIBehaviour(snail);
+            var sleep = Assert.IsType<DungeonSleepAI>(snail.MovementAI);
+
+            for (int i = 0; i < 3; ++i)
+                Assert.False(snail.NextRound());
+            Assert.False(sleep.IsAwake);
+
+            snail._character.Hitpoints.Add(-1);
+            Assert.False(snail.NextRound());   // wakes up, acts next round
+            Assert.True(sleep.IsAwake);
+            Assert.True(snail.NextRound());
+        }
+
+        [Fact]
+        public void AMonsterThatSeesTheHeroStepsTowardHimAndAttacksWhenNextToHim()
+        {
+            var game = CharacterWorld.MakeGame(0.5f, 1);
+            var floor = CharacterWorld.MakeFloor();
+            var hero = CharacterWorld.Place(new Player(CharacterWorld.Hero()), 1, 1);
+            var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Grey Maki")), 4, 1);
+            floor.AddPlayer(hero);
+            floor.AddCharacter(maki);
+            DungeonAIFactory.CreateAIBehaviour(maki);
+            maki.MovementAI.SetAim(hero);
+            maki.AttackAI.SetAim(hero);
+            int attacks = 0;
+            maki._character.HandleAttack += distance => attacks++;
+
+            maki.AdvanceAI();
+            Assert.Equal(new int2(3, 1), maki._position);
+            maki.AdvanceAI();
+            Assert.Equal(new int2(2, 1), maki._position);
+            Assert.Equal(0, attacks);
+
+            maki.AdvanceAI();
+            Assert.Equal(new int2(2, 1), maki._position);
+            Assert.Equal(1, attacks);
+        }
+    }
+}
