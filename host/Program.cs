@@ -17,10 +17,10 @@ namespace Host
         public Scene _scene;
         public TextWriter _output;
 
-        public Program(TextWriter output)
+        public Program(TextWriter output, string dataFolder = null)
         {
             _output = output;
-            _scene = Scene.Build();
+            _scene = Scene.Build(dataFolder);
             Frames(1);
         }
 

@@ -29,10 +29,15 @@ namespace Host
         public static string PackageServer = Environment.GetEnvironmentVariable("PACKAGE_SERVER");
         public static string FlashcardServer = Environment.GetEnvironmentVariable("FLASHCARD_SERVER");
 
-        public static Scene Build()
+        /// <summary>Builds the scene afresh; dataFolder, where given, takes the place of the GAME_DATA setting.</summary>
+        public static Scene Build(string dataFolder = null)
         {
             EngineLoop.Reset();
             Shared.Clear();
+            if (dataFolder != null)
+            {
+                Application.DataFolder = dataFolder;
+            }
             Scene scene = new Scene();
             scene.BuildAll();
             return scene;
@@ -89,9 +94,11 @@ namespace Host
         }
 
         /// <summary>A panel of a game state: a UIPanel with the panel script T, inactive until the state shows it.</summary>
-        private T Panel<T>(string name) where T : Component
+        private T Panel<T>(string name, Transform parent = null) where T : Component
         {
-            T panel = (T)Child(_uiRoot.transform, name, typeof(T));
+            T panel = (T)Child(parent ?? _uiRoot.transform, name, typeof(T));
+            Nest(panel, "_notFound", "_notFoundLabel");
+            Nest(panel, "_loading", "_loadingLabel");
             UIPanel uiPanel = panel.GetComponent<UIPanel>() ?? panel.gameObject.AddComponent<UIPanel>();
             panel.gameObject.SetActive(false);
             _panels[name] = uiPanel;
@@ -369,34 +376,40 @@ namespace Host
             State(states.PackageAttribution, "PackageAttribution", attribution);
 
             GuiTutorialStartView tutorialStart = Panel<GuiTutorialStartView>("TutorialStart");
+            tutorialStart._skipButton = Button(tutorialStart.transform, tutorialStart, "OnSkipButtonPressed");
             Fill(tutorialStart);
-            tutorialStart._skipButton = Button(tutorialStart.transform, tutorialStart, "OnSkipPressed");
             State(states.TutorialStart, "TutorialStart", tutorialStart);
         }
 
         private void BuildPlayStates(GameStates states)
         {
-            Gui.Bar.GuiHGPointBars bars = Panel<Gui.Bar.GuiHGPointBars>("HitGeniusPoints");
+            // The in-game display: bars, skills and the hero's stats, shown while exploring, fighting
+            // and answering.
+            GuiEmptyPanel hud = Panel<GuiEmptyPanel>("Hud");
+            Gui.Bar.GuiHGPointBars bars = Panel<Gui.Bar.GuiHGPointBars>("HitGeniusPoints", hud.transform);
+            bars.gameObject.SetActive(true);
             Fill(bars);
             _game._guiManager._hitGeniusPointsPanel = bars.GetComponent<UIPanel>();
 
-            Gui.Combat.GuiDungeonSkills dungeonSkills = Panel<Gui.Combat.GuiDungeonSkills>("DungeonSkills");
+            Gui.Combat.GuiDungeonSkills dungeonSkills = Panel<Gui.Combat.GuiDungeonSkills>("DungeonSkills", hud.transform);
             SkillButtons(dungeonSkills, "OnDungeonSkillButtonPressed");
-            Gui.Combat.GuiQuizSkills quizSkills = Panel<Gui.Combat.GuiQuizSkills>("QuizSkills");
+            Gui.Combat.GuiQuizSkills quizSkills = Panel<Gui.Combat.GuiQuizSkills>("QuizSkills", hud.transform);
             SkillButtons(quizSkills, "OnQuestionSkillButtonPressed");
             _game._guiManager._skillPanels = new UIPanel[] { dungeonSkills.GetComponent<UIPanel>(), quizSkills.GetComponent<UIPanel>() };
             _game._skillPanelControl = Child<SkillPanelController>(_uiRoot.transform, "SkillPanelController");
             _game._skillPanelControl._dungeonSkills = dungeonSkills;
             _game._skillPanelControl._questionSkills = quizSkills;
+            _game._skillPanelControl._shiny = AnimationGroup(_game._skillPanelControl.transform, "Shiny");
+            _game._skillPanelControl._steal = AnimationGroup(_game._skillPanelControl.transform, "Steal");
 
             GuiEmptyPanel explore = Panel<GuiEmptyPanel>("Explore");
             Buttons(explore.transform, _game, "OnExploreOpenPack");
-            _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(explore.transform, "PlayerStats");
-            State(states.Explore, "Explore", explore, bars);
+            _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(hud.transform, "PlayerStats");
+            State(states.Explore, "Explore", explore, hud);
 
             GuiEmptyPanel combat = Panel<GuiEmptyPanel>("Combat");
             states.Combat._gameCamera = _game._gameCamera;
-            State(states.Combat, "Combat", combat);
+            State(states.Combat, "Combat", combat, hud);
 
             Gui.Quiz.OneOfFour.GuiOneOfFourQuiz oneOfFour = Panel<Gui.Quiz.OneOfFour.GuiOneOfFourQuiz>("OneOfFourQuiz");
             oneOfFour._id = "OneOfFourQuiz";
@@ -420,7 +433,7 @@ namespace Host
             }
             QuizPage(matching);
             states.Quiz._quizGuiPages = new Gui.Quiz.GuiAbstractQuiz[] { oneOfFour, matching };
-            State(states.Quiz, "Quiz", quizSkills);
+            State(states.Quiz, "Quiz", hud);
 
             GuiQuestionsAdded questionsAdded = Panel<GuiQuestionsAdded>("QuestionsAdded");
             Fill(questionsAdded);
@@ -485,7 +498,7 @@ namespace Host
             states.Tutorial._tutorialMode = tutorialMode.AddComponent<TutorialMode>();
             Fill(states.Tutorial._tutorialMode);
             states.Tutorial._tutorialModeClickMotion = Child<TutorialModeClickMotion>(tutorial.transform, "TutorialModeClickMotion");
-            State(states.Tutorial, "Tutorial", tutorial, bars);
+            State(states.Tutorial, "Tutorial", tutorial, hud);
         }
 
         private static void SkillButtons(Gui.Combat.GuiDungeonSkills panel, string handler)
@@ -502,6 +515,17 @@ namespace Host
                 panel._skills[i] = skill;
             }
             Fill(panel);
+        }
+
+        /// <summary>An aura under its sprite and an icon under its own parent, as SkillPanelController shows and hides them.</summary>
+        private static SkillPanelController.AnimationGroup AnimationGroup(Transform parent, string name)
+        {
+            SkillPanelController.AnimationGroup group = new SkillPanelController.AnimationGroup();
+            group.aura = Child(Child<UISprite>(parent, name).transform, "Aura");
+            group.aura.AddComponent<View.VisualEffects.ViewFollowGameObject>();
+            group.icon = Child<UISprite>(Child(parent, name + "Icon").transform, "Icon");
+            group.icon.gameObject.AddComponent<TweenAlpha>();
+            return group;
         }
 
         private static Gui.Quiz.Matching.GuiMatchingButton MatchingButton(Gui.Quiz.Matching.GuiMatchingQuiz quiz, string name)

@@ -89,7 +89,11 @@ namespace Host
                     {
                         field.SetValue(component, Child(component.transform, field.Name));
                     }
-                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                    else if (fieldType == typeof(Transform))
+                    {
+                        field.SetValue(component, Child(component.transform, field.Name).transform);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType != typeof(Transform))
                     {
                         if (Shared.TryGetValue(fieldType, out Component shared))
                         {
@@ -116,6 +120,20 @@ namespace Host
                     }
                 }
             }
+        }
+
+        /// <summary>Where a view has both fields, puts the label named labelField under the sprite named spriteField, so showing the one shows the other.</summary>
+        public static void Nest(Component component, string spriteField, string labelField)
+        {
+            FieldInfo sprite = component.GetType().GetField(spriteField);
+            FieldInfo label = component.GetType().GetField(labelField);
+            if (sprite == null || label == null)
+            {
+                return;
+            }
+            Component parent = Child(component.transform, spriteField, sprite.FieldType);
+            sprite.SetValue(component, parent);
+            label.SetValue(component, Child(parent.transform, labelField, label.FieldType));
         }
 
         public static T[] Children<T>(Transform parent, string name, int count) where T : Component

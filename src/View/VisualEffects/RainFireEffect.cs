@@ -131,7 +131,7 @@ namespace View.VisualEffects
 
         private void HitPosition(PositionDamage pd)
         {
-            if (pd.damage <= 0 || Core.Game.Instance == null)
+            if (pd.damage <= 0 || Core.Game.Instance == null || Core.Game.Instance.GetFloorAdapter == null)
             {
                 return;
             }

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using MathExtension;
+using Model.Dungeon;
+using Model.RPG.Characters;
+using UnityEngine;
+using View;
+using View.VisualEffects;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Game")]
+    public class VisualEffectTests
+    {
+        static VisualEffectPool MakePool(params (string id, int instances)[] links)
+        {
+            var poolGo = new GameObject("VisualEffectPool");
+            var pool = poolGo.AddComponent<VisualEffectPool>();
+            var list = new List<GraphicAssetMultiPool.GraphicAssetIDLink>();
+            foreach (var (id, instances) in links)
+            {
+                var source = new GameObject(id);
+                source.transform.parent = poolGo.transform;
+                source.AddComponent<VisualEffect>()._lifeTime = 0.5f;
+                source.SetActive(false);
+                list.Add(new GraphicAssetMultiPool.GraphicAssetIDLink { _assetID = id, _assetView = source, _maxInstances = instances });
+            }
+            pool._graphicAssetIDLink = list.ToArray();
+            return pool;
+        }
+
+        static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                EngineLoop.Step(0.1f);
+        }
+
+        [Fact]
+        public void AFireRainLowersTheHitPointsAtItsPositions()
+        {
+            CharacterWorld.MakeGame(0.5f, 1);
+            var floor = CharacterWorld.MakeFloor();
+            Core.Game.Instance.GetFloorAdapter._dungeonFloor = floor;
+            var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 3, 3);
+            floor.AddCharacter(snail);
+            int before = snail._character.Hitpoints.Current;
+
+            var rainGo = new GameObject("DSFireRain");
+            new GameObject("drop0").transform.parent = rainGo.transform;
+            new GameObject("drop1").transform.parent = rainGo.transform;
+            var rain = rainGo.AddComponent<RainFireEffect>();
+            rain.InitChlidren();
+            Assert.Equal(2, rain._hitPositions.Length);
+            rain._hitPositions[0] = new RainFireEffect.PositionDamage { position = new int2(3, 3), damage = 2 };
+            rain._hitPositions[1] = new RainFireEffect.PositionDamage { position = new int2(5, 5), damage = 2 };
+            int finished = 0;
+            rain.InitEffect(null, null, null);
+            rain.StartEffect(e => finished++);
+
+            Assert.Equal(before, snail._character.Hitpoints.Current);   // not before it lands
+            Frames(20);
+            Assert.Equal(before - 2, snail._character.Hitpoints.Current);
+            Assert.Equal(1, finished);
+            Assert.False(rainGo.activeSelf);
+        }
+
+        [Fact]
+        public void AnEffectStartedWithACallbackCallsItOnceWhenDone()
+        {
+            var pool = MakePool(("Spark", 1));
+            var calls = new List<VisualEffect>();
+            VisualEffect vfx = pool.StartVisualEffect("Spark", new int2(2, 3), new int2(2, 3), calls.Add);
+
+            Assert.True(vfx.gameObject.activeSelf);
+            Assert.Equal(new Vector3(2, 0, 3), vfx.transform.position);
+            Frames(3);
+            Assert.Empty(calls);
+            Frames(10);
+            Assert.Equal(new[] { vfx }, calls);
+            Assert.False(vfx.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AProjectileArrivesAtItsTargetAndThenCallsBack()
+        {
+            var go = new GameObject("Shot");
+            var shot = go.AddComponent<ViewPositionInterpolation>();
+            shot._unitsPerSecond = 10f;
+            int calls = 0;
+            shot.InitEffect(new int2(0, 0), new int2(4, 0));
+            shot.StartEffect(e => calls++);
+            Frames(2);
+            Assert.Equal(0, calls);
+            Assert.Equal(2f, go.transform.position.x, 3);
+            Frames(5);
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
+        public void ForceStopAllEffectStopsEveryRunningEffectOfAnId()
+        {
+            var pool = MakePool(("Spark", 3), ("Glow", 1));
+            int sparks = 0, glows = 0;
+            var started = new List<VisualEffect>();
+            for (int i = 0; i < 3; i++)
+                started.Add(pool.StartVisualEffect("Spark", int2.zero, int2.zero, e => sparks++));
+            VisualEffect glow = pool.StartVisualEffect("Glow", int2.zero, int2.zero, e => glows++);
+            Assert.Equal(3, new HashSet<VisualEffect>(started).Count);
+
+            pool.ForceStopAllEffect("Spark");
+            Assert.All(started, e => Assert.False(e.gameObject.activeSelf));
+            Assert.Equal(3, sparks);
+            Assert.True(glow.gameObject.activeSelf);
+            Assert.Equal(0, glows);
+
+            Frames(10);
+            Assert.Equal(3, sparks);    // no second call
+            Assert.Equal(1, glows);
+        }
+    }
+}
