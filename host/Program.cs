@@ -65,6 +65,24 @@ namespace Host
                 return true;
             }
             _output.WriteLine("> " + line.Trim());
+            try
+            {
+                Command(words, line.Trim());
+            }
+            catch (Exception exception)
+            {
+                _output.WriteLine("error: " + exception.GetType().Name + ": " + exception.Message);
+            }
+            foreach (Exception exception in EngineLoop.Errors)
+            {
+                _output.WriteLine("error: " + exception.GetType().Name + ": " + exception.Message);
+            }
+            EngineLoop.Errors.Clear();
+            return !Application.quitRequested && words[0] != "quit";
+        }
+
+        private void Command(string[] words, string line)
+        {
             switch (words[0])
             {
                 case "screen":
@@ -125,17 +143,11 @@ namespace Host
                     Frames(1);
                     break;
                 case "quit":
-                    return false;
+                    break;
                 default:
-                    _output.WriteLine("error: unknown command " + line.Trim());
+                    _output.WriteLine("error: unknown command " + line);
                     break;
             }
-            foreach (Exception exception in EngineLoop.Errors)
-            {
-                _output.WriteLine("error: " + exception.GetType().Name + ": " + exception.Message);
-            }
-            EngineLoop.Errors.Clear();
-            return !Application.quitRequested;
         }
 
         public static UIButton FindButton(string name)

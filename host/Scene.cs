@@ -19,7 +19,7 @@ namespace Host
     /// call. Everything is built under an inactive root and switched on at the end, so Awake runs
     /// on objects whose fields are already set.
     /// </summary>
-    public class Scene
+    public partial class Scene
     {
         public Game _game;
         public GameObject _root;
@@ -88,8 +88,7 @@ namespace Host
             BuildGameParts(root);
             BuildStates();
 
-            Fill(guiManager);
-            Fill(_game);
+            FillAll(_root);
             _root.SetActive(true);
         }
 
@@ -110,119 +109,6 @@ namespace Host
         {
             state._debugStateName = name;
             state._uiPanels = Array.ConvertAll(panels, p => p.GetComponent<UIPanel>());
-        }
-
-        private void BuildPools(Transform root)
-        {
-            GameObject prefabs = Child(root, "Prefabs");
-            prefabs.SetActive(false);
-
-            _game._characterAssetPool = Child(root, "CharacterAssets").AddComponent<GraphicAssetPool>();
-            List<GraphicAssetPool.GraphicAssetIDLink> characters = new List<GraphicAssetPool.GraphicAssetIDLink>();
-            foreach (string id in AssetIds("players", "bestiary"))
-            {
-                characters.Add(new GraphicAssetPool.GraphicAssetIDLink { _assetID = id, _assetView = CharacterPrefab(prefabs.transform, id) });
-            }
-            _game._characterAssetPool._graphicAssetIDLink = characters.ToArray();
-
-            _game._itemAssetPool = Child(root, "ItemAssets").AddComponent<GraphicAssetPool>();
-            List<GraphicAssetPool.GraphicAssetIDLink> items = new List<GraphicAssetPool.GraphicAssetIDLink>();
-            foreach (string id in AssetIds("items"))
-            {
-                GameObject item = Child(prefabs.transform, id);
-                item.AddComponent<View.Items.DungeonItemView>();
-                item.AddComponent<Animation>();
-                items.Add(new GraphicAssetPool.GraphicAssetIDLink { _assetID = id, _assetView = item });
-            }
-            _game._itemAssetPool._graphicAssetIDLink = items.ToArray();
-
-            GraphicAssetPool dungeon = Child(root, "DungeonAssets").AddComponent<GraphicAssetPool>();
-            List<GraphicAssetPool.GraphicAssetIDLink> parts = new List<GraphicAssetPool.GraphicAssetIDLink>();
-            foreach (string id in DungeonPartIds())
-            {
-                GameObject part = Child(prefabs.transform, id);
-                part.AddComponent<MeshFilter>();
-                part.AddComponent<MeshRenderer>();
-                if (id.StartsWith("door"))
-                {
-                    part.AddComponent<View.Dungeon.DungeonDoorView>()._animation = part.AddComponent<Animation>();
-                }
-                parts.Add(new GraphicAssetPool.GraphicAssetIDLink { _assetID = id, _assetView = part });
-            }
-            dungeon._graphicAssetIDLink = parts.ToArray();
-            _game._dungeonAssetPools = new Game.GraphicAssetPoolByName[] { new Game.GraphicAssetPoolByName { _name = "dungeon", _assetPool = dungeon } };
-            _game._currentDungeonAssetPool = dungeon;
-
-            _game._specialPanelAssets = Child(root, "SpecialPanels").AddComponent<GraphicAssetPool>();
-            _game._specialPanelAssets._graphicAssetIDLink = new GraphicAssetPool.GraphicAssetIDLink[0];
-
-            _game._visualEffectPool = Child(root, "VisualEffects").AddComponent<View.VisualEffects.VisualEffectPool>();
-            _game._visualEffectPool._graphicAssetIDLink = MultiLinks(prefabs.transform, VisualEffectIds());
-
-            _game._TweetingStarsPool = Child(root, "TweetingStarsPool").AddComponent<GraphicAssetMultiPool>();
-            _game._TweetingStarsPool._graphicAssetIDLink = MultiLinks(_game._TweetingStarsPool.transform, new[] { "TweetingStars" });
-        }
-
-        private static GraphicAssetMultiPool.GraphicAssetIDLink[] MultiLinks(Transform parent, IEnumerable<string> ids)
-        {
-            List<GraphicAssetMultiPool.GraphicAssetIDLink> links = new List<GraphicAssetMultiPool.GraphicAssetIDLink>();
-            foreach (string id in ids)
-            {
-                GameObject view = Child(parent, id);
-                view.SetActive(false);
-                links.Add(new GraphicAssetMultiPool.GraphicAssetIDLink { _assetID = id, _assetView = view, _maxInstances = 4 });
-            }
-            return links.ToArray();
-        }
-
-        private static GameObject CharacterPrefab(Transform parent, string id)
-        {
-            GameObject character = Child(parent, id);
-            Animator animator = character.AddComponent<Animator>();
-            View.Characters.DungeonCharacterView view = character.AddComponent<View.Characters.DungeonCharacterView>();
-            view._animator = animator;
-            Child(character.transform, "ScrollOverlay");
-            return character;
-        }
-
-        /// <summary>The "assetid" values of the given JSON resources: the scene has a blank prefab for each.</summary>
-        private static IEnumerable<string> AssetIds(params string[] resources)
-        {
-            SortedSet<string> ids = new SortedSet<string>();
-            foreach (string resource in resources)
-            {
-                TextAsset text = Resources.Load(resource) as TextAsset;
-                if (text == null)
-                {
-                    continue;
-                }
-                foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(text.text, "\"(?:assetid|iconid)\"\\s*:\\s*\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-                {
-                    ids.Add(match.Groups[1].Value);
-                }
-            }
-            return ids;
-        }
-
-        private static IEnumerable<string> DungeonPartIds()
-        {
-            SortedSet<string> ids = new SortedSet<string> { "wall", "floor", "door_element", "cavity", "corner" };
-            foreach (string name in Model.Dungeon.AbstractDungeonBuilder.LayoutToPartName.Values)
-            {
-                ids.Add(name);
-            }
-            foreach (string name in Model.Dungeon.AbstractDungeonBuilder.LayoutToDoorName.Values)
-            {
-                ids.Add(name);
-            }
-            ids.Remove(string.Empty);
-            return ids;
-        }
-
-        private static IEnumerable<string> VisualEffectIds()
-        {
-            return new[] { "AttackSelection", "Defeated", "Disappear", "SwordBlueFireTrail", "FreezeOverlay", "SleepOverlay", "LoseHitpoint",
-                "DSFire", "DSFreeze", "DSHeal", "DSColumnOfFire", "DSRowOfFire", "DSRingOfFire", "DSFireRain", "DSPushAway", "DSWait" };
         }
 
         private void BuildGameParts(Transform root)
@@ -301,8 +187,8 @@ namespace Host
             State(states.SettingsSound, "SettingsSound", sound);
 
             GuiMenuSettingsContent more = Panel<GuiMenuSettingsContent>("SettingsMore");
+            difficulty._reset = more._reset = Child<GuiResetProgress>(more.transform, "ResetProgress");
             Buttons(more.transform, more, "OnLeaderboardSelected", "OnTutorialSelected", "OnGraphicsDetailSelected");
-            more._reset = Child<GuiResetProgress>(more.transform, "ResetProgress");
             more._reset._yes = Button(more._reset.transform, more._reset, "OnYesNoButtonPressed");
             more._reset._yes.name = "ResetYes";
             more._reset._yes.onClick.Add(new EventDelegate(_game, "OnResetAllGameProgress"));
@@ -321,6 +207,7 @@ namespace Host
             scroll._facebook.name = "Facebook";
             scroll._twitter = Button(scroll.transform, scroll, "OnButtonPressed");
             scroll._twitter.name = "Twitter";
+            Fill(scroll);
             View.Tools.LabelFromTextData creditText = scroll._label.gameObject.AddComponent<View.Tools.LabelFromTextData>();
             creditText._label = scroll._label;
             creditText._localised = true;
@@ -331,225 +218,5 @@ namespace Host
             BuildPlayStates(states);
         }
 
-        private void BuildPackageStates(GameStates states)
-        {
-            GuiPackageViewSelector selector = Panel<GuiPackageViewSelector>("PackageSelection");
-            GuiPackageView all = Child<GuiPackageView>(selector.transform, "AllPackages");
-            GuiPackageViewRecent recent = Child<GuiPackageViewRecent>(selector.transform, "RecentPackages");
-            GuiPackageViewQuizlet quizlet = Child<GuiPackageViewQuizlet>(selector.transform, "QuizletPackages");
-            selector._packageManagers = new GuiPackageView[] { all, quizlet, recent };
-            selector._assetPool = Child(selector.transform, "PackageWidgets").AddComponent<GraphicAssetPool>();
-            GameObject widget = Child(selector._assetPool.transform, "PackageWidget");
-            widget.SetActive(false);
-            GuiPackageWidget packageWidget = widget.AddComponent<GuiPackageWidget>();
-            Fill(packageWidget);
-            selector._assetPool._graphicAssetIDLink = new GraphicAssetPool.GraphicAssetIDLink[] { new GraphicAssetPool.GraphicAssetIDLink { _assetID = "PackageWidget", _assetView = widget } };
-            Buttons(selector.transform, selector, "OnBackTopicPop");
-            Fill(selector);
-            State(states.PackageSelection, "PackageSelection", selector);
-            states.PackageSelection._packageSelector = 0;
-            states.PackageSelection._selectPackageManager = selector;
-            State(states.QuizletInstall, "QuizletInstall", selector);
-            states.QuizletInstall._packageSelector = 1;
-            states.QuizletInstall._selectPackageManager = selector;
-            State(states.RecentPackageSelection, "RecentPackageSelection", selector);
-            states.RecentPackageSelection._packageSelector = 2;
-            states.RecentPackageSelection._selectPackageManager = selector;
-
-            GuiPackageSelectProgressStartView start = Panel<GuiPackageSelectProgressStartView>("PackageProgressStart");
-            Buttons(start.transform, start, "OnChangeDifficultyDec", "OnChangeDifficultyInc", "OnResetProgress", "OnPlayPressed", "OnReviewButtonPressed");
-            Fill(start);
-            State(states.PackageProgressStart, "PackageProgressStart", start);
-
-            GuiPackageProgressResume resume = Panel<GuiPackageProgressResume>("PackageProgressResume");
-            Buttons(resume.transform, resume, "OnPlayButtonPressed", "OnReviewButtonPressed");
-            Fill(resume);
-            State(states.PackageProgressResume, "PackageProgressResume", resume);
-
-            Gui.Quiz.Review.GuiReviewPanel review = Panel<Gui.Quiz.Review.GuiReviewPanel>("PackageReview");
-            Fill(review);
-            State(states.PackageReview, "PackageReview", review);
-
-            GuiPackageAttributionView attribution = Panel<GuiPackageAttributionView>("PackageAttribution");
-            Fill(attribution);
-            Buttons(attribution.transform, _game, "OnBackPressedPopState");
-            State(states.PackageAttribution, "PackageAttribution", attribution);
-
-            GuiTutorialStartView tutorialStart = Panel<GuiTutorialStartView>("TutorialStart");
-            tutorialStart._skipButton = Button(tutorialStart.transform, tutorialStart, "OnSkipButtonPressed");
-            Fill(tutorialStart);
-            State(states.TutorialStart, "TutorialStart", tutorialStart);
-        }
-
-        private void BuildPlayStates(GameStates states)
-        {
-            // The in-game display: bars, skills and the hero's stats, shown while exploring, fighting
-            // and answering.
-            GuiEmptyPanel hud = Panel<GuiEmptyPanel>("Hud");
-            Gui.Bar.GuiHGPointBars bars = Panel<Gui.Bar.GuiHGPointBars>("HitGeniusPoints", hud.transform);
-            bars.gameObject.SetActive(true);
-            Fill(bars);
-            _game._guiManager._hitGeniusPointsPanel = bars.GetComponent<UIPanel>();
-
-            Gui.Combat.GuiDungeonSkills dungeonSkills = Panel<Gui.Combat.GuiDungeonSkills>("DungeonSkills", hud.transform);
-            SkillButtons(dungeonSkills, "OnDungeonSkillButtonPressed");
-            Gui.Combat.GuiQuizSkills quizSkills = Panel<Gui.Combat.GuiQuizSkills>("QuizSkills", hud.transform);
-            SkillButtons(quizSkills, "OnQuestionSkillButtonPressed");
-            _game._guiManager._skillPanels = new UIPanel[] { dungeonSkills.GetComponent<UIPanel>(), quizSkills.GetComponent<UIPanel>() };
-            _game._skillPanelControl = Child<SkillPanelController>(_uiRoot.transform, "SkillPanelController");
-            _game._skillPanelControl._dungeonSkills = dungeonSkills;
-            _game._skillPanelControl._questionSkills = quizSkills;
-            _game._skillPanelControl._shiny = AnimationGroup(_game._skillPanelControl.transform, "Shiny");
-            _game._skillPanelControl._steal = AnimationGroup(_game._skillPanelControl.transform, "Steal");
-
-            GuiEmptyPanel explore = Panel<GuiEmptyPanel>("Explore");
-            Buttons(explore.transform, _game, "OnExploreOpenPack");
-            _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(hud.transform, "PlayerStats");
-            State(states.Explore, "Explore", explore, hud);
-
-            GuiEmptyPanel combat = Panel<GuiEmptyPanel>("Combat");
-            states.Combat._gameCamera = _game._gameCamera;
-            State(states.Combat, "Combat", combat, hud);
-
-            Gui.Quiz.OneOfFour.GuiOneOfFourQuiz oneOfFour = Panel<Gui.Quiz.OneOfFour.GuiOneOfFourQuiz>("OneOfFourQuiz");
-            oneOfFour._id = "OneOfFourQuiz";
-            oneOfFour._answerButtons = new Gui.Quiz.GuiQuizButton[4];
-            oneOfFour._answerButtonPositions = new Vector3[4];
-            for (int i = 0; i < 4; i++)
-            {
-                UIButton button = Button(oneOfFour.transform, oneOfFour, "OnAnswerButtonPressed");
-                button.name = "Answer" + i;
-                oneOfFour._answerButtons[i] = button.gameObject.AddComponent<Gui.Quiz.GuiQuizButton>();
-                Fill(oneOfFour._answerButtons[i]);
-                oneOfFour._answerButtonPositions[i] = new Vector3(0f, -i, 0f);
-            }
-            QuizPage(oneOfFour);
-            Gui.Quiz.Matching.GuiMatchingQuiz matching = Panel<Gui.Quiz.Matching.GuiMatchingQuiz>("MatchingQuiz");
-            matching._id = "MatchingQuiz";
-            matching._buttonPairs = new Gui.Quiz.Matching.GuiMatchingQuiz.GuiMatchingButtonPair[3];
-            for (int i = 0; i < 3; i++)
-            {
-                matching._buttonPairs[i] = new Gui.Quiz.Matching.GuiMatchingQuiz.GuiMatchingButtonPair { _question = MatchingButton(matching, "Left" + i), _answer = MatchingButton(matching, "Right" + i) };
-            }
-            QuizPage(matching);
-            states.Quiz._quizGuiPages = new Gui.Quiz.GuiAbstractQuiz[] { oneOfFour, matching };
-            State(states.Quiz, "Quiz", hud);
-
-            GuiQuestionsAdded questionsAdded = Panel<GuiQuestionsAdded>("QuestionsAdded");
-            Fill(questionsAdded);
-            states.QuestionsAdded._questionAnswerButtons = new GuiQuestionAnswerEntry[] { Child<GuiQuestionAnswerEntry>(questionsAdded.transform, "NewCard") };
-            Buttons(questionsAdded.transform, _game, "OnBackPressedPopState");
-            State(states.QuestionsAdded, "QuestionsAdded", questionsAdded);
-
-            GuiFirstEncounter firstEncounter = Panel<GuiFirstEncounter>("FirstEncounter");
-            Fill(firstEncounter);
-            Buttons(firstEncounter.transform, firstEncounter, "OnOkButtonPressed");
-            states.FirstEncounter._firstEncounter = firstEncounter;
-            State(states.FirstEncounter, "FirstEncounter", firstEncounter);
-
-            GuiUpgradeRaw upgrade = Panel<GuiUpgradeRaw>("Upgrade");
-            upgrade._upgradeButtons = new UIButton[3];
-            for (int i = 0; i < 3; i++)
-            {
-                upgrade._upgradeButtons[i] = Button(upgrade.transform, upgrade, "OnUpgradeButtonPressed");
-                upgrade._upgradeButtons[i].name = "Upgrade" + i;
-            }
-            Fill(upgrade);
-            upgrade._animShiny.AddComponent<View.VisualEffects.ViewFollowGameObject>();
-            upgrade._animSprite.gameObject.AddComponent<TweenAlpha>();
-            Buttons(upgrade.transform, upgrade, "UpgradeAnimationStop");
-            upgrade._exploreGameState = states.Explore;
-            states.Upgrade._guiUpgradeRaw = upgrade;
-            State(states.Upgrade, "Upgrade", upgrade);
-
-            GuiPauseSettings backpack = Panel<GuiPauseSettings>("Backpack");
-            Buttons(backpack.transform, backpack, "OnResumeGame");
-            Buttons(backpack.transform, _game, "OnFinishCurrentGame");
-            Fill(backpack);
-            State(states.Backpack, "Backpack", backpack);
-
-            State(states.PreFinalResult, "PreFinalResult", Panel<GuiEmptyPanel>("PreFinalResult"));
-            GuiBossDefeated bossDefeated = Panel<GuiBossDefeated>("BossDefeated");
-            Fill(bossDefeated);
-            State(states.BossDefeated, "BossDefeated", bossDefeated);
-            GuiBossFight bossFight = Panel<GuiBossFight>("BossFight");
-            Fill(bossFight);
-            State(states.BossFight, "BossFight", bossFight);
-
-            GuiEmptyPanel finalResult = Panel<GuiEmptyPanel>("FinalResult");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerScore>(finalResult.transform, "Score");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerFloor>(finalResult.transform, "Floor");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerAnimalsFreed>(finalResult.transform, "AnimalsFreed");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressBar>(finalResult.transform, "ProgressBar");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle>(finalResult.transform, "ProgressCircle");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerSubmitScore>(finalResult.transform, "SubmitScore");
-            GuiRankingButton ranking = Child<GuiRankingButton>(finalResult.transform, "Ranking");
-            ranking._button.onClick.Add(new EventDelegate(_game, "OnRankings"));
-            ranking._button.name = "OnRankings";
-            Buttons(finalResult.transform, _game, "OnRetryGame", "OnFinalResultMore", "OnFinishCurrentGame");
-            State(states.FinalResult, "FinalResult", finalResult);
-            GuiEmptyPanel finalResultAdvanced = Panel<GuiEmptyPanel>("FinalResultAdvanced");
-            Buttons(finalResultAdvanced.transform, _game, "OnFinishCurrentGame", "OnBackPressedPopState");
-            State(states.FinalResultAdvanced, "FinalResultAdvanced", finalResultAdvanced);
-
-            GuiEmptyPanel tutorial = Panel<GuiEmptyPanel>("Tutorial");
-            GameObject tutorialMode = Child(tutorial.transform, "TutorialMode");
-            states.Tutorial._animator = tutorialMode.AddComponent<Animator>();
-            states.Tutorial._tutorialMode = tutorialMode.AddComponent<TutorialMode>();
-            Fill(states.Tutorial._tutorialMode);
-            states.Tutorial._tutorialModeClickMotion = Child<TutorialModeClickMotion>(tutorial.transform, "TutorialModeClickMotion");
-            State(states.Tutorial, "Tutorial", tutorial, hud);
-        }
-
-        private static void SkillButtons(Gui.Combat.GuiDungeonSkills panel, string handler)
-        {
-            panel._onSkillFinish = new EventDelegate(Core.Game.Instance ?? (MonoBehaviour)Shared[typeof(Game)], handler);
-            panel._skills = new Gui.Combat.GuiSkillButton[4];
-            for (int i = 0; i < panel._skills.Length; i++)
-            {
-                UIButton button = Button(panel.transform, panel, "OnSkillButtonPressed");
-                button.name = panel.name + "Skill" + i;
-                Gui.Combat.GuiSkillButton skill = button.gameObject.AddComponent<Gui.Combat.GuiSkillButton>();
-                skill._button = button;
-                Fill(skill);
-                panel._skills[i] = skill;
-            }
-            Fill(panel);
-        }
-
-        /// <summary>An aura under its sprite and an icon under its own parent, as SkillPanelController shows and hides them.</summary>
-        private static SkillPanelController.AnimationGroup AnimationGroup(Transform parent, string name)
-        {
-            SkillPanelController.AnimationGroup group = new SkillPanelController.AnimationGroup();
-            group.aura = Child(Child<UISprite>(parent, name).transform, "Aura");
-            group.aura.AddComponent<View.VisualEffects.ViewFollowGameObject>();
-            group.icon = Child<UISprite>(Child(parent, name + "Icon").transform, "Icon");
-            group.icon.gameObject.AddComponent<TweenAlpha>();
-            return group;
-        }
-
-        private static Gui.Quiz.Matching.GuiMatchingButton MatchingButton(Gui.Quiz.Matching.GuiMatchingQuiz quiz, string name)
-        {
-            UIButton button = Button(quiz.transform, quiz, "OnAnswerButtonPressed");
-            button.name = name;
-            Gui.Quiz.Matching.GuiMatchingButton matching = button.gameObject.AddComponent<Gui.Quiz.Matching.GuiMatchingButton>();
-            Fill(matching);
-            return matching;
-        }
-
-        private static void QuizPage(Gui.Quiz.GuiAbstractQuiz quiz)
-        {
-            quiz.gameObject.AddComponent<TweenScale>();
-            quiz._playerTimeBar = Child<Gui.Bar.GuiSimpleTimebar>(quiz.transform, "TimeBar");
-            quiz._playerTimeBar._rangedTimebars = new Gui.Bar.GuiSimpleTimebar.GuiRangedTimebar[2];
-            for (int i = 0; i < 2; i++)
-            {
-                GameObject bar = Child(quiz._playerTimeBar.transform, "Range" + i);
-                bar.AddComponent<UISprite>();
-                bar.AddComponent<UIProgressBar>();
-                quiz._playerTimeBar._rangedTimebars[i] = new Gui.Bar.GuiSimpleTimebar.GuiRangedTimebar { _timeBar = bar, _percentRange = (i + 1) * 50 };
-            }
-            Fill(quiz);
-        }
     }
 }

@@ -32,10 +32,14 @@ namespace Host
             {
                 go.AddComponent<UISprite>();
                 go.AddComponent<UIButton>();
-                Child(go.transform, "Label").AddComponent<UILabel>();
+                Child(go.transform, "Label", typeof(UILabel));
                 Child(go.transform, "Icon").AddComponent<UISprite>();
             }
             Component component = go.GetComponent(type) ?? go.AddComponent(type);
+            if (component is UILabel)
+            {
+                go.AddComponent<UILocalize>();
+            }
             if (component is Gui.AbstractGuiPanel panel)
             {
                 panel._uiPanel = go.GetComponent<UIPanel>() ?? go.AddComponent<UIPanel>();
@@ -45,9 +49,19 @@ namespace Host
 
         public static T Child<T>(Transform parent, string name) where T : Component
         {
-            T component = (T)Child(parent, name, typeof(T));
-            Fill(component);
-            return component;
+            return (T)Child(parent, name, typeof(T));
+        }
+
+        /// <summary>Fills every game script under root, after the scene's own values are set.</summary>
+        public static void FillAll(GameObject root)
+        {
+            foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                if (component.GetType().Assembly == typeof(Core.Game).Assembly)
+                {
+                    Fill(component);
+                }
+            }
         }
 
         /// <summary>A button named after the handler it calls, with a label that shows the handler's localisation key.</summary>
@@ -56,7 +70,7 @@ namespace Host
             UIButton button = (UIButton)Child(parent, handler, typeof(UIButton));
             button.onClick.Add(new EventDelegate(target, handler));
             UILabel label = button.GetComponentInChildren<UILabel>(true);
-            label.gameObject.AddComponent<UILocalize>().key = handler;
+            label.GetComponent<UILocalize>().key = handler;
             return button;
         }
 

@@ -1,52 +1,15 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Adapter.Floors;
 using MathExtension;
 using Model.Dungeon;
 using Tools.LevelGenerator;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// A Game holding only what building a floor reads: a main camera, the game camera and a
-    /// dungeon asset pool with every part the room definitions name. To be replaced by the host's
-    /// set-up once it exists.
-    /// </summary>
+    /// <summary>Helpers to read a generated floor.</summary>
     internal static class DungeonWorld
     {
-        private static readonly string[] Assets =
-        {
-            "floor", "floor01", "floor02", "floor03", "floor04", "wall01", "wall02", "wall03", "corner", "corner outer",
-            "wall_cavity", "wall_cavity_slab_01", "wall_cavity_slab_02", "wall_cavity_spiderwebs",
-            "wall_cavity_spiderwebs_left", "wall_cavity_spiderwebs_right", "wall_cavity_spiderweb_left",
-            "door", "door_big", "door_frame", "door_element", "pillar", "barrel", "crate", "urn", "bones", "torch", "banner",
-        };
-
-        public static DungeonFloorAdapter MakeFloorAdapter()
-        {
-            var go = new GameObject("Game");
-            go.SetActive(false);
-            var game = go.AddComponent<Core.Game>();
-            typeof(Core.Game).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, game);
-            game._gameCamera = new GameObject("Game Camera").AddComponent<View.Camera.GameCamera>();
-            var camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<UnityEngine.Camera>();
-            var pool = new GameObject("dungeon").AddComponent<View.GraphicAssetPool>();
-            pool._graphicAssetIDLink = Assets.Select(name =>
-            {
-                var asset = new GameObject(name);
-                asset.AddComponent<MeshFilter>();
-                asset.AddComponent<MeshRenderer>();
-                return new View.GraphicAssetPool.GraphicAssetIDLink { _assetID = name, _assetView = asset };
-            }).ToArray();
-            game._currentDungeonAssetPool = pool;
-            return new DungeonFloorAdapter();
-        }
-
         public static string Cells(Map map)
         {
             var cells = new char[map._width * map._height];
@@ -87,7 +50,8 @@ namespace Game.Tests
         [Fact]
         public void GeneratedFloorHasStartStairsAndAReachableExit()
         {
-            var adapter = DungeonWorld.MakeFloorAdapter();
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = run.Game.GetFloorAdapter;
             for (int floorIndex = 1; floorIndex <= 4; floorIndex++)
             {
                 adapter._dungeonFloor._currentFloor = floorIndex;
@@ -103,7 +67,8 @@ namespace Game.Tests
         [Fact]
         public void OneSeedGivesOneMap()
         {
-            var adapter = DungeonWorld.MakeFloorAdapter();
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = run.Game.GetFloorAdapter;
             adapter._dungeonFloor._currentFloor = 2;
             adapter.CreateMap(15, 11, 4711);
             adapter.MakeDungeonLevel(false);
@@ -120,7 +85,8 @@ namespace Game.Tests
         [Fact]
         public void BossFloorTakesABossRoom()
         {
-            var adapter = DungeonWorld.MakeFloorAdapter();
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = run.Game.GetFloorAdapter;
             adapter._dungeonFloor._currentFloor = 3;
             adapter.CreateMap(15, 11, 99);
             adapter.MakeDungeonLevel(false, true);
