@@ -72,6 +72,7 @@ namespace Host
             catch (Exception exception)
             {
                 _output.WriteLine("error: " + exception.GetType().Name + ": " + exception.Message);
+                Console.Error.WriteLine(exception);
             }
             foreach (Exception exception in EngineLoop.Errors)
             {
@@ -215,8 +216,10 @@ namespace Host
             if (button != null)
             {
                 UILabel label = parent.GetComponentInChildren<UILabel>();
-                string caption = label != null && !string.IsNullOrEmpty(label.text) ? " \"" + label.text + "\"" : string.Empty;
-                text.AppendLine("  button " + button.name + caption + (button.isEnabled ? string.Empty : " (disabled)"));
+                string caption = label != null && !string.IsNullOrEmpty(label.text) ? " \"" + label.text.Replace("\n", " / ") + "\"" : string.Empty;
+                UISprite sprite = parent.GetComponent<UISprite>();
+                string colour = sprite == null || string.IsNullOrEmpty(sprite.spriteName) ? string.Empty : sprite.spriteName.EndsWith("G") ? " (green)" : sprite.spriteName.EndsWith("R") ? " (red)" : string.Empty;
+                text.AppendLine("  button " + button.name + caption + colour + (button.isEnabled ? string.Empty : " (disabled)"));
             }
             else
             {

@@ -69,9 +69,9 @@ namespace Host
             _game._gameCamera = gameCamera;
             _game._settings._difficultySettings = new Game.DifficultySettings[]
             {
-                new Game.DifficultySettings { _name = "easy", _percentNormalDamage = 0.25f, _hasTimeLimit = false, _timeScale = 1.5f, _timePercentPenalty = 0.1f },
-                new Game.DifficultySettings { _name = "normal", _percentNormalDamage = 0.5f, _hasTimeLimit = true, _timeScale = 1f, _timePercentPenalty = 0.2f },
-                new Game.DifficultySettings { _name = "hard", _percentNormalDamage = 0.75f, _hasTimeLimit = true, _timeScale = 0.75f, _timePercentPenalty = 0.3f },
+                new Game.DifficultySettings { _name = "ui.difficulty.easy", _percentNormalDamage = 0.25f, _hasTimeLimit = false, _timeScale = 1.5f, _timePercentPenalty = 0.1f },
+                new Game.DifficultySettings { _name = "ui.difficulty.normal", _percentNormalDamage = 0.5f, _hasTimeLimit = true, _timeScale = 1f, _timePercentPenalty = 0.2f },
+                new Game.DifficultySettings { _name = "ui.difficulty.hard", _percentNormalDamage = 0.75f, _hasTimeLimit = true, _timeScale = 0.75f, _timePercentPenalty = 0.3f },
             };
             View.Camera.CameraSettingData cameraData = Child(root, "CameraSetting").AddComponent<View.Camera.CameraSettingData>();
             cameraData._eulerRotation = new Vector3(90f, 0f, 0f);
@@ -155,10 +155,13 @@ namespace Host
                 {
                     continue;
                 }
-                UIButton button = Button(heroes.transform, heroes, "OnMenuSettingsHeroInButtonPressed");
-                button.name = "Hero" + type;
-                heroButtons.Add(new GuiMenuSettingsHeroIns.ButtonToHero { _button = button, _playerType = type, _spotLight = button.gameObject.AddComponent<Light>() });
+                UIButton button = Named(Button(heroes.transform, heroes, "OnMenuSettingsHeroInButtonPressed"), "Hero" + type, "Hero" + type);
+                View.Characters.DungeonCharacterView view = CharacterPrefab(button.transform, type.ToString()).GetComponent<View.Characters.DungeonCharacterView>();
+                heroButtons.Add(new GuiMenuSettingsHeroIns.ButtonToHero { _button = button, _playerType = type, _characterView = view, _spotLight = button.gameObject.AddComponent<Light>() });
             }
+            UIButton resumeHero = Named(Button(heroes.transform, heroes, "OnMenuSettingsHeroInButtonPressed"), "HeroResume", "OnResumePressed");
+            resumeHero.gameObject.AddComponent<GuiPackageButton>();
+            heroButtons.Add(new GuiMenuSettingsHeroIns.ButtonToHero { _button = resumeHero, _playerType = Game.Settings.PlayerType.ResumeGame });
             heroes._buttons = heroButtons.ToArray();
             heroes._mainLight = Child(_root.transform, "MainLight").AddComponent<Light>();
             Buttons(heroes.transform, heroes, "OnBackPressed", "OnPlayPressed");
@@ -171,29 +174,25 @@ namespace Host
             difficulty._buttons = new GuiButton[_game._settings._difficultySettings.Length];
             for (int i = 0; i < difficulty._buttons.Length; i++)
             {
-                UIButton button = Button(difficulty.transform, difficulty, "OnButtonPressed");
-                button.name = "Difficulty" + _game._settings._difficultySettings[i]._name;
+                UIButton button = Named(Button(difficulty.transform, difficulty, "OnButtonPressed"), "Difficulty" + i);
                 difficulty._buttons[i] = button.gameObject.AddComponent<GuiButton>();
             }
             State(states.Settings, "Settings", settings);
 
             GuiMenuSettingsGame sound = Panel<GuiMenuSettingsGame>("SettingsSound");
-            foreach (string name in new[] { "_sound", "_music", "_media" })
+            foreach (string name in new[] { "Sound", "Music", "Media" })
             {
-                UIButton button = Button(sound.transform, sound, "OnMenuSoundSettingsButtonPressed");
-                button.name = "Volume" + name;
-                typeof(GuiMenuSettingsGame).GetField(name).SetValue(sound, button.gameObject.AddComponent<GuiButton>());
+                UIButton button = Named(Button(sound.transform, sound, "OnMenuSoundSettingsButtonPressed"), "Volume" + name, "Volume" + name);
+                typeof(GuiMenuSettingsGame).GetField("_" + name.ToLowerInvariant()).SetValue(sound, button.gameObject.AddComponent<GuiButton>());
             }
             State(states.SettingsSound, "SettingsSound", sound);
 
             GuiMenuSettingsContent more = Panel<GuiMenuSettingsContent>("SettingsMore");
             difficulty._reset = more._reset = Child<GuiResetProgress>(more.transform, "ResetProgress");
             Buttons(more.transform, more, "OnLeaderboardSelected", "OnTutorialSelected", "OnGraphicsDetailSelected");
-            more._reset._yes = Button(more._reset.transform, more._reset, "OnYesNoButtonPressed");
-            more._reset._yes.name = "ResetYes";
+            more._reset._yes = Named(Button(more._reset.transform, more._reset, "OnYesNoButtonPressed"), "ResetYes", "ResetYes");
             more._reset._yes.onClick.Add(new EventDelegate(_game, "OnResetAllGameProgress"));
-            more._reset._no = Button(more._reset.transform, more._reset, "OnYesNoButtonPressed");
-            more._reset._no.name = "ResetNo";
+            more._reset._no = Named(Button(more._reset.transform, more._reset, "OnYesNoButtonPressed"), "ResetNo", "ResetNo");
             Buttons(more._reset.transform, more._reset, "OnResetButtonPressed");
             more._graphicsLight = Child(_root.transform, "Light and Shadow").AddComponent<Light>();
             State(states.SettingsMore, "SettingsMore", more);
@@ -201,12 +200,9 @@ namespace Host
             GuiEmptyPanel credits = Panel<GuiEmptyPanel>("Credits");
             ScrollCreditTextPanel scroll = Child<ScrollCreditTextPanel>(credits.transform, "CreditText");
             scroll._direction = new Vector2(0f, 1f);
-            scroll._website = Button(scroll.transform, scroll, "OnButtonPressed");
-            scroll._website.name = "Website";
-            scroll._facebook = Button(scroll.transform, scroll, "OnButtonPressed");
-            scroll._facebook.name = "Facebook";
-            scroll._twitter = Button(scroll.transform, scroll, "OnButtonPressed");
-            scroll._twitter.name = "Twitter";
+            scroll._website = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Website", "Website");
+            scroll._facebook = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Facebook", "Facebook");
+            scroll._twitter = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Twitter", "Twitter");
             Fill(scroll);
             View.Tools.LabelFromTextData creditText = scroll._label.gameObject.AddComponent<View.Tools.LabelFromTextData>();
             creditText._label = scroll._label;

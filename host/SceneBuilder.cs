@@ -30,7 +30,7 @@ namespace Host
             GameObject go = Child(parent, name);
             if (typeof(Gui.GuiButton).IsAssignableFrom(type) || type == typeof(UIButton))
             {
-                go.AddComponent<UISprite>();
+                go.AddComponent<UISprite>().spriteName = "ButtonB";
                 go.AddComponent<UIButton>();
                 Child(go.transform, "Label", typeof(UILabel));
                 Child(go.transform, "Icon").AddComponent<UISprite>();
@@ -39,6 +39,10 @@ namespace Host
             if (component is UILabel)
             {
                 go.AddComponent<UILocalize>();
+            }
+            if (component is UISprite sprite && string.IsNullOrEmpty(sprite.spriteName))
+            {
+                sprite.spriteName = name;
             }
             if (component is Gui.AbstractGuiPanel panel)
             {
@@ -71,6 +75,14 @@ namespace Host
             button.onClick.Add(new EventDelegate(target, handler));
             UILabel label = button.GetComponentInChildren<UILabel>(true);
             label.GetComponent<UILocalize>().key = handler;
+            return button;
+        }
+
+        /// <summary>Renames a button; its label then shows the localisation of key (none where the code writes the label itself).</summary>
+        public static UIButton Named(UIButton button, string name, string key = "")
+        {
+            button.name = name;
+            button.GetComponentInChildren<UILocalize>(true).key = key;
             return button;
         }
 

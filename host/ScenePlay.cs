@@ -51,8 +51,7 @@ namespace Host
             upgrade._upgradeButtons = new UIButton[3];
             for (int i = 0; i < 3; i++)
             {
-                upgrade._upgradeButtons[i] = Button(upgrade.transform, upgrade, "OnUpgradeButtonPressed");
-                upgrade._upgradeButtons[i].name = "Upgrade" + i;
+                upgrade._upgradeButtons[i] = Named(Button(upgrade.transform, upgrade, "OnUpgradeButtonPressed"), "Upgrade" + i);
             }
             Fill(upgrade);
             upgrade._animShiny.AddComponent<View.VisualEffects.ViewFollowGameObject>();
@@ -102,8 +101,7 @@ namespace Host
             panel._skills = new Gui.Combat.GuiSkillButton[4];
             for (int i = 0; i < panel._skills.Length; i++)
             {
-                UIButton button = Button(panel.transform, panel, "OnSkillButtonPressed");
-                button.name = panel.name + "Skill" + i;
+                UIButton button = Named(Button(panel.transform, panel, "OnSkillButtonPressed"), panel.name + "Skill" + i);
                 Gui.Combat.GuiSkillButton skill = button.gameObject.AddComponent<Gui.Combat.GuiSkillButton>();
                 skill._button = button;
                 Fill(skill);

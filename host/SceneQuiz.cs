@@ -23,8 +23,7 @@ namespace Host
             oneOfFour._answerButtonPositions = new Vector3[4];
             for (int i = 0; i < 4; i++)
             {
-                UIButton button = Button(oneOfFour.transform, oneOfFour, "OnAnswerButtonPressed");
-                button.name = "Answer" + i;
+                UIButton button = Named(Button(oneOfFour.transform, oneOfFour, "OnAnswerButtonPressed"), "Answer" + i);
                 oneOfFour._answerButtons[i] = button.gameObject.AddComponent<Gui.Quiz.GuiQuizButton>();
                 Fill(oneOfFour._answerButtons[i]);
                 oneOfFour._answerButtonPositions[i] = new Vector3(0f, -i, 0f);
@@ -56,8 +55,7 @@ namespace Host
 
         private static Gui.Quiz.Matching.GuiMatchingButton MatchingButton(Gui.Quiz.Matching.GuiMatchingQuiz quiz, string name)
         {
-            UIButton button = Button(quiz.transform, quiz, "OnAnswerButtonPressed");
-            button.name = name;
+            UIButton button = Named(Button(quiz.transform, quiz, "OnAnswerButtonPressed"), name);
             Gui.Quiz.Matching.GuiMatchingButton matching = button.gameObject.AddComponent<Gui.Quiz.Matching.GuiMatchingButton>();
             Fill(matching);
             return matching;
