@@ -194,6 +194,8 @@ namespace Host
             more._reset._yes.onClick.Add(new EventDelegate(_game, "OnResetAllGameProgress"));
             more._reset._no = Named(Button(more._reset.transform, more._reset, "OnYesNoButtonPressed"), "ResetNo", "ResetNo");
             Buttons(more._reset.transform, more._reset, "OnResetButtonPressed");
+            more._reset._reset = Child<UISprite>(more._reset.transform, "ResetDone");
+            Child<UILabel>(more._reset._reset.transform, "Label").GetComponent<UILocalize>().key = "ResetDone";
             more._graphicsLight = Child(_root.transform, "Light and Shadow").AddComponent<Light>();
             State(states.SettingsMore, "SettingsMore", more);
 
@@ -203,6 +205,9 @@ namespace Host
             scroll._website = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Website", "Website");
             scroll._facebook = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Facebook", "Facebook");
             scroll._twitter = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Twitter", "Twitter");
+            scroll._websiteAddress = "https://example.org/quiz-dungeon";
+            scroll._facebookAddress = "https://example.org/quiz-dungeon/facebook";
+            scroll._twitterAddress = "https://example.org/quiz-dungeon/twitter";
             Fill(scroll);
             View.Tools.LabelFromTextData creditText = scroll._label.gameObject.AddComponent<View.Tools.LabelFromTextData>();
             creditText._label = scroll._label;
