@@ -108,16 +108,23 @@ namespace Host
             return ids;
         }
 
+        /// <summary>The dungeon parts the floor view asks for: the fixed names, those of the layout tables and those the room definitions name.</summary>
         private static IEnumerable<string> DungeonPartIds()
         {
-            SortedSet<string> ids = new SortedSet<string> { "wall", "floor", "door_element", "cavity", "corner" };
-            foreach (string name in Model.Dungeon.AbstractDungeonBuilder.LayoutToPartName.Values)
+            SortedSet<string> ids = new SortedSet<string> { "wall", "wall01", "wall02", "wall03", "floor", "floor01", "floor02", "floor03", "floor04", "door_element", "corner", "corner outer",
+                "wall_cavity", "wall_cavity_slab_01", "wall_cavity_slab_02", "wall_cavity_spiderwebs", "wall_cavity_spiderwebs_left", "wall_cavity_spiderwebs_right", "wall_cavity_spiderweb_left" };
+            ids.UnionWith(Model.Dungeon.AbstractDungeonBuilder.LayoutToPartName.Values);
+            ids.UnionWith(Model.Dungeon.AbstractDungeonBuilder.LayoutToDoorName.Values);
+            TextAsset rooms = Resources.Load("rooms") as TextAsset;
+            foreach (object room in (List<object>)((Dictionary<string, object>)MiniJSON.Json.Deserialize(rooms.text))["rooms"])
             {
-                ids.Add(name);
-            }
-            foreach (string name in Model.Dungeon.AbstractDungeonBuilder.LayoutToDoorName.Values)
-            {
-                ids.Add(name);
+                foreach (string key in new[] { "parts", "flooritems", "wallitems" })
+                {
+                    if (((Dictionary<string, object>)room).TryGetValue(key, out object names))
+                    {
+                        ids.UnionWith(((List<object>)names).ConvertAll(name => (string)name));
+                    }
+                }
             }
             ids.Remove(string.Empty);
             return ids;
