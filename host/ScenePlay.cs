@@ -23,18 +23,11 @@ namespace Host
             Gui.Bar.GuiHGPointBars bars = Panel<Gui.Bar.GuiHGPointBars>("HitGeniusPoints", hud.transform);
             bars.gameObject.SetActive(true);
             Fill(bars);
+            bars._hitPointsBar._sprites = Children<UISprite>(bars._hitPointsBar.transform, "Step", 10);
+            bars._geniusPointsBar._sprites = Children<UISprite>(bars._geniusPointsBar.transform, "Step", 10);
             _game._guiManager._hitGeniusPointsPanel = bars.GetComponent<UIPanel>();
 
-            Gui.Combat.GuiDungeonSkills dungeonSkills = Panel<Gui.Combat.GuiDungeonSkills>("DungeonSkills", hud.transform);
-            SkillButtons(dungeonSkills, "OnDungeonSkillButtonPressed");
-            Gui.Combat.GuiQuizSkills quizSkills = Panel<Gui.Combat.GuiQuizSkills>("QuizSkills", hud.transform);
-            SkillButtons(quizSkills, "OnQuestionSkillButtonPressed");
-            _game._guiManager._skillPanels = new UIPanel[] { dungeonSkills.GetComponent<UIPanel>(), quizSkills.GetComponent<UIPanel>() };
-            _game._skillPanelControl = Child<SkillPanelController>(_uiRoot.transform, "SkillPanelController");
-            _game._skillPanelControl._dungeonSkills = dungeonSkills;
-            _game._skillPanelControl._questionSkills = quizSkills;
-            _game._skillPanelControl._shiny = AnimationGroup(_game._skillPanelControl.transform, "Shiny");
-            _game._skillPanelControl._steal = AnimationGroup(_game._skillPanelControl.transform, "Steal");
+            BuildSkills(hud, bars);
 
             GuiEmptyPanel explore = Panel<GuiEmptyPanel>("Explore");
             Buttons(explore.transform, _game, "OnExploreOpenPack");
@@ -47,19 +40,7 @@ namespace Host
 
             BuildQuizStates(states, hud);
 
-            GuiUpgradeRaw upgrade = Panel<GuiUpgradeRaw>("Upgrade");
-            upgrade._upgradeButtons = new UIButton[3];
-            for (int i = 0; i < 3; i++)
-            {
-                upgrade._upgradeButtons[i] = Named(Button(upgrade.transform, upgrade, "OnUpgradeButtonPressed"), "Upgrade" + i);
-            }
-            Fill(upgrade);
-            upgrade._animShiny.AddComponent<View.VisualEffects.ViewFollowGameObject>();
-            upgrade._animSprite.gameObject.AddComponent<TweenAlpha>();
-            Buttons(upgrade.transform, upgrade, "UpgradeAnimationStop");
-            upgrade._exploreGameState = states.Explore;
-            states.Upgrade._guiUpgradeRaw = upgrade;
-            State(states.Upgrade, "Upgrade", upgrade);
+            BuildUpgrade(states, bars);
 
             GuiPauseSettings backpack = Panel<GuiPauseSettings>("Backpack");
             Buttons(backpack.transform, backpack, "OnResumeGame");
@@ -93,32 +74,6 @@ namespace Host
             State(states.FinalResultAdvanced, "FinalResultAdvanced", finalResultAdvanced);
 
             BuildTutorialStates(states, hud);
-        }
-
-        private static void SkillButtons(Gui.Combat.GuiDungeonSkills panel, string handler)
-        {
-            panel._onSkillFinish = new EventDelegate(Core.Game.Instance ?? (MonoBehaviour)Shared[typeof(Game)], handler);
-            panel._skills = new Gui.Combat.GuiSkillButton[4];
-            for (int i = 0; i < panel._skills.Length; i++)
-            {
-                UIButton button = Named(Button(panel.transform, panel, "OnSkillButtonPressed"), panel.name + "Skill" + i);
-                Gui.Combat.GuiSkillButton skill = button.gameObject.AddComponent<Gui.Combat.GuiSkillButton>();
-                skill._button = button;
-                Fill(skill);
-                panel._skills[i] = skill;
-            }
-            Fill(panel);
-        }
-
-        /// <summary>An aura under its sprite and an icon under its own parent, as SkillPanelController shows and hides them.</summary>
-        private static SkillPanelController.AnimationGroup AnimationGroup(Transform parent, string name)
-        {
-            SkillPanelController.AnimationGroup group = new SkillPanelController.AnimationGroup();
-            group.aura = Child(Child<UISprite>(parent, name).transform, "Aura");
-            group.aura.AddComponent<View.VisualEffects.ViewFollowGameObject>();
-            group.icon = Child<UISprite>(Child(parent, name + "Icon").transform, "Icon");
-            group.icon.gameObject.AddComponent<TweenAlpha>();
-            return group;
         }
     }
 }

@@ -65,9 +65,7 @@ namespace ContentServer
                 }
             }
 
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
+            HttpListener listener = Start(port, _data);
             ManualResetEventSlim stop = new ManualResetEventSlim();
             Action<PosixSignalContext> onSignal = c => { c.Cancel = true; stop.Set(); };
             using (PosixSignalRegistration.Create(PosixSignal.SIGINT, onSignal))
@@ -76,13 +74,23 @@ namespace ContentServer
                 Console.Error.WriteLine("content server, data " + _data);
                 Console.Error.WriteLine("package server http://127.0.0.1:" + port + PackagePrefix);
                 Console.Error.WriteLine("flashcard service http://127.0.0.1:" + port + FlashcardPrefix);
-                Task.Run(() => Serve(listener));
                 stop.Wait();
             }
             listener.Stop();
             listener.Close();
             Console.Error.WriteLine("content server stopped");
             return 0;
+        }
+
+        /// <summary>Starts serving the data folder on the port (also for a test run in the same process); Stop the listener to end.</summary>
+        public static HttpListener Start(int port, string data)
+        {
+            _data = data;
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Task.Run(() => Serve(listener));
+            return listener;
         }
 
         private static async Task Serve(HttpListener listener)

@@ -394,7 +394,8 @@ namespace UnityEngine
                     Type pt = ps[0].ParameterType;
                     if (arg != null && !pt.IsInstanceOfType(arg) && arg is IConvertible)
                     {
-                        arg = Convert.ChangeType(arg, Nullable.GetUnderlyingType(pt) ?? pt);
+                        // An enum parameter takes the event's number or name.
+                        arg = pt.IsEnum ? Enum.Parse(pt, arg.ToString()) : Convert.ChangeType(arg, Nullable.GetUnderlyingType(pt) ?? pt);
                     }
                     args = new[] { arg };
                 }

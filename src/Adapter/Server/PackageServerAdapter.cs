@@ -11,7 +11,7 @@ namespace Adapter.Server
 {
     public class PackageServerAdapter
     {
-        private const string _serverBaseAddress = @"http://dalroren.example/packages/api/1.0/babel/";
+        private static readonly string _serverBaseAddress = Environment.GetEnvironmentVariable("PACKAGE_SERVER") ?? @"http://dalroren.example/packages/api/1.0/babel/";
 
         public PackageServerAdapter() { }
 

@@ -58,6 +58,7 @@ namespace Adapter.Server.Quizlet
 		}
 		
 		
+		private static readonly string _serverBaseAddress = Environment.GetEnvironmentVariable("FLASHCARD_SERVER") ?? "https://api.quizlet.com/";
 		public string _clientID = "YOUR_QUIZLET_CLIENT_ID";
 		/// <summary>
 		/// Reused by every read, so one adapter must not run two requests at once.
@@ -119,7 +120,7 @@ namespace Adapter.Server.Quizlet
 
 			// "whitespace=1" only asks for indented JSON when debugging; the parsed result is the
 			// same.
-			string request = "https://api.quizlet.com/2.0/search/sets?client_id="+_clientID+theme+creator+(debugOutput?"&whitespace=1":string.Empty);
+			string request = _serverBaseAddress+"2.0/search/sets?client_id="+_clientID+theme+creator+(debugOutput?"&whitespace=1":string.Empty);
 			if(debugOutput) DebugLogResponse(request+"\n");
 			string str = GetServerResponse(request);
 			if(debugOutput) DebugLogResponse(request+"\n"+str);
@@ -146,7 +147,7 @@ namespace Adapter.Server.Quizlet
 		
 		public string GetQuizletAddrById(string id)
 		{
-			return "https://api.quizlet.com/2.0/sets/"+id+"?client_id="+_clientID;
+			return _serverBaseAddress+"2.0/sets/"+id+"?client_id="+_clientID;
 
 		}
 		
