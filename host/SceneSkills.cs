@@ -42,6 +42,10 @@ namespace Host
             }
             upgrade._healthBar = bars._hitPointsBar;
             upgrade._geniusBar = bars._geniusPointsBar;
+            // The flying upgrade's parts sit under a holder of their own, which the panel hides between flights.
+            GameObject flight = Child(upgrade.transform, "UpgradeFlight");
+            upgrade._animShiny = Child(flight.transform, "_animShiny");
+            upgrade._animSprite = Child<UISprite>(flight.transform, "_animSprite");
             Fill(upgrade);
             upgrade._animShiny.AddComponent<View.VisualEffects.ViewFollowGameObject>();
             upgrade._animSprite.gameObject.AddComponent<TweenAlpha>();

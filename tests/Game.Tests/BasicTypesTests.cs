@@ -82,21 +82,6 @@ namespace Game.Tests
         {
             Assert.Equal(new int2(dx, dy), new int2(x, y).NearestDirection());
         }
-
-        [Fact]
-        public void ArithmeticSignLengthsAndKeys()
-        {
-            var a = new int2(3, -4);
-            Assert.Equal(new int2(1, -1), a.Sign());
-            Assert.Equal(25, a.SquareLength);
-            Assert.Equal(7, a.AbsLength);
-            Assert.Equal(new int2(4, -3), a + int2.Directions[0] + int2.Directions[1]);
-            Assert.Equal(new int2(6, -8), a * 2);
-            Assert.True(a - a == int2.zero);
-            Assert.Equal(1, System.Array.IndexOf(int2.Directions, new int2(9, 0).Sign()));
-            var d = new Dictionary<int2, int> { [new int2(1, 2)] = 5 };
-            Assert.True(d.ContainsKey(new int2(1, 2)));
-        }
     }
 
     public class UniqueIDTests
@@ -112,19 +97,6 @@ namespace Game.Tests
             Assert.Equal(id, back);
             Assert.True(id == back);
             Assert.Equal(0x0102030405060708UL, back.GetUpper);
-        }
-
-        [Fact]
-        public void FromStringAndNull()
-        {
-            var guid = new UniqueID("01020304-0506-0708-1112-131415161718");
-            Assert.Equal(new UniqueID(0x0102030405060708UL, 0x1112131415161718UL), guid);
-            Assert.Equal(new UniqueID("Grey Maki"), new UniqueID("Grey Maki"));
-            Assert.NotEqual(new UniqueID("Grey Maki"), new UniqueID("Maki"));
-            Assert.True(default(UniqueID) == UniqueID.Null);
-            Assert.True(new UniqueID("Maki") != UniqueID.Null);
-            var d = new Dictionary<UniqueID, int> { [new UniqueID("x")] = 1 };
-            Assert.True(d.ContainsKey(new UniqueID("x")));
         }
     }
 

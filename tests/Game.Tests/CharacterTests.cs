@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using System.Reflection;
-using Adapter.Floors;
 using MathExtension;
 using Model.Dungeon;
 using Model.Dungeon.AI;
 using Model.Quiz;
 using Model.RPG.Characters;
-using Model.RPG.Characters.AttackAbilities;
 using Model.RPG.Characters.Effects;
 using Tools.LevelGenerator;
 using UnityEngine;
@@ -15,61 +12,39 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The templates from src/Resources and a Game holding only what fights read (difficulty,
-    /// current floor, score data). To be replaced by the host's set-up once it exists.
+    /// The game as the host starts it (templates, difficulty settings, floor adapter), with only
+    /// what each rule needs set on its own objects.
     /// </summary>
     internal static class CharacterWorld
     {
-        private static bool _loaded;
-
-        public static Core.Game MakeGame(float percentNormalDamage, int floor)
+        /// <summary>The game at its menu, on the given difficulty (1 = normal) and floor.</summary>
+        public static GameRun Start(int difficultyIndex = 1, int floor = 1)
         {
-            var go = new GameObject("Game");
-            go.SetActive(false);
-            var game = go.AddComponent<Core.Game>();
-            typeof(Core.Game).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, game);
-            game._settings._difficultySettings = new[] { new Core.Game.DifficultySettings { _percentNormalDamage = percentNormalDamage } };
-            var adapter = (DungeonFloorAdapter)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DungeonFloorAdapter));
-            adapter._dungeonFloor = new DungeonFloor { _currentFloor = floor };
-            typeof(Core.Game).GetField("_dungeonFloorAdapter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, adapter);
+            var run = new GameRun();
+            run.Run("wait 3");
+            run.Game._settings._difficultyIndex = difficultyIndex;
+            run.Game.GetDungeonFloor._currentFloor = floor;
             Core.Game.GetScoreData.ResetForNewFloor(floor);
-            return game;
+            return run;
         }
 
         public static CharacterTemplate Hero()
         {
-            Load();
             return MasterPool.CharacterTemplatePool.GetPlayerList[0];
         }
 
         public static CharacterTemplate Beast(string type)
         {
-            Load();
             return MasterPool.CharacterTemplatePool.GetBestiaryByType(type)[0];
         }
 
-        private static void Load()
+        /// <summary>The game's floor made a walled 7x7 room.</summary>
+        public static DungeonFloor Room()
         {
-            if (_loaded)
-                return;
-            AbilityFactory.ResetFactory();
-            MasterPool.CharacterTemplatePool.LoadPlayers();
-            MasterPool.CharacterTemplatePool.LoadMonsters();
-            AbilityFactory.FinishFactory();
-            _loaded = true;
-        }
-
-        /// <summary>A walled 7x7 floor with no views: the events only need listeners.</summary>
-        public static DungeonFloor MakeFloor()
-        {
-            var floor = new DungeonFloor();
+            DungeonFloor floor = Core.Game.Instance.GetDungeonFloor;
             floor._map = new Map(7, 7, 1);
             floor._map.Clear(Map.Tile.DirtFloor);
             floor._map.SetBorder(Map.Tile.StoneWall);
-            floor.HandleDungeonCharacterCreated += c => { };
-            floor.HandleDungeonPlayerCreated += c => { };
-            floor.HandleDungeonCharacterMove += c => { };
-            floor.HandleDungeonCharacterRemoved += c => { };
             return floor;
         }
 
