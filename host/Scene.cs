@@ -139,6 +139,13 @@ namespace Host
             GuiMenuStart menuStart = menu.gameObject.AddComponent<GuiMenuStart>();
             menuStart._resumeGame = Button(menu.transform, menuStart, "OnResumePressed").gameObject;
             menuStart._resumeGame.AddComponent<GuiPackageButton>();
+            // The menu fades in each time it shows; when the fade ends it offers Resume if slot 0 holds a save.
+            TweenAlpha menuFade = menu.gameObject.AddComponent<TweenAlpha>();
+            menuFade.from = 0f;
+            menuFade.to = 1f;
+            menuFade.duration = 0.3f;
+            menuFade.onFinished.Add(new EventDelegate(menuStart, "OnCheckResume"));
+            menu.gameObject.AddComponent<NGUIExtension.UIExTweenRestart>();
             State(states.Menu, "Menu", menu);
             UIPanel quit = Child(_uiRoot.transform, "QuitGame").AddComponent<UIPanel>();
             quit.gameObject.SetActive(false);

@@ -26,7 +26,7 @@ namespace Host
             tutorialStart._skipButton = Button(tutorialStart.transform, tutorialStart, "OnSkipButtonPressed");
             // The credits scroll while the package loads: the panel scrolls itself, the label's text comes from the credits file.
             tutorialStart._creditPanel = Child<ScrollTextPanel>(tutorialStart.transform, "TutorialCredits");
-            tutorialStart._creditPanel._direction = new Vector2(0f, 1f);
+            tutorialStart._creditPanel._direction = new Vector2(0f, 25f);
             tutorialStart._creditPanel._scrollView = tutorialStart._creditPanel.gameObject.AddComponent<UIScrollView>();
             tutorialStart._creditPanel._container = tutorialStart._creditPanel.gameObject;
             tutorialStart._creditPanel._label = Child<UILabel>(tutorialStart._creditPanel.transform, "Credits");

@@ -38,13 +38,21 @@ namespace Game.Tests
             return MasterPool.CharacterTemplatePool.GetBestiaryByType(type)[0];
         }
 
-        /// <summary>The game's floor made a walled 7x7 room.</summary>
+        /// <summary>
+        /// A walled 7x7 floor put on the game's floor adapter. Its events get empty listeners, not
+        /// the adapter's, which would build views that exist only once a floor is generated.
+        /// </summary>
         public static DungeonFloor Room()
         {
-            DungeonFloor floor = Core.Game.Instance.GetDungeonFloor;
+            var floor = new DungeonFloor();
             floor._map = new Map(7, 7, 1);
             floor._map.Clear(Map.Tile.DirtFloor);
             floor._map.SetBorder(Map.Tile.StoneWall);
+            floor.HandleDungeonCharacterCreated += c => { };
+            floor.HandleDungeonPlayerCreated += c => { };
+            floor.HandleDungeonCharacterMove += c => { };
+            floor.HandleDungeonCharacterRemoved += c => { };
+            Core.Game.Instance.GetFloorAdapter._dungeonFloor = floor;
             return floor;
         }
 
@@ -69,46 +77,53 @@ namespace Game.Tests
         [Fact]
         public void ARightAnswerHurtsCriticallyWhenFastAndAWrongOneIsBlocked()
         {
-            CharacterWorld.MakeGame(0.5f, 1);
-            var hero = new Player(CharacterWorld.Hero());
-            var snail = new Character(CharacterWorld.Beast("Snail"));
-            var heard = new List<(int, int)>();
-            snail.HandleHitpointsChanged += (c, delta, changed) => heard.Add((delta, changed));
+            using (CharacterWorld.Start())
+            {
+                var hero = new Player(CharacterWorld.Hero());
+                var snail = new Character(CharacterWorld.Beast("Snail"));
+                var heard = new List<(int, int)>();
+                snail.HandleHitpointsChanged += (c, delta, changed) => heard.Add((delta, changed));
 
-            Assert.False(hero.Attacks(snail, CharacterWorld.Answer(true, 0.9f)));
-            Assert.Equal(4 - hero.Damage._critical, snail.Hitpoints.Current);
-            hero.Attacks(snail, CharacterWorld.Answer(true, 0.1f));
-            Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
-            hero.Attacks(snail, CharacterWorld.Answer(false, 0f));
-            Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
-            // the block arrives as a blow without change
-            Assert.Equal(0, heard[2].Item2);
-            Assert.True(heard[2].Item1 < 0);
+                Assert.False(hero.Attacks(snail, CharacterWorld.Answer(true, 0.9f)));
+                Assert.Equal(4 - hero.Damage._critical, snail.Hitpoints.Current);
+                hero.Attacks(snail, CharacterWorld.Answer(true, 0.1f));
+                Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
+                hero.Attacks(snail, CharacterWorld.Answer(false, 0f));
+                Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
+                // the block arrives as a blow without change
+                Assert.Equal(0, heard[2].Item2);
+                Assert.True(heard[2].Item1 < 0);
+            }
         }
 
         [Fact]
         public void AKillGivesExperienceLevelScoreAndAnimalsFreed()
         {
-            CharacterWorld.MakeGame(0.5f, 2);
-            var hero = new Player(CharacterWorld.Hero());
-            var troll = new Character(CharacterWorld.Beast("Troll"));
-            troll.Hitpoints.SetValue(1, 8);
+            using (CharacterWorld.Start(floor: 2))
+            {
+                var hero = new Player(CharacterWorld.Hero());
+                var troll = new Character(CharacterWorld.Beast("Troll"));
+                troll.Hitpoints.SetValue(1, 8);
 
-            Assert.True(hero.Attacks(troll, CharacterWorld.Answer(true, 0.1f)));
-            Assert.True(troll.IsDefeated());
-            Assert.Equal(troll.Experience._current, hero.Experience._current);
-            Assert.Equal(2, hero.Level);
-            Assert.Equal(8 * 2, hero.Score);
-            Assert.Equal(1, hero.AnimalsFreed);
+                Assert.True(hero.Attacks(troll, CharacterWorld.Answer(true, 0.1f)));
+                Assert.True(troll.IsDefeated());
+                Assert.Equal(troll.Experience._current, hero.Experience._current);
+                Assert.Equal(2, hero.Level);
+                Assert.Equal(8 * 2, hero.Score);
+                Assert.Equal(1, hero.AnimalsFreed);
+            }
         }
 
         [Fact]
         public void AMonsterHitsTheHeroWithItsNormalDamage()
         {
-            var hero = new Player(CharacterWorld.Hero());
-            var beetle = new Character(CharacterWorld.Beast("Beetle"));
-            Assert.False(beetle.Attacks(hero, CharacterWorld.Answer(true, 0f)));
-            Assert.Equal(hero.Hitpoints.Max - beetle.Damage._normal, hero.Hitpoints.Current);
+            using (CharacterWorld.Start())
+            {
+                var hero = new Player(CharacterWorld.Hero());
+                var beetle = new Character(CharacterWorld.Beast("Beetle"));
+                Assert.False(beetle.Attacks(hero, CharacterWorld.Answer(true, 0f)));
+                Assert.Equal(hero.Hitpoints.Max - beetle.Damage._normal, hero.Hitpoints.Current);
+            }
         }
     }
 
@@ -118,55 +133,63 @@ namespace Game.Tests
         [Fact]
         public void AFrozenMonsterWaitsUntilTheFreezeRunsOut()
         {
-            var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Maki")), 2, 2);
-            maki._character._effects.AddSpecialEffectValue(CharacterEffectFreeze.Name, new CharacterEffectFreeze { _roundCountdown = 2 });
+            using (CharacterWorld.Start())
+            {
+                var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Maki")), 2, 2);
+                maki._character._effects.AddSpecialEffectValue(CharacterEffectFreeze.Name, new CharacterEffectFreeze { _roundCountdown = 2 });
 
-            Assert.False(maki.NextRound());
-            Assert.False(maki.NextRound());
-            Assert.True(maki.NextRound());
+                Assert.False(maki.NextRound());
+                Assert.False(maki.NextRound());
+                Assert.True(maki.NextRound());
+            }
         }
 
         [Fact]
         public void ASleepingMonsterWaitsUntilItIsHurt()
         {
-            var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 2, 2);
-            DungeonAIFactory.CreateAIBehaviour(snail);
-            var sleep = Assert.IsType<DungeonSleepAI>(snail.MovementAI);
+            using (CharacterWorld.Start())
+            {
+                var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 2, 2);
+                DungeonAIFactory.CreateAIBehaviour(snail);
+                var sleep = Assert.IsType<DungeonSleepAI>(snail.MovementAI);
 
-            for (int i = 0; i < 3; ++i)
-                Assert.False(snail.NextRound());
-            Assert.False(sleep.IsAwake);
+                for (int i = 0; i < 3; ++i)
+                    Assert.False(snail.NextRound());
+                Assert.False(sleep.IsAwake);
 
-            snail._character.Hitpoints.Add(-1);
-            Assert.False(snail.NextRound());   // wakes up, acts next round
-            Assert.True(sleep.IsAwake);
-            Assert.True(snail.NextRound());
+                snail._character.Hitpoints.Add(-1);
+                Assert.False(snail.NextRound());   // wakes up, acts next round
+                Assert.True(sleep.IsAwake);
+                Assert.True(snail.NextRound());
+            }
         }
 
         [Fact]
         public void AMonsterThatSeesTheHeroStepsTowardHimAndAttacksWhenNextToHim()
         {
-            var game = CharacterWorld.MakeGame(0.5f, 1);
-            var floor = CharacterWorld.MakeFloor();
-            var hero = CharacterWorld.Place(new Player(CharacterWorld.Hero()), 1, 1);
-            var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Grey Maki")), 4, 1);
-            floor.AddPlayer(hero);
-            floor.AddCharacter(maki);
-            DungeonAIFactory.CreateAIBehaviour(maki);
-            maki.MovementAI.SetAim(hero);
-            maki.AttackAI.SetAim(hero);
-            int attacks = 0;
-            maki._character.HandleAttack += distance => attacks++;
+            using (CharacterWorld.Start())
+            {
+                var floor = CharacterWorld.Room();
+                var hero = CharacterWorld.Place(new Player(CharacterWorld.Hero()), 1, 1);
+                var maki = CharacterWorld.Place(new Character(CharacterWorld.Beast("Grey Maki")), 4, 1);
+                floor.AddPlayer(hero);
+                floor.AddCharacter(maki);
+                DungeonAIFactory.CreateAIBehaviour(maki);
+                maki.MovementAI.SetAim(hero);
+                maki.AttackAI.SetAim(hero);
+                int attacks = 0;
+                maki._character.HandleAttack += distance => attacks++;
 
-            maki.AdvanceAI();
-            Assert.Equal(new int2(3, 1), maki._position);
-            maki.AdvanceAI();
-            Assert.Equal(new int2(2, 1), maki._position);
-            Assert.Equal(0, attacks);
+                maki.AdvanceAI();
+                Assert.Equal(new int2(3, 1), maki._position);
+                maki.AdvanceAI();
+                Assert.Equal(new int2(2, 1), maki._position);
+                Assert.Equal(0, attacks);
 
-            maki.AdvanceAI();
-            Assert.Equal(new int2(2, 1), maki._position);
-            Assert.Equal(1, attacks);
+                maki.AdvanceAI();
+                Assert.Equal(new int2(2, 1), maki._position);
+                Assert.Equal(1, attacks);
+            }
         }
     }
 }

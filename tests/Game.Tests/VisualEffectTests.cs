@@ -38,30 +38,31 @@ namespace Game.Tests
         [Fact]
         public void AFireRainLowersTheHitPointsAtItsPositions()
         {
-            CharacterWorld.MakeGame(0.5f, 1);
-            var floor = CharacterWorld.MakeFloor();
-            Core.Game.Instance.GetFloorAdapter._dungeonFloor = floor;
-            var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 3, 3);
-            floor.AddCharacter(snail);
-            int before = snail._character.Hitpoints.Current;
+            using (CharacterWorld.Start())
+            {
+                var floor = CharacterWorld.Room();
+                var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 3, 3);
+                floor.AddCharacter(snail);
+                int before = snail._character.Hitpoints.Current;
 
-            var rainGo = new GameObject("DSFireRain");
-            new GameObject("drop0").transform.parent = rainGo.transform;
-            new GameObject("drop1").transform.parent = rainGo.transform;
-            var rain = rainGo.AddComponent<RainFireEffect>();
-            rain.InitChlidren();
-            Assert.Equal(2, rain._hitPositions.Length);
-            rain._hitPositions[0] = new RainFireEffect.PositionDamage { position = new int2(3, 3), damage = 2 };
-            rain._hitPositions[1] = new RainFireEffect.PositionDamage { position = new int2(5, 5), damage = 2 };
-            int finished = 0;
-            rain.InitEffect(null, null, null);
-            rain.StartEffect(e => finished++);
+                var rainGo = new GameObject("DSFireRain");
+                new GameObject("drop0").transform.parent = rainGo.transform;
+                new GameObject("drop1").transform.parent = rainGo.transform;
+                var rain = rainGo.AddComponent<RainFireEffect>();
+                rain.InitChlidren();
+                Assert.Equal(2, rain._hitPositions.Length);
+                rain._hitPositions[0] = new RainFireEffect.PositionDamage { position = new int2(3, 3), damage = 2 };
+                rain._hitPositions[1] = new RainFireEffect.PositionDamage { position = new int2(5, 5), damage = 2 };
+                int finished = 0;
+                rain.InitEffect(null, null, null);
+                rain.StartEffect(e => finished++);
 
-            Assert.Equal(before, snail._character.Hitpoints.Current);   // not before it lands
-            Frames(20);
-            Assert.Equal(before - 2, snail._character.Hitpoints.Current);
-            Assert.Equal(1, finished);
-            Assert.False(rainGo.activeSelf);
+                Assert.Equal(before, snail._character.Hitpoints.Current);   // not before it lands
+                Frames(20);
+                Assert.Equal(before - 2, snail._character.Hitpoints.Current);
+                Assert.Equal(1, finished);
+                Assert.False(rainGo.activeSelf);
+            }
         }
 
         [Fact]

@@ -34,7 +34,8 @@ namespace Gui.Menu.Package
         {
             _loadingLink = _loading;
             _notFoundLink = _notFound;
-            _creditPanel._onFinish = OnFinishCreditPanel;
+            // The panel calls this on every frame after its end, so it goes through Skip's guard.
+            _creditPanel._onFinish = OnSkipButtonPressed;
         }
 
         void OnEnable()
