@@ -8,8 +8,9 @@ namespace Host
 {
     /// <summary>
     /// Draws the current floor as text, north at the top, in place of the renderer: '#' wall,
-    /// '.' floor, '+' door, '<' and '>' stairs, '@' the hero, a monster's first letter, '$' a
-    /// chest, '?' a quiz chest, blank where the hero has seen nothing yet.
+    /// '.' floor, '+' closed door (also the exit's until it opens), '/' open door, '<' and '>'
+    /// stairs, 'o' a floor item in the way, '@' the hero, a shown monster's first letter, '$' a
+    /// chest, '?' a quiz chest, blank where the hero has seen nothing yet or nothing is built.
     /// </summary>
     public static class MapText
     {
@@ -44,7 +45,7 @@ namespace Host
                 return ' ';
             }
             DungeonCharacter character = floor.GetCharacterAtPosition(position);
-            if (character != null)
+            if (character != null && adapter.GetCharacterAdapter(character._character).GetDungeonView.isEnabled)
             {
                 return character == floor.GetLocalPlayer ? '@' : char.ToLowerInvariant(character._character.Name[0]);
             }
@@ -52,18 +53,28 @@ namespace Host
             {
                 return floor.GetItemsAtPosition(position)[0]._item.Type == Model.RPG.Items.Item.ItemType.QuizChest ? '?' : '$';
             }
+            View.Dungeon.DungeonDoorView door;
+            if (adapter._dungeonFloorView._dungeonDoors != null && adapter._dungeonFloorView._dungeonDoors.TryGetValue(position, out door))
+            {
+                return door.IsOpen ? '/' : '+';
+            }
+            Core.Game game = Core.Game.Instance;
+            if (game.CurrentFloorSettings.hasLimit && position == game.CurrentFloorSettings.exit)
+            {
+                return '+';
+            }
             switch (floor._map.GetCell(position))
             {
                 case Map.Tile.DirtFloor:
                     return '.';
-                case Map.Tile.Door:
-                    return '+';
                 case Map.Tile.PrevFloor:
                     return '<';
                 case Map.Tile.NextFloor:
                     return '>';
                 case Map.Tile.Solid:
                     return 'o';
+                case Map.Tile.Unused:
+                    return ' ';
                 default:
                     return '#';
             }

@@ -47,6 +47,8 @@ namespace Host
         {
             for (int i = 0; i < count; i++)
             {
+                // The network keeps up with the frames: downloads under way end before the next frame (10 s at most).
+                System.Threading.SpinWait.SpinUntil(() => WWW.PendingCount == 0, 10000);
                 EngineLoop.Step(FrameTime);
             }
         }
@@ -215,8 +217,9 @@ namespace Host
             UIButton button = parent.GetComponent<UIButton>();
             if (button != null)
             {
-                UILabel label = parent.GetComponentInChildren<UILabel>();
-                string caption = label != null && !string.IsNullOrEmpty(label.text) ? " \"" + label.text.Replace("\n", " / ") + "\"" : string.Empty;
+                // Every label the button shows, in order (an offer has a header, a tag, a description and stats).
+                string captions = string.Join(" / ", Array.FindAll(Array.ConvertAll(parent.GetComponentsInChildren<UILabel>(), l => l.text.Replace("\n", " / ")), t => t.Length > 0));
+                string caption = captions.Length > 0 ? " \"" + captions + "\"" : string.Empty;
                 UISprite sprite = parent.GetComponent<UISprite>();
                 string colour = sprite == null || string.IsNullOrEmpty(sprite.spriteName) ? string.Empty : sprite.spriteName.EndsWith("G") ? " (green)" : sprite.spriteName.EndsWith("R") ? " (red)" : string.Empty;
                 text.AppendLine("  button " + button.name + caption + colour + (button.isEnabled ? string.Empty : " (disabled)"));
@@ -227,6 +230,11 @@ namespace Host
                 if (label != null && !string.IsNullOrEmpty(label.text) && label.GetComponentInParent<UIButton>() == null)
                 {
                     text.AppendLine("  " + parent.name + ": " + label.text.Replace("\n", " / "));
+                }
+                UITexture texture = parent.GetComponent<UITexture>();
+                if (texture != null && texture.mainTexture != null)
+                {
+                    text.AppendLine("  " + parent.name + ": image " + texture.width + "x" + texture.height);
                 }
                 UIProgressBar bar = parent.GetComponent<UIProgressBar>();
                 if (bar != null)

@@ -32,6 +32,7 @@ namespace Host
             GuiEmptyPanel explore = Panel<GuiEmptyPanel>("Explore");
             Buttons(explore.transform, _game, "OnExploreOpenPack");
             _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(hud.transform, "PlayerStats");
+            Child<GuiIngameScore>(hud.transform, "IngameScore")._scoreLabel = Child<UILabel>(hud.transform, "Score");
             State(states.Explore, "Explore", explore, hud);
 
             GuiEmptyPanel combat = Panel<GuiEmptyPanel>("Combat");
@@ -42,26 +43,40 @@ namespace Host
 
             BuildUpgrade(states, bars);
 
+            // The pause menu: resume, volumes, the package's attribution and quitting the game (after a yes).
             GuiPauseSettings backpack = Panel<GuiPauseSettings>("Backpack");
-            Buttons(backpack.transform, backpack, "OnResumeGame");
-            Buttons(backpack.transform, _game, "OnFinishCurrentGame");
-            Fill(backpack);
+            backpack._pauseObjects = Child(backpack.transform, "Pause");
+            backpack._settingsObjects = Child(backpack.transform, "Settings");
+            Buttons(backpack._pauseObjects.transform, backpack, "OnResumeGame", "OnQuitGamePressed");
+            backpack._attributionButton = Child<UIButton>(backpack._pauseObjects.transform, "OnAttributionPressed").gameObject.AddComponent<GuiPackageAttributionButton>();
+            backpack._attributionButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(backpack._attributionButton, "OnAttributionPressed"));
+            backpack._attributionButton.GetComponentInChildren<UILocalize>(true).key = "OnAttributionPressed";
+            foreach (string name in new[] { "Sound", "Music", "Media" })
+            {
+                UIButton button = Named(Button(backpack.transform, backpack, "OnMenuSoundSettingsButtonPressed"), "Volume" + name, "Volume" + name);
+                typeof(GuiMenuSettingsGame).GetField("_" + name.ToLowerInvariant()).SetValue(backpack, button.gameObject.AddComponent<GuiButton>());
+            }
+            backpack._quitConfirmOverlay = Child(backpack.transform, "QuitConfirm");
+            Buttons(backpack._quitConfirmOverlay.transform, _game, "OnFinishCurrentGame");
+            Buttons(backpack._quitConfirmOverlay.transform, backpack, "OnQuitGameNoPressed");
             State(states.Backpack, "Backpack", backpack);
 
-            State(states.PreFinalResult, "PreFinalResult", Panel<GuiEmptyPanel>("PreFinalResult"));
+            State(states.PreFinalResult, "PreFinalResult", Caption(Panel<GuiEmptyPanel>("PreFinalResult"), "ui.prefinalresult"));
             GuiBossDefeated bossDefeated = Panel<GuiBossDefeated>("BossDefeated");
-            Fill(bossDefeated);
-            State(states.BossDefeated, "BossDefeated", bossDefeated);
+            bossDefeated._startupFinishTime = 2.5f;
+            State(states.BossDefeated, "BossDefeated", Caption(bossDefeated, "ui.bossdefeated"));
             GuiBossFight bossFight = Panel<GuiBossFight>("BossFight");
-            Fill(bossFight);
-            State(states.BossFight, "BossFight", bossFight);
+            bossFight._displayTime = 2f;
+            State(states.BossFight, "BossFight", Caption(bossFight, "ui.bossfight"));
 
             GuiEmptyPanel finalResult = Panel<GuiEmptyPanel>("FinalResult");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerScore>(finalResult.transform, "Score");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerFloor>(finalResult.transform, "Floor");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerAnimalsFreed>(finalResult.transform, "AnimalsFreed");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressBar>(finalResult.transform, "ProgressBar");
-            Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle>(finalResult.transform, "ProgressCircle");
+            Gui.PlayerInfo.FinalResult.GuiPlayerScore score = Child<Gui.PlayerInfo.FinalResult.GuiPlayerScore>(finalResult.transform, "Score");
+            score._scoreText = Label(score, "Score");
+            Gui.PlayerInfo.FinalResult.GuiPlayerFloor floor = Child<Gui.PlayerInfo.FinalResult.GuiPlayerFloor>(finalResult.transform, "Floor");
+            floor._floorReachedText = Label(floor, "Floor");
+            Gui.PlayerInfo.FinalResult.GuiPlayerAnimalsFreed animals = Child<Gui.PlayerInfo.FinalResult.GuiPlayerAnimalsFreed>(finalResult.transform, "AnimalsFreed");
+            animals._animalsFreedText = Label(animals, "AnimalsFreed");
+            ProgressViews(finalResult, Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Total);
             Child<Gui.PlayerInfo.FinalResult.GuiPlayerSubmitScore>(finalResult.transform, "SubmitScore");
             GuiRankingButton ranking = Child<GuiRankingButton>(finalResult.transform, "Ranking");
             Fill(ranking);
@@ -69,11 +84,42 @@ namespace Host
             ranking._button.name = "OnRankings";
             Buttons(finalResult.transform, _game, "OnRetryGame", "OnFinalResultMore", "OnFinishCurrentGame");
             State(states.FinalResult, "FinalResult", finalResult);
+            // "More": the same views for this game's cards only.
             GuiEmptyPanel finalResultAdvanced = Panel<GuiEmptyPanel>("FinalResultAdvanced");
+            ProgressViews(finalResultAdvanced, Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Current);
             Buttons(finalResultAdvanced.transform, _game, "OnFinishCurrentGame", "OnBackPressedPopState");
             State(states.FinalResultAdvanced, "FinalResultAdvanced", finalResultAdvanced);
 
             BuildTutorialStates(states, hud);
+        }
+
+        /// <summary>A label on the panel; with a key it shows that localisation, without one the text the code writes.</summary>
+        private static UILabel Label(Component panel, string name, string key = null)
+        {
+            UILabel label = Child<UILabel>(panel.transform, name);
+            label.GetComponent<UILocalize>().key = key ?? string.Empty;
+            return label;
+        }
+
+        private static Component Caption(Component panel, string key)
+        {
+            Label(panel, "Caption", key);
+            return panel;
+        }
+
+        /// <summary>The cards seen as a bar (count and share) and as a circle (seen, right, always right).</summary>
+        private static void ProgressViews(Component panel, Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress mode)
+        {
+            Gui.PlayerInfo.FinalResult.GuiPlayerProgressBar bar = Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressBar>(panel.transform, "ProgressBar");
+            bar._current = mode;
+            bar._results = Label(bar, "Cards");
+            bar._progressBar = Child<UIProgressBar>(bar.transform, "Bar");
+            Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle circle = Child<Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle>(panel.transform, "ProgressCircle");
+            circle._current = mode;
+            circle._results = Label(circle, "Rings");
+            circle._spritePool = Child<UISprite>(circle.transform, "Seen");
+            circle._spriteCorrect = Child<UISprite>(circle.transform, "Right");
+            circle._spriteBest = Child<UISprite>(circle.transform, "AlwaysRight");
         }
     }
 }

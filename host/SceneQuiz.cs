@@ -28,6 +28,10 @@ namespace Host
                 Fill(oneOfFour._answerButtons[i]);
                 oneOfFour._answerButtonPositions[i] = new Vector3(0f, -i, 0f);
             }
+            // The question: a click plays its sound again.
+            UIButton question = Named(Button(oneOfFour.transform, oneOfFour, "OnAudioButtonPressed"), "Question");
+            oneOfFour._questionButton = question.gameObject.AddComponent<GuiMediaButton>();
+            Fill(oneOfFour._questionButton);
             QuizPage(oneOfFour);
             Gui.Quiz.Matching.GuiMatchingQuiz matching = Panel<Gui.Quiz.Matching.GuiMatchingQuiz>("MatchingQuiz");
             matching._id = "MatchingQuiz";
@@ -61,9 +65,13 @@ namespace Host
             return matching;
         }
 
-        private static void QuizPage(Gui.Quiz.GuiAbstractQuiz quiz)
+        private void QuizPage(Gui.Quiz.GuiAbstractQuiz quiz)
         {
             quiz.gameObject.AddComponent<TweenScale>();
+            // Hidden until the time runs out where the difficulty has a limit.
+            quiz._timeUpPanel = Child<UIPanel>(quiz.transform, quiz.name + "TimeUp");
+            quiz._timeUpPanel.gameObject.SetActive(false);
+            Child<UILabel>(quiz._timeUpPanel.transform, "Label").GetComponent<UILocalize>().key = "TimeUp";
             quiz._playerTimeBar = Child<Gui.Bar.GuiSimpleTimebar>(quiz.transform, "TimeBar");
             quiz._playerTimeBar._rangedTimebars = new Gui.Bar.GuiSimpleTimebar.GuiRangedTimebar[2];
             for (int i = 0; i < 2; i++)

@@ -21,6 +21,10 @@ namespace Host
             SkillButtons(dungeonSkills, "OnDungeonSkillButtonPressed");
             Gui.Combat.GuiQuizSkills quizSkills = Panel<Gui.Combat.GuiQuizSkills>("QuizSkills", hud.transform);
             SkillButtons(quizSkills, "OnQuestionSkillButtonPressed");
+            // Pausing is for exploring; the quiz panel's pause button stays hidden.
+            dungeonSkills._pauseButton.onClick.Add(new EventDelegate(_game, "OnExploreOpenPack"));
+            Named(dungeonSkills._pauseButton, "Pause", "OnExploreOpenPack");
+            quizSkills._pauseButton.gameObject.SetActive(false);
             _game._guiManager._skillPanels = new UIPanel[] { dungeonSkills.GetComponent<UIPanel>(), quizSkills.GetComponent<UIPanel>() };
             _game._skillPanelControl = Child<SkillPanelController>(_uiRoot.transform, "SkillPanelController");
             _game._skillPanelControl._dungeonSkills = dungeonSkills;
@@ -57,14 +61,19 @@ namespace Host
 
         private static void SkillButtons(Gui.Combat.GuiDungeonSkills panel, string handler)
         {
-            panel._onSkillFinish = new EventDelegate(Core.Game.Instance ?? (MonoBehaviour)Shared[typeof(Game)], handler);
+            panel._onSkillFinish = new EventDelegate((MonoBehaviour)Shared[typeof(Game)], handler);
             panel._skills = new Gui.Combat.GuiSkillButton[4];
             for (int i = 0; i < panel._skills.Length; i++)
             {
                 UIButton button = Named(Button(panel.transform, panel, "OnSkillButtonPressed"), panel.name + "Skill" + i);
                 Gui.Combat.GuiSkillButton skill = button.gameObject.AddComponent<Gui.Combat.GuiSkillButton>();
                 skill._button = button;
+                // One light per genius point the skill costs.
+                skill._geniusPointsNeededIcons = Children<UISprite>(button.transform, "GeniusPoint", Model.RPG.Characters.Skills.AbstractSkill.MaxGPCost);
+                skill._activeGpLedName = "GeniusPointLit";
+                skill._inactiveGpLedName = "GeniusPointDark";
                 Fill(skill);
+                button.gameObject.AddComponent<SkillCaption>()._skill = skill;
                 panel._skills[i] = skill;
             }
             Fill(panel);
@@ -79,6 +88,22 @@ namespace Host
             group.icon = Child<UISprite>(Child(parent, name + "Icon").transform, "Icon");
             group.icon.gameObject.AddComponent<TweenAlpha>();
             return group;
+        }
+    }
+
+    /// <summary>
+    /// Writes on a skill button's label what its pictures show: the skill's name, from the icon
+    /// the game set, and the genius points it costs, from the lights the game switched on.
+    /// </summary>
+    public class SkillCaption : MonoBehaviour
+    {
+        public Gui.Combat.GuiSkillButton _skill;
+
+        private void LateUpdate()
+        {
+            UILabel label = GetComponentInChildren<UILabel>(true);
+            int cost = Array.FindAll(_skill._geniusPointsNeededIcons, icon => icon.gameObject.activeSelf).Length;
+            label.text = _skill._skill == null ? string.Empty : Localization.Get(_skill._skillIcon.spriteName + ".type") + " (" + cost + " GP)";
         }
     }
 }

@@ -42,6 +42,8 @@ namespace Host
             TutorialMode mode = modeObject.AddComponent<TutorialMode>();
             states.Tutorial._animator = modeObject.AddComponent<Animator>();
             states.Tutorial._tutorialMode = mode;
+            // Places in the floor-1 room (its inside is 1..11 by 1..7): the middle column and the north rows, which the
+            // room's one random crate almost never takes.
             mode._displayText = new TutorialMode.InfoTextDisplay[]
             {
                 Step("tutorial.welcome", 6, 1),

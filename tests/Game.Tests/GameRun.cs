@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,7 +21,33 @@ namespace Game.Tests
         public GameRun(string dataFolder = null)
         {
             _dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            ForgetEarlierRuns();
             _program = new Host.Program(_output, _dataFolder);
+        }
+
+        /// <summary>
+        /// Each run is a new start of the program, as a new process would be: the game's static
+        /// managers and folders, made once per process, are dropped, and so are the stand-ins'
+        /// records.
+        /// </summary>
+        private static void ForgetEarlierRuns()
+        {
+            foreach (Type type in new[] { typeof(MasterManager), typeof(MasterPool) })
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                {
+                    field.SetValue(null, null);
+                }
+            }
+            foreach (Type type in new[] { typeof(Model.Quiz.QuizRemotePackagePool), typeof(Model.Quiz.QuizQuizletPackagePool), typeof(Tools.Languages.LanguageSupport) })
+            {
+                type.GetField("_downloadPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            typeof(Model.Quiz.QuizPackageManager).GetField("_tempPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
+            global::MasterAudio.PlayedSounds.Clear();
+            global::MasterAudio.MasterVolumeLevel = 1f;
+            global::MasterAudio.PlaylistMasterVolume = 1f;
         }
 
         /// <summary>Runs the commands and returns what they printed.</summary>
