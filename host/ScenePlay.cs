@@ -33,6 +33,7 @@ namespace Host
             Buttons(explore.transform, _game, "OnExploreOpenPack");
             _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(hud.transform, "PlayerStats");
             Child<GuiIngameScore>(hud.transform, "IngameScore")._scoreLabel = Child<UILabel>(hud.transform, "Score");
+            Child<GuiFloorNumber>(hud.transform, "FloorNumber")._floorLabel = Child<UILabel>(hud.transform, "Floor");
             State(states.Explore, "Explore", explore, hud);
 
             GuiEmptyPanel combat = Panel<GuiEmptyPanel>("Combat");

@@ -26,7 +26,8 @@ namespace Host
                 UIButton button = Named(Button(oneOfFour.transform, oneOfFour, "OnAnswerButtonPressed"), "Answer" + i);
                 oneOfFour._answerButtons[i] = button.gameObject.AddComponent<Gui.Quiz.GuiQuizButton>();
                 Fill(oneOfFour._answerButtons[i]);
-                oneOfFour._answerButtonPositions[i] = new Vector3(0f, -i, 0f);
+                // Two rows of two, where swapping monsters move them about.
+                button.transform.localPosition = oneOfFour._answerButtonPositions[i] = new Vector3(i % 2 == 0 ? -200f : 200f, i < 2 ? -100f : -250f, 0f);
             }
             // The question: a click plays its sound again.
             UIButton question = Named(Button(oneOfFour.transform, oneOfFour, "OnAudioButtonPressed"), "Question");

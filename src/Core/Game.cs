@@ -1055,8 +1055,8 @@ namespace Core
         {
             if (!string.IsNullOrEmpty(_packageWithLeaderboard))
             {
-                _guiPlayerRanking.Reset();
                 _guiPlayerRanking.enabled = true;
+                _guiPlayerRanking.Reset();
             }
         }
 

@@ -102,7 +102,8 @@ namespace View
                 int i = 0;
                 int dst = 0;
 
-                for (; i < q; i++)
+                // Hit points above the bar (a raised maximum) fill it and no more.
+                for (; i < q && i < _max; i++)
                 {
                     CopyHeart(_healthStatusColors, dst, _texBlock.colors[blocks]);
                     dst += _texBlock.Block;

@@ -44,6 +44,8 @@ namespace Game.Tests
                 type.GetField("_downloadPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
             typeof(Model.Quiz.QuizPackageManager).GetField("_tempPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // Each dungeon floor hooks this static event; an earlier run's floor would take the summons.
+            typeof(Model.RPG.Characters.AttackAbilities.SummonAbility).GetField("HandleSummonCharacter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
             global::MasterAudio.PlayedSounds.Clear();
             global::MasterAudio.MasterVolumeLevel = 1f;

@@ -1,4 +1,9 @@
+using System;
 using System.IO;
+using Gui.Menu.Package;
+using MathExtension;
+using Model.Dungeon;
+using Model.Quiz;
 using Xunit;
 
 namespace Game.Tests
@@ -27,6 +32,191 @@ namespace Game.Tests
                 Assert.Equal(1, run.Game._settings._difficultyIndex);
                 Assert.Equal("Capitals of Europe", MasterManager.Quiz.GetLoadedPackageName);
                 Assert.Contains("floor 1", run.Run("map"));
+            }
+        }
+
+        /// <summary>Settings, the flashcard install (its server answers), the info pages closed, the ID keypad opened.</summary>
+        public static readonly string[] ToKeypad = { "wait 3", "click OnMenuSettings", "click OnQuizletInstall", "wait 1", "click OnQuizletHideInfo", "click OnQuizletHideInfo", "wait 1", "click leftadd" };
+
+        [Fact]
+        public void FlashcardSetTypedByIdIsInstalledListedAndDeleted()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(ToKeypad);
+                Assert.Same(run.Game._gameStates.QuizletInstall, run.State);
+                run.Run("click Key1", "click Key0", "click Key0", "click Key3", "click KeyDelete", "click Key2");
+                Assert.Contains("ID: 1002", run.Screen());
+                run.Run("click KeySearch", "wait 0.5");
+                Assert.Contains("The set is installed.", run.Screen());
+                Assert.Contains("button [quizlet:1002 \"Sky: planets and the moon\"", run.Screen());
+                string file = Model.Quiz.QuizQuizletPackagePool.GetFilename("[quizlet:1002");
+                Assert.True(File.Exists(file));
+                run.Run("wait 2", "click Delete[quizlet:1002", "wait 0.5");
+                Assert.DoesNotContain("[quizlet:1002", run.Screen());
+                Assert.False(File.Exists(file));
+            }
+        }
+
+        [Fact]
+        public void FlashcardIdsTooSmallUnknownOrEmptyAreRefusedAndAnInstalledSetDownloadsAgain()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(ToKeypad);
+                run.Run("click KeySearch", "wait 0.5");
+                Assert.Contains("No set has this ID.", run.Screen());
+                Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled(string.Empty));
+                run.Run("wait 2", "click leftadd", "click Key9", "click Key9", "click KeySearch", "wait 0.5");
+                Assert.Contains("No set has this ID.", run.Screen());
+                run.Run("wait 2", "click leftadd", "key Alpha1", "key Alpha0", "key Alpha0", "key Alpha3", "key Return", "wait 0.5");
+                Assert.Contains("Too few cards: a package needs at least four.", run.Screen());
+                string file = Model.Quiz.QuizQuizletPackagePool.GetFilename("[quizlet:1003");
+                File.Delete(file);
+                run.Run("wait 2", "click [quizlet:1003", "wait 0.5");
+                Assert.True(File.Exists(file));
+                run.Run("wait 2", "click Delete[quizlet:1003", "wait 0.5");
+                Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled("1003"));
+            }
+        }
+
+        private static string ServerFolder
+        {
+            get { return Path.GetDirectoryName(QuizRemotePackagePool.GetFilename("[DGP:capitals")); }
+        }
+
+        /// <summary>The package row the topic tree shows for the package id.</summary>
+        private static GuiPackageWidget Row(string packageId)
+        {
+            return Array.Find(UnityEngine.Object.FindObjectsOfType<GuiPackageWidget>(), w => w._packageProgressButton != null && w._packageProgressButton._packageId == packageId);
+        }
+
+        [Fact]
+        public void ServerListsAreStoredAndTheTopicTreeShowsTheServersPackages()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3");
+                foreach (string file in new[] { "babel.dgp", "leaderboard.dgp", "content-English.dgp" })
+                {
+                    Assert.True(File.Exists(Path.Combine(ServerFolder, file)), file);
+                }
+                File.Delete(Path.Combine(ServerFolder, "content-English.dgp"));
+                run.Run(ToTopics);
+                Assert.True(File.Exists(Path.Combine(ServerFolder, "content-English.dgp")));
+                Assert.Contains("button [TPC:Geography \"Geography\"", run.Screen());
+                run.Run("click [TPC:Languages", "wait 1", "click [TPC:German", "wait 1");
+                Assert.Contains("button [DGP:animals \"Animals in German\"", run.Screen());
+                Assert.Contains("button [DGP:numbers \"Numbers in German\"", run.Screen());
+                run.Run("click OnBackTopicPop", "wait 1", "click OnBackTopicPop", "wait 1", "click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2", "click OnAttributionPressed", "wait 0.5");
+                Assert.Contains("Attributions: common knowledge", run.Screen());
+            }
+        }
+
+        [Fact]
+        public void APackageWhoseVersionChangedOnTheServerDownloadsAgain()
+        {
+            string data = Path.Combine(AppContext.BaseDirectory, "data", "server");
+            string content = Path.Combine(data, "content", "content-English.txt");
+            string babel = Path.Combine(data, "babel.json");
+            string oldContent = File.ReadAllText(content);
+            string oldBabel = File.ReadAllText(babel);
+            try
+            {
+                string folder;
+                using (GameRun run = new GameRun())
+                {
+                    run.Run(ToTopics);
+                    run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2");
+                    Assert.False(MasterManager.Packages.RemotePackagePool.CheckNewContent("[DGP:capitals"));
+                    folder = run._dataFolder;
+                }
+                File.WriteAllText(content, oldContent.Replace("|capitals|Capitals of Europe|1|", "|capitals|Capitals of Europe|2|"));
+                File.WriteAllText(babel, oldBabel.Replace("{\"vid\":1,\"iso\":\"en\"", "{\"vid\":2,\"iso\":\"en\""));
+                using (GameRun run = new GameRun(folder))
+                {
+                    run.Run(ToTopics);
+                    Assert.True(MasterManager.Packages.RemotePackagePool.CheckNewContent("[DGP:capitals"));
+                    run.Run("click [TPC:Geography", "wait 1");
+                    Assert.Equal("CloudSync", Row("[DGP:capitals")._backgroundCircle.spriteName);
+                    run.Run("click [DGP:capitals", "wait 2");
+                    Assert.Same(run.Game._gameStates.PackageProgressStart, run.State);
+                    Assert.False(MasterManager.Packages.RemotePackagePool.CheckNewContent("[DGP:capitals"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(content, oldContent);
+                File.WriteAllText(babel, oldBabel);
+            }
+        }
+
+        [Fact]
+        public void WithTheServerStoppedTheGameSaysSoAndStaysOnTheMenu()
+        {
+            int port = new Uri(ContentServerRun._address).Port;
+            ContentServerRun._listener.Close();
+            try
+            {
+                using (GameRun run = new GameRun())
+                {
+                    run.Run("wait 1");
+                    Assert.Contains("Label: The server cannot be reached.", run.Screen());
+                    run.Run("wait 4", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnTutorialSelected", "key Escape", "key Escape", "click OnMenuNewGame", "wait 0.5");
+                    Assert.Contains("Label: The server cannot be reached.", run.Screen());
+                    run.Run("wait 3");
+                    Assert.Same(run.Game._gameStates.Menu, run.State);
+                }
+            }
+            finally
+            {
+                ContentServerRun._listener = ContentServer.Program.Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
+            }
+        }
+
+        [Fact]
+        public void ALearnedCardShowsAsProgressInTheTreeAndInTheReviewWhoseFinishPlays()
+        {
+            string folder;
+            using (GameRun run = new GameRun())
+            {
+                // A card-bringing monster next to the hero, a swipe into it: its card joins the pool; focus off saves.
+                run.Run(ToTopics);
+                run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2", "click OnPlayPressed", "wait 3");
+                DungeonFloor floor = run.Game.GetDungeonFloor;
+                DungeonCharacter maki = floor.CreateCharacterInRandomRoom(MasterPool.CharacterTemplatePool.GetBestiaryByType("Maki")[0]);
+                string[] names = { "up", "right", "down", "left" };
+                for (int i = 0; i < 10 && run.State == run.Game._gameStates.Explore; i++)
+                {
+                    int2 hero = floor.GetLocalPlayer._position;
+                    int side = Array.IndexOf(int2.Directions, maki._position - hero);
+                    if (side < 0)
+                    {
+                        side = Array.FindIndex(int2.Directions, d => floor.IsFloorPathAt(hero + d) && !floor.HasCharacterAtPosition(hero + d) && !floor.HasItemsAtPosition(hero + d));
+                        floor.MoveCharacterToPositionWithoutTurn(maki, hero + int2.Directions[side]);
+                        run.Game.GetFloorAdapter.UpdateVisibility();
+                    }
+                    run.Run("swipe " + names[side], "wait 0.5");
+                }
+                run.Run("click OnOkButtonPressed", "wait 1");
+                Assert.Same(run.Game._gameStates.QuestionsAdded, run.State);
+                // Focus lost (progress and game saved), then the program ends as the host's does.
+                run.Run("focus off");
+                UnityEngine.EngineLoop.SendApplicationQuit();
+                folder = run._dataFolder;
+            }
+            using (GameRun run = new GameRun(folder))
+            {
+                // The tutorial setting was kept: straight to New Game.
+                run.Run("wait 3", "click OnMenuNewGame", "wait 1", "click *", "wait 1", "click [TPC:Geography", "wait 1");
+                Assert.Equal(1f / 8f, Row("[DGP:capitals")._progressCircle.fillAmount);
+                run.Run("key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "click OnResumePressed", "wait 2");
+                Assert.Same(run.Game._gameStates.PackageProgressResume, run.State);
+                run.Run("click OnReviewButtonPressed", "wait 1");
+                Assert.Contains("Counter: 1/1", run.Screen());
+                Assert.Contains("Cards: France = Paris", run.Screen());
+                run.Run("click OnNextCard", "click OnFinishButtonPressed", "wait 3");
+                Assert.Same(run.Game._gameStates.Explore, run.State);
             }
         }
     }

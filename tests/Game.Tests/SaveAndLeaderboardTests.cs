@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Model.RPG.Characters;
 using Xunit;
 
@@ -25,24 +26,153 @@ namespace Game.Tests
             return (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
         }
 
-        /// <summary>The hero falls: one more move ends the turn and the final result follows.</summary>
+        /// <summary>The hero falls: one more move ends the turn, and the final result follows.</summary>
         private static void Defeat(GameRun run)
         {
             Hero(run).Hitpoints.Add(-Hero(run).Hitpoints.Current);
             run.Run("swipe left", "swipe right", "wait 3");
         }
 
+        /// <summary>The hero gets Firebolt and Fifty-fifty as a chest would give them, and a monster falls to him as to a bolt: the animal is freed and scores.</summary>
+        private static void FreeAnAnimal(GameRun run)
+        {
+            Player hero = Hero(run);
+            MasterManager.Upgrades.GetUpgradeByName("UpgradeAddDSFirebolt").Apply(hero);
+            MasterManager.Upgrades.GetUpgradeByName("UpgradeAddQSFiftyFiftySkill").Apply(hero);
+            run.Game._skillPanelControl.ResetSkillPanels();
+            Character beast = run.Game.GetDungeonFloor.GetBeasts.First(b => b._character.IsSolid)._character;
+            beast.Hitpoints.Add(-beast.Hitpoints.Current);
+            hero.SetEnemyDead(beast);
+            run.Run("wait 1");
+            Assert.True(hero.Score > 0);
+        }
+
+        /// <summary>What a save must keep: the hero's points, score and skills, and each monster and item on the floor.</summary>
+        private static string Describe(GameRun run)
+        {
+            Player hero = Hero(run);
+            Model.Dungeon.DungeonFloor floor = run.Game.GetDungeonFloor;
+            return hero.Hitpoints + " " + hero.Geniuspoints + " " + hero.Score + " " + hero.AnimalsFreed + " "
+                + string.Join(",", hero._dungeonSkills.Concat(hero._questionSkills).Select(s => s.AssetName)) + "\n"
+                + string.Join(",", floor.GetBeasts.Select(b => b._character.Name + b._position + b._character.Hitpoints)) + "\n"
+                + string.Join(",", floor.GetItems.Select(i => i._item.Type.ToString() + i._position)) + "\n" + run.Run("map");
+        }
+
+        private static string SaveFile(string folder)
+        {
+            return Path.Combine(folder, "persistent", "GameData", "progress.English.0.dgp");
+        }
+
         [Fact]
-        public void FinalResultSubmitsTheScoreAndRankingsShowTheBoard()
+        public void TheFinalResultSubmitsTheScoreAndRankingsShowTheBoard()
         {
             using (GameRun run = new GameRun())
             {
                 StartCapitals(run, 2);
+                Assert.Equal("capitals", run.Game._packageWithLeaderboard);
+                FreeAnAnimal(run);
                 Defeat(run);
-                System.Console.WriteLine(run.Screen());
-                System.Console.WriteLine(UM_GameServiceManager.LastShownLeaderboard);
-                System.Console.WriteLine(run.Run("click OnRankings", "wait 2", "screen"));
-                System.Console.WriteLine(UM_GameServiceManager.LastShownLeaderboard);
+                string entry = "Leaderboard capitals: Player " + Hero(run).Score;
+                Assert.Contains("[FinalResult]", run.Screen());
+                Assert.Contains(entry, UM_GameServiceManager.LastShownLeaderboard);
+                Assert.True(run.Game.WasGameScoreSent);
+                string shown = UM_GameServiceManager.LastShownLeaderboard;
+                run.Run("click OnRankings", "wait 1");
+                Assert.NotSame(shown, UM_GameServiceManager.LastShownLeaderboard);
+                Assert.Contains(entry, UM_GameServiceManager.LastShownLeaderboard);
+            }
+        }
+
+        [Fact]
+        public void WithTheLeaderboardOffNothingIsSentOrShown()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnLeaderboardSelected", "key Escape", "key Escape");
+                Assert.Equal(0, GamePrefs.GetInt("LeaderboardOn", 1));
+                StartCapitals(run, 2);
+                FreeAnAnimal(run);
+                string shown = UM_GameServiceManager.LastShownLeaderboard;
+                Defeat(run);
+                run.Run("click OnRankings", "wait 6");
+                Assert.Contains("[FinalResult]", run.Screen());
+                Assert.False(run.Game.WasGameScoreSent);
+                Assert.Same(shown, UM_GameServiceManager.LastShownLeaderboard);
+            }
+        }
+
+        [Fact]
+        public void FocusOffSavesAndResumeContinuesTheSameFloorAndHero()
+        {
+            string folder, hero;
+            using (GameRun run = new GameRun())
+            {
+                folder = run._dataFolder;
+                StartCapitals(run, 1);
+                FreeAnAnimal(run);
+                Hero(run).Hitpoints.Add(-1);
+                Hero(run).Geniuspoints.Add(2);
+                run.Run("focus off");
+                hero = Describe(run);
+                Assert.Equal("[DGP:capitals", MasterManager.GameData.GetGameSlotPackageID(0));
+                run.Run("focus on");
+                Assert.False(File.Exists(SaveFile(folder)));
+                run.Run("focus off");
+            }
+            using (GameRun run = new GameRun(folder))
+            {
+                run.Run("wait 3", "click OnResumePressed", "wait 2");
+                Assert.Contains("[PackageProgressResume]\n  Topic: Capitals of Europe\n  Difficulty: Normal", run.Screen());
+                run.Run("click OnPlayButtonPressed", "wait 3");
+                Assert.Same(run.Game._gameStates.Explore, run.State);
+                Assert.Equal(hero, Describe(run));
+                Assert.False(File.Exists(SaveFile(folder)));
+            }
+        }
+
+        [Fact]
+        public void FinishSavesAndABrokenSaveIsDeletedAndNotOfferedAgain()
+        {
+            using (GameRun run = new GameRun())
+            {
+                StartCapitals(run, 0);
+                run.Run("click OnExploreOpenPack", "wait 1", "click OnQuitGamePressed", "click OnFinishCurrentGame", "wait 1");
+                Assert.Same(run.Game._gameStates.Menu, run.State);
+                Assert.Contains("button OnResumePressed", run.Screen());
+                string save = SaveFile(run._dataFolder);
+                System.DateTime written = File.GetLastWriteTime(save);
+                File.WriteAllBytes(save, new byte[64]);
+                File.SetLastWriteTime(save, written);
+                run.Run("click OnResumePressed", "wait 1");
+                Assert.Same(run.Game._gameStates.Menu, run.State);
+                Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(save)));
+                run.Run("click OnMenuSettings", "key Escape", "wait 1");
+                Assert.Contains("button OnMenuNewGame", run.Screen());
+                Assert.DoesNotContain("OnResumePressed", run.Screen());
+            }
+        }
+
+        [Fact]
+        public void TutorialAndDefeatedGamesAreNotSaved()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3", "click OnMenuNewGame", "wait 1", "click OnSkipButtonPressed", "wait 3");
+                Assert.Same(run.Game._gameStates.Tutorial, run.State);
+                run.Run("focus off");
+                Assert.False(File.Exists(SaveFile(run._dataFolder)));
+            }
+            using (GameRun run = new GameRun())
+            {
+                StartCapitals(run, 0);
+                run.Run("focus off");
+                Assert.True(File.Exists(SaveFile(run._dataFolder)));
+                Defeat(run);
+                Assert.Same(run.Game._gameStates.FinalResult, run.State);
+                Assert.False(File.Exists(SaveFile(run._dataFolder)));
+                run.Run("focus off", "click OnFinishCurrentGame", "wait 1");
+                Assert.False(File.Exists(SaveFile(run._dataFolder)));
+                Assert.DoesNotContain("OnResumePressed", run.Screen());
             }
         }
     }

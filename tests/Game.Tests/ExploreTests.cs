@@ -1,0 +1,448 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MathExtension;
+using Model.Dungeon;
+using Model.RPG.Characters;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs 6, 7, 13 and 14: exploring a floor, chests, floors and bosses, defeat and the final
+    /// result. Each game starts with host/newgame.txt's commands (menu, a server package, Play).
+    /// The floors are random, so a test reads the floor to choose its swipes, as a player looks
+    /// at the screen; Autoplay plays on through fights, upgrades and floors where a test needs it.
+    /// </summary>
+    public class ExploreTests
+    {
+        private static readonly (int2 delta, string name)[] Swipes = { (new int2(0, 1), "up"), (new int2(0, -1), "down"), (new int2(-1, 0), "left"), (new int2(1, 0), "right") };
+
+        [Fact]
+        public void SwipesMoveTheHeroTheViewFollowsAndMonstersTakeTheirTurns()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                Assert.Same(run.Game._gameStates.Explore, run.State);
+                DungeonFloor floor = run.Game.GetDungeonFloor;
+                DungeonCharacter hero = floor.GetLocalPlayer;
+                DungeonCharacter maki = floor.GetBeasts[0];
+                string before = run.Run("map");
+                // Monsters show after their first round; the exit's door is shut while chests remain.
+                Assert.DoesNotContain(Grid(before), row => row.Contains('m'));
+                Assert.Equal('+', At(before, run.Game.CurrentFloorSettings.exit));
+
+                int2 start = hero._position;
+                (int2 delta, string name) step = FreeSwipe(floor, start + new int2(0, 3));
+                run.Run("swipe " + step.name);
+                string after = run.Run("map");
+                Assert.Equal(start + step.delta, hero._position);
+                Assert.Equal('@', At(after, hero._position));
+                Assert.True(Unseen(after) < Unseen(before), before + after);
+                Assert.Equal(1, maki._age);
+                Assert.Contains(At(after, maki._position), "m ");
+
+                // The Maki comes toward the hero once it sees him (6 cells).
+                int2 shown = maki._position;
+                for (int i = 0; i < 8 && maki._position == shown; i++)
+                {
+                    run.Run("swipe " + FreeSwipe(floor, maki._position).name);
+                }
+                Assert.NotEqual(shown, maki._position);
+                Assert.True((maki._position - hero._position).SquareLength < (shown - hero._position).SquareLength);
+                Assert.Contains(At(run.Run("map"), maki._position), "m ");
+            }
+        }
+
+        [Fact]
+        public void AMonsterChestLetsMonstersOutAndAQuizChestRunsTheMatchingQuizThenUpgrades()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                Autoplay play = new Autoplay(run);
+                bool monsterChest = false, quizChest = false;
+                // Until both have opened: fights first; a quiz chest waits for three cards in the pool.
+                play._goal = floor => play.Beasts(floor).Concat(Chests(floor, !monsterChest, !quizChest && MasterManager.Quiz.NumberOfCardsInPool() >= 3));
+                for (int i = 0; i < 4000 && !(monsterChest && quizChest); i++)
+                {
+                    DungeonFloor floor = run.Game.GetDungeonFloor;
+                    int2 hero = floor.GetLocalPlayer._position;
+                    DungeonItem chest = run.State != run.Game._gameStates.Explore ? null
+                        : floor.GetItems.Find(item => (item._position - hero).AbsLength == 1 && !Monster(floor, hero, item._position - hero));
+                    if (chest != null && chest._item.Type == Model.RPG.Items.Item.ItemType.MonsterChest && !monsterChest)
+                    {
+                        int beasts = floor.GetBeasts.Count;
+                        run.Run("swipe " + Toward(hero, chest._position), "wait 1");
+                        Assert.DoesNotContain(chest, floor.GetItems);
+                        Assert.Equal(beasts + run.Game.CurrentFloorSettings.NumMonstersInChest, floor.GetBeasts.Count);
+                        Assert.Contains("button Upgrade0", run.Screen());
+                        monsterChest = true;
+                    }
+                    else if (chest != null && chest._item.Type == Model.RPG.Items.Item.ItemType.QuizChest && !quizChest && MasterManager.Quiz.NumberOfCardsInPool() >= 3)
+                    {
+                        run.Run("swipe " + Toward(hero, chest._position), "wait 1");
+                        Assert.Contains("[MatchingQuiz]", run.Screen());
+                        Assert.True(play.Until(() => run.State != run.Game._gameStates.Quiz));
+                        Assert.True(run.Game._gameStates.Quiz._quizResult.didSucceed);
+                        run.Run("wait 0.5");
+                        Assert.True(run.Screen().Contains("button Upgrade0"), run.Screen());
+                        quizChest = true;
+                    }
+                    else
+                    {
+                        // Otherwise play on: other chests, the stairs, and Retry after a defeat.
+                        play.Act(fallback: true);
+                    }
+                }
+                Assert.True(monsterChest && quizChest);
+            }
+        }
+
+        [Fact]
+        public void StairsOpenOnceTheChestsAreOpenTheGameIsSavedAndTheBossFloorEndsWithUpgrades()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                Autoplay play = new Autoplay(run);
+                string save = Path.Combine(run._dataFolder, "persistent", "GameData", "progress.English.0.dgp");
+                bool bossDefeated = false;
+                for (int game = 0; game < 6 && !bossDefeated; game++)
+                {
+                    DungeonFloor floor = run.Game.GetDungeonFloor;
+                    Assert.True(play.Until(() => !run.Game.CurrentFloorSettings.hasLimit || play.Over));
+                    if (play.Over)
+                    {
+                        run.Run("click OnRetryGame", "wait 2");
+                        continue;
+                    }
+                    // All chests are open: the exit's door opens onto the stairs.
+                    Assert.Equal(1, floor._currentFloor);
+                    Assert.Equal('>', At(run.Run("map"), run.Game.CurrentFloorSettings.exit));
+                    Assert.False(File.Exists(save));
+                    Assert.True(play.Until(() => floor._currentFloor == 2 || play.Over));
+                    if (play.Over)
+                    {
+                        run.Run("click OnRetryGame", "wait 2");
+                        continue;
+                    }
+                    Assert.Contains("[BossFight]", run.Screen());
+                    Assert.Contains("A boss blocks the way!", run.Screen());
+                    Assert.True(new FileInfo(save).Length > 0);
+                    Assert.Contains("Troll", floor.GetBeasts.ConvertAll(b => b._character.Name));
+                    Assert.True(play.Until(() => run.State == run.Game._gameStates.BossDefeated || play.Over));
+                    if (play.Over)
+                    {
+                        run.Run("click OnRetryGame", "wait 2");
+                        continue;
+                    }
+                    Assert.Contains("The boss is defeated!", run.Screen());
+                    Assert.DoesNotContain("Troll", floor.GetBeasts.ConvertAll(b => b._character.Name));
+                    run.Run("wait 3");
+                    Assert.Same(run.Game._gameStates.Upgrade, run.State);
+                    Assert.Contains("button Upgrade0", run.Screen());
+                    bossDefeated = true;
+                }
+                Assert.True(bossDefeated);
+            }
+        }
+
+        [Fact]
+        public void DefeatShowsTheFinalResultWithRetryMoreAndFinish()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                Autoplay play = new Autoplay(run);
+                Player hero = (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
+                // Free one animal, then let the monsters win.
+                play._answerRight = () => hero.AnimalsFreed == 0;
+                Assert.True(play.Until(() => run.State == run.Game._gameStates.PreFinalResult));
+                Assert.Contains("You were defeated.", run.Screen());
+                Assert.Equal(0, hero.Hitpoints.Current);
+                run.Run("wait 2", "wait 5");
+                string screen = run.Screen();
+                Assert.Contains("[FinalResult]", screen);
+                Assert.Contains("Score: " + hero.Score + "\n", screen);
+                Assert.True(hero.Score > 0 && hero.AnimalsFreed > 0);
+                Assert.Contains("Floor: " + run.Game.GetDungeonFloor._currentFloor + "\n", screen);
+                Assert.Contains("AnimalsFreed: " + hero.AnimalsFreed + "\n", screen);
+                Assert.Contains(Progress(MasterManager.Quiz.GetQuizcardStatsList()), screen);
+
+                run.Run("click OnFinalResultMore", "wait 5");
+                Assert.Contains("[FinalResultAdvanced]", run.Screen());
+                Assert.Contains(Progress(Core.Game.GetScoreData.GetQuizcardStatsList()), run.Screen());
+                run.Run("click OnBackPressedPopState");
+                Assert.Same(run.Game._gameStates.FinalResult, run.State);
+
+                run.Run("click OnRetryGame", "wait 2");
+                Assert.Same(run.Game._gameStates.Explore, run.State);
+                Assert.Contains("floor 1\n", run.Run("map"));
+                hero = (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
+                Assert.Equal(hero.Hitpoints.Max, hero.Hitpoints.Current);
+                Assert.Equal(0, hero.Score);
+
+                play._answerRight = () => false;
+                Assert.True(play.Until(() => run.State == run.Game._gameStates.FinalResult));
+                run.Run("click OnFinishCurrentGame");
+                Assert.Same(run.Game._gameStates.Menu, run.State);
+                Assert.Contains("button OnMenuNewGame", run.Screen());
+            }
+        }
+
+        /// <summary>The bar and the circle as GuiPlayerProgressBar/Circle show the cards' stats once their animation ends.</summary>
+        private static string Progress(List<Model.Quiz.QuizSelection.QuizcardStats> stats)
+        {
+            int cards = MasterManager.Quiz.CurrentPackage.Cards.Count;
+            float seen = stats.Count / (float)cards;
+            float right = 0f;
+            float flawless = 0f;
+            foreach (Model.Quiz.QuizSelection.QuizcardStats card in stats.FindAll(s => s.tested > 0))
+            {
+                right += card.correct / (float)card.tested;
+                flawless += card.correctRun == card.tested ? 1 : 0;
+            }
+            right /= Math.Max(1, stats.Count);
+            flawless /= Math.Max(1, stats.Count);
+            return "Cards: " + stats.Count + "/" + cards + "\n  Bar: " + UnityEngine.Mathf.RoundToInt(seen * 100f) + "%\n  Rings: " + UnityEngine.Mathf.CeilToInt(100f * seen)
+                + "% of the cards seen / " + UnityEngine.Mathf.CeilToInt(100f * right) + "% answered right / " + UnityEngine.Mathf.CeilToInt(100f * flawless) + "% always right";
+        }
+
+        /// <summary>host/newgame.txt's commands.</summary>
+        private static string[] NewGame()
+        {
+            DirectoryInfo folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "host", "newgame.txt")))
+            {
+                folder = folder.Parent;
+            }
+            return File.ReadAllLines(Path.Combine(folder.FullName, "host", "newgame.txt")).Where(line => line.Trim().Length > 0 && !line.StartsWith("#")).ToArray();
+        }
+
+        /// <summary>The map's rows, north first.</summary>
+        private static string[] Grid(string map)
+        {
+            string[] lines = map.Split('\n');
+            int start = Array.FindIndex(lines, line => line.StartsWith("floor "));
+            return lines.Skip(start + 1).TakeWhile(line => !line.StartsWith("hero ")).ToArray();
+        }
+
+        private static char At(string map, int2 position)
+        {
+            string[] grid = Grid(map);
+            return grid[grid.Length - 1 - position.y][position.x];
+        }
+
+        private static int Unseen(string map)
+        {
+            return Grid(map).Sum(row => row.Count(c => c == ' '));
+        }
+
+        private static string Toward(int2 from, int2 to)
+        {
+            return Swipes.First(swipe => from + swipe.delta == to).name;
+        }
+
+        /// <summary>A swipe onto a free cell that attacks nobody (no shown monster down its line), nearest the target first.</summary>
+        private static (int2 delta, string name) FreeSwipe(DungeonFloor floor, int2 target)
+        {
+            int2 hero = floor.GetLocalPlayer._position;
+            return Swipes.Where(swipe => Free(floor, hero + swipe.delta) && !Monster(floor, hero, swipe.delta))
+                .OrderBy(swipe => (target - (hero + swipe.delta)).SquareLength).First();
+        }
+
+        private static bool Free(DungeonFloor floor, int2 cell)
+        {
+            return !floor._map.IsOutOfBounds(cell.x, cell.y) && floor.IsFloorPathAt(cell) && !floor.HasCharacterAtPosition(cell) && !floor.HasItemsAtPosition(cell);
+        }
+
+        /// <summary>A shown monster down the line from the cell, before anything blocks it (as SwipeInputStyle looks).</summary>
+        private static bool Monster(DungeonFloor floor, int2 from, int2 delta)
+        {
+            for (int2 cell = from + delta; !floor._map.IsOutOfBounds(cell.x, cell.y); cell += delta)
+            {
+                DungeonCharacter character = floor.GetCharacterAtPosition(cell);
+                if (character != null && character._age > 0)
+                {
+                    return true;
+                }
+                if (!floor.IsFloorPathAt(cell))
+                {
+                    return false;
+                }
+            }
+            return false;
+        }
+
+        private static IEnumerable<int2> Chests(DungeonFloor floor, bool monster, bool quiz)
+        {
+            return floor.GetItems.Where(item => item._item.Type == Model.RPG.Items.Item.ItemType.MonsterChest ? monster : quiz).Select(item => item._position);
+        }
+
+        /// <summary>
+        /// Plays by what is on screen: walks (swipes) toward the goal, attacks a monster in line,
+        /// clicks through encounters and upgrades (health first), answers quizzes (right or
+        /// wrong as asked) and, when the goal is empty, opens the floor and takes the stairs.
+        /// </summary>
+        private sealed class Autoplay
+        {
+            private readonly GameRun _run;
+            public Func<bool> _answerRight = () => true;
+            public Func<DungeonFloor, IEnumerable<int2>> _goal;
+
+            public Autoplay(GameRun run)
+            {
+                _run = run;
+                _goal = floor => Beasts(floor);
+            }
+
+            public bool Over
+            {
+                get { return _run.State == _run.Game._gameStates.FinalResult; }
+            }
+
+            public bool Until(Func<bool> done, int actions = 3000)
+            {
+                for (int i = 0; i < actions && !done(); i++)
+                {
+                    Act(fallback: true);
+                }
+                return done();
+            }
+
+            public IEnumerable<int2> Beasts(DungeonFloor floor)
+            {
+                return floor.GetBeasts.Where(beast => beast._character.IsSolid).Select(beast => beast._position);
+            }
+
+            /// <summary>One action for the state on top; false when nothing fits (Explore with no way to the goal).</summary>
+            public bool Act(bool fallback = false)
+            {
+                GameState.AbstractGameState state = _run.State;
+                Core.Game game = _run.Game;
+                if (state == game._gameStates.Explore)
+                {
+                    DungeonFloor floor = game.GetDungeonFloor;
+                    string swipe = InLine(floor) ?? Walk(floor, _goal(floor));
+                    if (swipe == null && fallback)
+                    {
+                        swipe = Walk(floor, floor.GetItems.Select(item => item._position)) ?? (game.CurrentFloorSettings.hasLimit ? null : Walk(floor, new[] { game.CurrentFloorSettings.exit }))
+                            ?? FreeSwipe(floor, floor.GetLocalPlayer._position).name;
+                    }
+                    if (swipe == null)
+                    {
+                        return false;
+                    }
+                    _run.Run("swipe " + swipe);
+                }
+                else if (state == game._gameStates.FirstEncounter)
+                {
+                    _run.Run("click OnOkButtonPressed");
+                }
+                else if (state == game._gameStates.QuestionsAdded)
+                {
+                    _run.Run("click OnBackPressedPopState");
+                }
+                else if (state == game._gameStates.Quiz)
+                {
+                    Answer(game._gameStates.Quiz.GetCurrentQuiz);
+                }
+                else if (state == game._gameStates.Upgrade)
+                {
+                    string[] offers = _run.Screen().Split('\n').Where(line => line.StartsWith("  button Upgrade") && !line.Contains("AnimationStop")).ToArray();
+                    string offer = new[] { "Full health", "More hit points", "" }.Select(wish => offers.FirstOrDefault(line => line.Contains(wish))).FirstOrDefault(line => line != null);
+                    _run.Run(offer == null ? "wait 0.2" : "click " + offer.Split(' ')[3], "wait 1");
+                }
+                else if (state == game._gameStates.FinalResult && fallback)
+                {
+                    _run.Run("click OnRetryGame", "wait 2");
+                }
+                else
+                {
+                    _run.Run("wait 0.5");
+                }
+                return true;
+            }
+
+            private void Answer(Gui.Quiz.GuiAbstractQuiz quiz)
+            {
+                if (quiz == null || !quiz.gameObject.activeInHierarchy || (Host.Program.FindButton("Answer0") == null && Host.Program.FindButton("Left0") == null))
+                {
+                    _run.Run("wait 0.1");
+                    return;
+                }
+                bool right = _answerRight();
+                if (quiz is Gui.Quiz.OneOfFour.GuiOneOfFourQuiz)
+                {
+                    // The player knows the cards: the right answer is the one the quiz marks correct.
+                    string correct = ((UIButton)typeof(Gui.Quiz.GuiAbstractQuiz).GetMethod("GetCorrectAnswerButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(quiz, null)).name;
+                    _run.Run("click " + (right ? correct : "Answer" + ((correct[6] - '0' + 1) % 4)), "wait 0.5");
+                    return;
+                }
+                Gui.Quiz.Matching.GuiMatchingButton[] buttons = quiz.GetComponentsInChildren<Gui.Quiz.Matching.GuiMatchingButton>();
+                Gui.Quiz.Matching.GuiMatchingButton left = buttons.First(button => button._left);
+                Gui.Quiz.Matching.GuiMatchingButton other = buttons.First(button => !button._left && (button._cardIndex == left._cardIndex) == right);
+                _run.Run("click " + left.name, "click " + other.name, "wait 0.5");
+            }
+
+            /// <summary>Toward the monster with the most hit points in a clear straight line (the swipe attacks it).</summary>
+            private static string InLine(DungeonFloor floor)
+            {
+                int2 hero = floor.GetLocalPlayer._position;
+                string best = null;
+                int hitpoints = 0;
+                foreach ((int2 delta, string name) swipe in Swipes)
+                {
+                    for (int2 cell = hero + swipe.delta; !floor._map.IsOutOfBounds(cell.x, cell.y) && floor.IsFloorPathAt(cell); cell += swipe.delta)
+                    {
+                        DungeonCharacter character = floor.GetCharacterAtPosition(cell);
+                        if (character != null && character._age > 0 && character._character.IsSolid && character._character.Hitpoints.Current > hitpoints)
+                        {
+                            best = swipe.name;
+                            hitpoints = character._character.Hitpoints.Current;
+                        }
+                        if (character != null || floor.HasItemsAtPosition(cell))
+                        {
+                            break;
+                        }
+                    }
+                }
+                return best;
+            }
+
+            /// <summary>The first swipe of a shortest walk to one of the goal cells (the last swipe enters it).</summary>
+            private static string Walk(DungeonFloor floor, IEnumerable<int2> goals)
+            {
+                HashSet<int2> goal = new HashSet<int2>(goals);
+                int2 start = floor.GetLocalPlayer._position;
+                Dictionary<int2, string> first = new Dictionary<int2, string> { { start, null } };
+                Queue<int2> queue = new Queue<int2>(new[] { start });
+                while (queue.Count > 0)
+                {
+                    int2 cell = queue.Dequeue();
+                    foreach ((int2 delta, string name) swipe in Swipes)
+                    {
+                        int2 next = cell + swipe.delta;
+                        if (first.ContainsKey(next) || floor._map.IsOutOfBounds(next.x, next.y))
+                        {
+                            continue;
+                        }
+                        if (goal.Contains(next))
+                        {
+                            return first[cell] ?? swipe.name;
+                        }
+                        if (Free(floor, next))
+                        {
+                            first[next] = first[cell] ?? swipe.name;
+                            queue.Enqueue(next);
+                        }
+                    }
+                }
+                return null;
+            }
+        }
+    }
+}
