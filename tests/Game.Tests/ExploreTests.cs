@@ -97,7 +97,7 @@ namespace Game.Tests
                         play.Act(fallback: true);
                     }
                 }
-                Assert.True(monsterChest && quizChest);
+                string o = run._output.ToString(); Assert.True(monsterChest && quizChest, "DEBUG " + monsterChest + quizChest + " pool " + MasterManager.Quiz.NumberOfCardsInPool() + " floor " + run.Game.GetDungeonFloor._currentFloor + " state " + run.State._debugStateName + "\n" + run.Run("map") + o.Substring(Math.Max(0, o.Length - 3000)));
             }
         }
 

@@ -199,7 +199,7 @@ namespace Game.Tests
                     run.Run("swipe " + names[side], "wait 0.5");
                 }
                 run.Run("click OnOkButtonPressed", "wait 1");
-                Assert.Same(run.Game._gameStates.QuestionsAdded, run.State);
+                Assert.True(run.State == run.Game._gameStates.QuestionsAdded, run.Screen());
                 // Focus lost (progress and game saved), then the program ends as the host's does.
                 run.Run("focus off");
                 UnityEngine.EngineLoop.SendApplicationQuit();
@@ -211,7 +211,7 @@ namespace Game.Tests
                 run.Run("wait 3", "click OnMenuNewGame", "wait 1", "click *", "wait 1", "click [TPC:Geography", "wait 1");
                 Assert.Equal(1f / 8f, Row("[DGP:capitals")._progressCircle.fillAmount);
                 run.Run("key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "click OnResumePressed", "wait 2");
-                Assert.Same(run.Game._gameStates.PackageProgressResume, run.State);
+                Assert.True(run.State == run.Game._gameStates.PackageProgressResume, run.Screen());
                 run.Run("click OnReviewButtonPressed", "wait 1");
                 Assert.Contains("Counter: 1/1", run.Screen());
                 Assert.Contains("Cards: France = Paris", run.Screen());
