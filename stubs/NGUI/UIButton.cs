@@ -42,6 +42,8 @@ public class UIButton : MonoBehaviour
     public void Click()
     {
         if (!isEnabled || !gameObject.activeInHierarchy) return;
+        // Clicks come in a frame's Update, after the Start of the scripts switched on in the frame before.
+        EngineLoop.RunStarts();
         UIButton previous = current;
         current = this;
         mClicking = true;

@@ -139,7 +139,7 @@ namespace UnityEngine
             }
         }
 
-        private static void RunStarts()
+        internal static void RunStarts()
         {
             for (int pass = 0; pass < 100; pass++)
             {

@@ -32,25 +32,20 @@ namespace Game.Tests
                 Assert.Contains("button Question \"", quiz);
                 Assert.Contains("button Answer3 \"", quiz);
 
-                // Right but slow (easy: under a quarter of the time left): normal damage.
-                while (Quiz._playerTimeBar.Progress >= 0.25f)
-                {
-                    run.Run("wait 0.5");
-                }
-                run.Run("click " + Right().name, "wait 3");
-                Assert.Equal(1, maki._character.Hitpoints.Current);
-
                 // Wrong answers are blocked, while the Maki comes and hits back; it is not introduced again.
                 int hp = Hero.Hitpoints.Current;
-                for (int fight = 0; fight < 8 && Hero.Hitpoints.Current == hp; fight++)
+                for (int fight = 0; Hero.Hitpoints.Current == hp; fight++)
                 {
-                    Assert.DoesNotContain(Engage(run, maki), s => s.Contains("_characterName: Maki"));
+                    Assert.True(fight < 8);
+                    if (fight > 0)
+                    {
+                        Assert.DoesNotContain(Engage(run, maki), s => s.StartsWith("[FirstEncounter]"));
+                    }
                     run.Run("click " + Wrong().name, "wait 3");
-                    Assert.Equal(1, maki._character.Hitpoints.Current);
+                    Assert.Equal(2, maki._character.Hitpoints.Current);
                 }
-                Assert.True(Hero.Hitpoints.Current < hp);
 
-                // Right and fast: a critical hit kills it.
+                // Right and fast: a critical hit (2) kills it.
                 Engage(run, maki);
                 int experience = Hero.Experience._current, score = Hero.Score, freed = Hero.AnimalsFreed;
                 run.Run("click " + Right().name, "wait 3");
@@ -59,6 +54,18 @@ namespace Game.Tests
                 Assert.Equal(freed + 1, Hero.AnimalsFreed);
                 Assert.Equal(score + 2, Hero.Score);
                 Assert.Contains("Score: " + Hero.Score, run.Screen());
+
+                // Another Maki: no first encounter, but a new card; right but slow (easy: under a quarter of the time left): a normal hit (1).
+                maki = Some(run, "Maki");
+                seen = Engage(run, maki);
+                Assert.DoesNotContain(seen, s => s.StartsWith("[FirstEncounter]") && s.Contains("_characterName: Maki"));
+                Assert.Contains(seen, s => s.StartsWith("[QuestionsAdded]"));
+                while (Quiz._playerTimeBar.Progress >= 0.25f)
+                {
+                    run.Run("wait 0.5");
+                }
+                run.Run("click " + Right().name, "wait 3");
+                Assert.Equal(1, maki._character.Hitpoints.Current);
             }
         }
 
@@ -209,7 +216,6 @@ namespace Game.Tests
                 // Somewhere with floor on all four sides.
                 Predicate<int2> open = p => Array.TrueForAll(new[] { 0, 1, 2, 3 }, i => floor.IsFloorPathAt(p + int2.Directions[i]) && !floor.HasItemsAtPosition(p + int2.Directions[i]));
                 PlayTowards(run, open, () => run.State == run.Game._gameStates.Explore && open(floor.GetLocalPlayer._position));
-                string log = "";
                 string[] skills = { "UpgradeAddDSWait", "UpgradeAddDSFreeze", "UpgradeAddDSHeal", "UpgradeAddDSColumnOfFire", "UpgradeAddDSRowOfFire", "UpgradeAddDSRingOfFire", "UpgradeAddDSPushAway", "UpgradeAddDSFireRain", "UpgradeAddDSFirebolt" };
                 foreach (string name in skills)
                 {
@@ -218,7 +224,6 @@ namespace Game.Tests
                     Model.RPG.Characters.Skills.DungeonSkill skill = (Model.RPG.Characters.Skills.DungeonSkill)Hero._dungeonSkills[0];
                     Assert.Contains("button DungeonSkillsSkill0 \"" + Localization.Get(skill.AssetName + ".type") + " (" + skill.GetGPCost + " GP)\"", run.Screen());
                     List<DungeonCharacter> near = PlaceNextToHero(run);
-                    log += name + ": " + string.Join(",", near.ConvertAll(b => b.ToString())) + " of " + string.Join(",", floor.GetBeasts.ConvertAll(b => b.ToString())) + "\n";
                     bool acted = false;
                     // Fire rain falls at random: a few casts.
                     for (int cast = 0; cast < 8 && !acted; cast++)
@@ -254,7 +259,7 @@ namespace Game.Tests
                                 break;
                         }
                     }
-                    Assert.True(acted, name + " " + string.Join(",", near.ConvertAll(b => b._character.Name + b._position + b._character.Hitpoints.Current)) + " hero " + floor.GetLocalPlayer._position + " beasts " + floor.GetBeasts + "\n" + log + run.Run("map"));
+                    Assert.True(acted, name + "\n" + run.Run("map"));
                 }
                 // The turn goes on: the hero walks.
                 int2 from = floor.GetLocalPlayer._position;
@@ -370,11 +375,9 @@ namespace Game.Tests
         {
             GameState.GameStates states = run.Game._gameStates;
             List<string> seen = new List<string>();
-            string log = "";
             for (int step = 0; step < 200 && !done(); step++)
             {
                 string screen = run.Screen();
-                log += run.State._debugStateName + run.Game.GetDungeonFloor.GetLocalPlayer._position + " ";
                 if (run.State == states.Explore)
                 {
                     string direction = Path(run.Game.GetDungeonFloor, isGoal);
@@ -400,11 +403,11 @@ namespace Game.Tests
                     run.Run("wait 0.25");
                 }
             }
-            Assert.True(done(), log + "\n" + run.Screen() + run.Run("map"));
+            Assert.True(done(), run.Screen() + run.Run("map"));
             return seen;
         }
 
-        /// <summary>The first swipe of a shortest walk to a cell that isGoal accepts, around walls and characters.</summary>
+        /// <summary>The first swipe of a shortest walk to a cell that isGoal accepts, around walls and chests.</summary>
         private static string Path(DungeonFloor floor, Predicate<int2> isGoal)
         {
             int2 start = floor.GetLocalPlayer._position;

@@ -75,7 +75,7 @@ namespace Game.Tests
                     if (chest != null && chest._item.Type == Model.RPG.Items.Item.ItemType.MonsterChest && !monsterChest)
                     {
                         int beasts = floor.GetBeasts.Count;
-                        run.Run("swipe " + Toward(hero, chest._position), "wait 1");
+                        Open(run, chest);
                         Assert.DoesNotContain(chest, floor.GetItems);
                         Assert.Equal(beasts + run.Game.CurrentFloorSettings.NumMonstersInChest, floor.GetBeasts.Count);
                         Assert.Contains("button Upgrade0", run.Screen());
@@ -83,7 +83,7 @@ namespace Game.Tests
                     }
                     else if (chest != null && chest._item.Type == Model.RPG.Items.Item.ItemType.QuizChest && !quizChest && MasterManager.Quiz.NumberOfCardsInPool() >= 3)
                     {
-                        run.Run("swipe " + Toward(hero, chest._position), "wait 1");
+                        Open(run, chest);
                         Assert.Contains("[MatchingQuiz]", run.Screen());
                         Assert.True(play.Until(() => run.State != run.Game._gameStates.Quiz));
                         Assert.True(run.Game._gameStates.Quiz._quizResult.didSucceed);
@@ -97,7 +97,7 @@ namespace Game.Tests
                         play.Act(fallback: true);
                     }
                 }
-                string o = run._output.ToString(); Assert.True(monsterChest && quizChest, "DEBUG " + monsterChest + quizChest + " pool " + MasterManager.Quiz.NumberOfCardsInPool() + " floor " + run.Game.GetDungeonFloor._currentFloor + " state " + run.State._debugStateName + "\n" + run.Run("map") + o.Substring(Math.Max(0, o.Length - 3000)));
+                Assert.True(monsterChest && quizChest);
             }
         }
 
@@ -191,6 +191,18 @@ namespace Game.Tests
                 Assert.Same(run.Game._gameStates.Menu, run.State);
                 Assert.Contains("button OnMenuNewGame", run.Screen());
             }
+        }
+
+        /// <summary>Swipes onto the chest next to the hero; a swipe made while the monsters still move is not taken, so again.</summary>
+        private static void Open(GameRun run, DungeonItem chest)
+        {
+            DungeonFloor floor = run.Game.GetDungeonFloor;
+            string swipe = "swipe " + Toward(floor.GetLocalPlayer._position, chest._position);
+            for (int i = 0; i < 5 && floor.GetItems.Contains(chest) && run.State == run.Game._gameStates.Explore; i++)
+            {
+                run.Run(swipe);
+            }
+            run.Run("wait 1");
         }
 
         /// <summary>The bar and the circle as GuiPlayerProgressBar/Circle show the cards' stats once their animation ends.</summary>
@@ -369,23 +381,24 @@ namespace Game.Tests
 
             private void Answer(Gui.Quiz.GuiAbstractQuiz quiz)
             {
-                if (quiz == null || !quiz.gameObject.activeInHierarchy || (Host.Program.FindButton("Answer0") == null && Host.Program.FindButton("Left0") == null))
+                bool right = _answerRight();
+                if (quiz == null)
                 {
                     _run.Run("wait 0.1");
-                    return;
                 }
-                bool right = _answerRight();
-                if (quiz is Gui.Quiz.OneOfFour.GuiOneOfFourQuiz)
+                else if (quiz is Gui.Quiz.OneOfFour.GuiOneOfFourQuiz)
                 {
                     // The player knows the cards: the right answer is the one the quiz marks correct.
                     string correct = ((UIButton)typeof(Gui.Quiz.GuiAbstractQuiz).GetMethod("GetCorrectAnswerButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(quiz, null)).name;
-                    _run.Run("click " + (right ? correct : "Answer" + ((correct[6] - '0' + 1) % 4)), "wait 0.5");
-                    return;
+                    _run.Run(Host.Program.FindButton(correct) == null ? "wait 0.1" : "click " + (right ? correct : "Answer" + ((correct[6] - '0' + 1) % 4)), "wait 0.5");
                 }
-                Gui.Quiz.Matching.GuiMatchingButton[] buttons = quiz.GetComponentsInChildren<Gui.Quiz.Matching.GuiMatchingButton>();
-                Gui.Quiz.Matching.GuiMatchingButton left = buttons.First(button => button._left);
-                Gui.Quiz.Matching.GuiMatchingButton other = buttons.First(button => !button._left && (button._cardIndex == left._cardIndex) == right);
-                _run.Run("click " + left.name, "click " + other.name, "wait 0.5");
+                else
+                {
+                    Gui.Quiz.Matching.GuiMatchingButton[] buttons = quiz.GetComponentsInChildren<Gui.Quiz.Matching.GuiMatchingButton>().Where(button => Host.Program.FindButton(button.name) != null).ToArray();
+                    Gui.Quiz.Matching.GuiMatchingButton left = buttons.FirstOrDefault(button => button._left);
+                    Gui.Quiz.Matching.GuiMatchingButton other = left == null ? null : buttons.FirstOrDefault(button => !button._left && (button._cardIndex == left._cardIndex) == right);
+                    _run.Run(other == null ? "wait 0.1" : "click " + left.name, other == null ? "wait 0.1" : "click " + other.name, "wait 0.5");
+                }
             }
 
             /// <summary>Toward the monster with the most hit points in a clear straight line (the swipe attacks it).</summary>
