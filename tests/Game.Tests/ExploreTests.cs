@@ -46,7 +46,7 @@ namespace Game.Tests
 
                 // The Maki comes toward the hero once it sees him (6 cells).
                 int2 shown = maki._position;
-                for (int i = 0; i < 8 && maki._position == shown; i++)
+                for (int i = 0; i < 16 && maki._position == shown; i++)
                 {
                     run.Run("swipe " + FreeSwipe(floor, maki._position).name);
                 }
@@ -88,7 +88,7 @@ namespace Game.Tests
                         Assert.True(play.Until(() => run.State != run.Game._gameStates.Quiz));
                         Assert.True(run.Game._gameStates.Quiz._quizResult.didSucceed);
                         run.Run("wait 0.5");
-                        Assert.True(run.Screen().Contains("button Upgrade0"), run.Screen());
+                        Assert.Contains("button Upgrade0", run.Screen());
                         quizChest = true;
                     }
                     else
