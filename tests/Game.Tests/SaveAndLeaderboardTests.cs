@@ -30,7 +30,7 @@ namespace Game.Tests
         private static void Defeat(GameRun run)
         {
             Hero(run).Hitpoints.Add(-Hero(run).Hitpoints.Current);
-            run.Run("swipe left", "swipe right", "wait 3");
+            run.Run("swipe left", "swipe right", "wait 6");
         }
 
         /// <summary>The hero gets Firebolt and Fifty-fifty as a chest would give them, and a monster falls to him as to a bolt: the animal is freed and scores.</summary>
