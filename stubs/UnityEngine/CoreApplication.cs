@@ -287,8 +287,9 @@ namespace UnityEngine
     // One System.Random; the same seed gives the same numbers.
     public static class Random
     {
-        private static System.Random _random = new System.Random();
-        private static int _seed;
+        // GAME_SEED, where set, fixes the numbers from the start, so a scripted run repeats itself.
+        private static int _seed = int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out int seed) ? seed : Environment.TickCount;
+        private static System.Random _random = new System.Random(_seed);
 
         public static int seed
         {

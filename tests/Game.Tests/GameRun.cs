@@ -46,6 +46,9 @@ namespace Game.Tests
             typeof(Model.Quiz.QuizPackageManager).GetField("_tempPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // Each dungeon floor hooks this static event; an earlier run's floor would take the summons.
             typeof(Model.RPG.Characters.AttackAbilities.SummonAbility).GetField("HandleSummonCharacter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // One seed a run, so a run's floors and draws repeat: the same test meets the same game.
+            UnityEngine.Random.seed = 1;
+            typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new MathExtension.RandomExt());
             UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
             global::MasterAudio.PlayedSounds.Clear();
             global::MasterAudio.MasterVolumeLevel = 1f;
