@@ -226,12 +226,7 @@ namespace Game.Tests
         /// <summary>host/newgame.txt's commands.</summary>
         private static string[] NewGame()
         {
-            DirectoryInfo folder = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(folder.FullName, "host", "newgame.txt")))
-            {
-                folder = folder.Parent;
-            }
-            return File.ReadAllLines(Path.Combine(folder.FullName, "host", "newgame.txt")).Where(line => line.Trim().Length > 0 && !line.StartsWith("#")).ToArray();
+            return GameRun.Script("newgame.txt");
         }
 
         /// <summary>The map's rows, north first.</summary>

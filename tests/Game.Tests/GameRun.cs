@@ -18,10 +18,10 @@ namespace Game.Tests
         public readonly Host.Program _program;
         public readonly string _dataFolder;
 
-        public GameRun(string dataFolder = null)
+        public GameRun(string dataFolder = null, int seed = 1)
         {
             _dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            ForgetEarlierRuns();
+            ForgetEarlierRuns(seed);
             _program = new Host.Program(_output, _dataFolder);
         }
 
@@ -30,7 +30,7 @@ namespace Game.Tests
         /// managers and folders, made once per process, are dropped, and so are the stand-ins'
         /// records.
         /// </summary>
-        private static void ForgetEarlierRuns()
+        private static void ForgetEarlierRuns(int seed)
         {
             foreach (Type type in new[] { typeof(MasterManager), typeof(MasterPool) })
             {
@@ -46,9 +46,9 @@ namespace Game.Tests
             typeof(Model.Quiz.QuizPackageManager).GetField("_tempPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // Each dungeon floor hooks this static event; an earlier run's floor would take the summons.
             typeof(Model.RPG.Characters.AttackAbilities.SummonAbility).GetField("HandleSummonCharacter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            // One seed a run, so a run's floors and draws repeat: the same test meets the same game.
-            UnityEngine.Random.seed = 1;
-            typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new MathExtension.RandomExt());
+            // One seed a run (as GAME_SEED gives the host), so a test meets the same game each time.
+            UnityEngine.Random.seed = seed;
+            typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
             global::MasterAudio.PlayedSounds.Clear();
             global::MasterAudio.MasterVolumeLevel = 1f;
@@ -64,6 +64,17 @@ namespace Game.Tests
                 _program.Run(command);
             }
             return _output.ToString().Substring(start);
+        }
+
+        /// <summary>The commands of a script in host/ (comments left out).</summary>
+        public static string[] Script(string name)
+        {
+            DirectoryInfo folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "host", name)))
+            {
+                folder = folder.Parent;
+            }
+            return Array.FindAll(File.ReadAllLines(Path.Combine(folder.FullName, "host", name)), line => line.Trim().Length > 0 && !line.StartsWith("#"));
         }
 
         public string Screen()

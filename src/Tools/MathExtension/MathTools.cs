@@ -4,9 +4,9 @@ namespace MathExtension
 {
     public static class MathTools
     {
-        private static RandomExt _random = new RandomExt();
+        private static RandomExt _random;
 
-        /// <summary>The numbers 0..count-1 in random order; rand null uses a shared generator.</summary>
+        /// <summary>The numbers 0..count-1 in random order; rand null uses a shared generator, made on first use.</summary>
         public static List<int> CreateRandomPermutation(int count, RandomExt rand = null)
         {
             List<int> list = new List<int>(count);
@@ -20,7 +20,7 @@ namespace MathExtension
         /// <summary>A shuffled copy of list (Fisher-Yates); the list itself stays as it is.</summary>
         public static List<T> CreateRandomPermutation<T>(List<T> list, RandomExt rand = null)
         {
-            RandomExt r = rand != null ? rand : _random;
+            RandomExt r = rand ?? (_random ?? (_random = new RandomExt()));
             List<T> result = new List<T>(list);
             for (int i = result.Count - 1; i > 0; --i)
             {
