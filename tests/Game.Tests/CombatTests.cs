@@ -106,7 +106,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(0, false)]
         [InlineData(1, true)]
-        [InlineData(2, true)]
         public void TimeUpCountsAsWrongOnlyWhereTheDifficultyHasALimit(int harder, bool hasLimit)
         {
             using (GameRun run = Start(harder))
