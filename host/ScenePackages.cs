@@ -1,10 +1,6 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using Core;
 using GameState;
 using Gui;
-using Gui.Menu;
 using Gui.Menu.Package;
 using UnityEngine;
 using View;
