@@ -13,13 +13,12 @@ namespace Host
     {
         public const float FrameTime = 1f / 30f;
 
-        public Scene _scene;
         public TextWriter _output;
 
         public Program(TextWriter output, string dataFolder = null)
         {
             _output = output;
-            _scene = Scene.Build(dataFolder);
+            Scene.Build(dataFolder);
             Frames(1);
         }
 
@@ -72,7 +71,7 @@ namespace Host
             }
             catch (Exception exception)
             {
-                _output.WriteLine("error: " + exception.GetType().Name + ": " + exception.Message);
+                EngineLoop.Errors.Add(exception);
                 Console.Error.WriteLine(exception);
             }
             foreach (Exception exception in EngineLoop.Errors)

@@ -23,9 +23,7 @@ namespace Host
         public Game _game;
         public GameObject _root;
         public GameObject _uiRoot;
-        public readonly Dictionary<string, UIPanel> _panels = new Dictionary<string, UIPanel>();
 
-        public static string PackageServer = Environment.GetEnvironmentVariable("PACKAGE_SERVER");
         public static string FlashcardServer = Environment.GetEnvironmentVariable("FLASHCARD_SERVER");
 
         /// <summary>Builds the scene afresh; dataFolder, where given, takes the place of the GAME_DATA setting.</summary>
@@ -97,9 +95,11 @@ namespace Host
             T panel = (T)Child(parent ?? _uiRoot.transform, name, typeof(T));
             Nest(panel, "_notFound", "_notFoundLabel");
             Nest(panel, "_loading", "_loadingLabel");
-            UIPanel uiPanel = panel.GetComponent<UIPanel>() ?? panel.gameObject.AddComponent<UIPanel>();
+            if (panel.GetComponent<UIPanel>() == null)
+            {
+                panel.gameObject.AddComponent<UIPanel>();
+            }
             panel.gameObject.SetActive(false);
-            _panels[name] = uiPanel;
             Shared[typeof(T)] = panel;
             return panel;
         }
@@ -149,7 +149,6 @@ namespace Host
             UIPanel quit = Child(_uiRoot.transform, "QuitGame").AddComponent<UIPanel>();
             quit.gameObject.SetActive(false);
             Buttons(quit.transform, _game, "ApplicationQuit");
-            _panels["QuitGame"] = quit;
             states.Menu._quitGamePanel = quit;
 
             GuiMenuSettingsHeroIns heroes = Panel<GuiMenuSettingsHeroIns>("MenuHerosInn");
@@ -175,7 +174,7 @@ namespace Host
 
             GuiMenuSettingsContent settings = Panel<GuiMenuSettingsContent>("Settings");
             Buttons(settings.transform, settings, "OnSoundSelected", "OnMoreSettingsSelected", "OnEnglishSelected", "OnGermanSelected", "OnLanguageSelected", "OnQuizletInstall");
-            settings._serverButtons = new GuiMenuSettingsContent.ServerButton[] { new GuiMenuSettingsContent.ServerButton { _serverName = FlashcardServer ?? "https://api.quizlet.com/", _serverButton = settings.transform.Find("OnQuizletInstall").GetComponent<UIButton>() } };
+            settings._serverButtons = new GuiMenuSettingsContent.ServerButton[] { new GuiMenuSettingsContent.ServerButton { _serverName = FlashcardServer ?? string.Empty, _serverButton = settings.transform.Find("OnQuizletInstall").GetComponent<UIButton>() } };
             GuiMenuSettingsDifficulty difficulty = Child<GuiMenuSettingsDifficulty>(settings.transform, "Difficulty");
             difficulty._buttons = new GuiButton[_game._settings._difficultySettings.Length];
             for (int i = 0; i < difficulty._buttons.Length; i++)

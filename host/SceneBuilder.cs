@@ -119,7 +119,7 @@ namespace Host
                     {
                         field.SetValue(component, Child(component.transform, field.Name).transform);
                     }
-                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType != typeof(Transform))
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
                     {
                         if (Shared.TryGetValue(fieldType, out Component shared))
                         {

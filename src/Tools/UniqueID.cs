@@ -36,8 +36,11 @@ namespace Tools
                 return;
             }
             byte[] hash = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(id ?? string.Empty));
-            _upper = ReadUInt64(hash, 0);
-            _lower = ReadUInt64(hash, 8);
+            using (IO.BigEndianReader reader = new IO.BigEndianReader(new System.IO.MemoryStream(hash)))
+            {
+                _upper = reader.ReadUInt64();
+                _lower = reader.ReadUInt64();
+            }
         }
 
         public ulong GetUpper
@@ -48,16 +51,6 @@ namespace Tools
         public ulong GetLower
         {
             get { return _lower; }
-        }
-
-        private static ulong ReadUInt64(byte[] bytes, int start)
-        {
-            ulong value = 0;
-            for (int i = 0; i < 8; ++i)
-            {
-                value = (value << 8) | bytes[start + i];
-            }
-            return value;
         }
 
         public static bool operator ==(UniqueID a, UniqueID b)
@@ -83,11 +76,6 @@ namespace Tools
         public override int GetHashCode()
         {
             return (_upper ^ _lower).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return _upper.ToString("x16") + _lower.ToString("x16");
         }
     }
 }

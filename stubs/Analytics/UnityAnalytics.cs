@@ -13,16 +13,14 @@ namespace UnityEngine.Cloud.Analytics
         InvalidData
     }
 
-    /// <summary>One recorded custom event: its name and a copy of its data.</summary>
+    /// <summary>One recorded custom event.</summary>
     public class AnalyticsEvent
     {
         public string Name { get; private set; }
-        public Dictionary<string, object> Data { get; private set; }
 
-        public AnalyticsEvent(string name, Dictionary<string, object> data)
+        public AnalyticsEvent(string name)
         {
             Name = name;
-            Data = data;
         }
     }
 
@@ -31,12 +29,9 @@ namespace UnityEngine.Cloud.Analytics
         /// <summary>Every custom event sent, oldest first.</summary>
         public static readonly List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
 
-        /// <summary>The id given to StartSDK, or null before it was called.</summary>
-        public static string ProjectId { get; private set; }
-
+        /// <summary>Nothing to start: nothing is sent.</summary>
         public static AnalyticsResult StartSDK(string projectId)
         {
-            ProjectId = projectId;
             return AnalyticsResult.Ok;
         }
 
@@ -46,13 +41,10 @@ namespace UnityEngine.Cloud.Analytics
             {
                 return AnalyticsResult.InvalidData;
             }
-            Dictionary<string, object> data = eventData == null
-                ? new Dictionary<string, object>()
-                : new Dictionary<string, object>(eventData);
-            Events.Add(new AnalyticsEvent(customEventName, data));
+            Events.Add(new AnalyticsEvent(customEventName));
 
             StringBuilder line = new StringBuilder("analytics ").Append(customEventName);
-            foreach (KeyValuePair<string, object> pair in data)
+            foreach (KeyValuePair<string, object> pair in eventData ?? new Dictionary<string, object>())
             {
                 line.Append(' ').Append(pair.Key).Append('=')
                     .Append(Convert.ToString(pair.Value, CultureInfo.InvariantCulture));

@@ -24,8 +24,7 @@ namespace ContentServer
     /// content/content-Language); packages/id is built from data/cards/id.txt.
     /// Flashcard service, base http://127.0.0.1:port/flashcards/ : paths are looked up the same
     /// way in data/flashcards (2.0/sets/id is 2.0/sets/id.json); relative image urls in a JSON
-    /// answer are made absolute against the base. A service's base answers with its entries, one a line; any other folder is 404.
-    /// Anything else is 404.
+    /// answer are made absolute against the base. Anything else is 404.
     /// </summary>
     public static class Program
     {
@@ -201,16 +200,6 @@ namespace ContentServer
 
         private static byte[] Lookup(string root, string rel, ref string type)
         {
-            if (!Inside(rel)) return null;
-            string folder = Path.Combine(root, rel);
-            if (rel.Length == 0 && Directory.Exists(folder))
-            {
-                List<string> names = new List<string>();
-                foreach (string d in Directory.GetDirectories(folder)) names.Add(Path.GetFileName(d) + "/");
-                foreach (string f in Directory.GetFiles(folder)) names.Add(Path.GetFileNameWithoutExtension(f));
-                names.Sort(StringComparer.Ordinal);
-                return Encoding.UTF8.GetBytes(string.Join("\n", names) + "\n");
-            }
             string file = Find(root, rel);
             if (file == null) return null;
             switch (Path.GetExtension(file).ToLowerInvariant())

@@ -8,12 +8,6 @@ public static class Go
     private static readonly List<GoTween> _tweens = new List<GoTween>();
     private static GoTweenRunner _runner;
 
-    /// <summary>The tweens still running, in start order.</summary>
-    public static IReadOnlyList<GoTween> tweens
-    {
-        get { return _tweens; }
-    }
-
     public static GoTween to(object target, float duration, GoTweenConfig config)
     {
         GoTween tween = new GoTween(target, duration, config);
@@ -31,7 +25,7 @@ public static class Go
         GoTween goTween = tween as GoTween;
         if (goTween != null && _tweens.Remove(goTween))
         {
-            goTween.state = GoTweenState.Destroyed;
+            goTween.running = false;
         }
     }
 
@@ -40,7 +34,7 @@ public static class Go
     {
         foreach (GoTween tween in _tweens)
         {
-            tween.state = GoTweenState.Destroyed;
+            tween.running = false;
         }
         _tweens.Clear();
     }
@@ -53,14 +47,14 @@ public static class Go
     {
         foreach (GoTween tween in _tweens.ToArray())
         {
-            if (tween.state != GoTweenState.Running)
+            if (!tween.running)
             {
                 continue;
             }
             if (tween.Advance(deltaTime))
             {
                 _tweens.Remove(tween);
-                tween.state = GoTweenState.Complete;
+                tween.running = false;
                 tween.RunOnComplete();
             }
         }

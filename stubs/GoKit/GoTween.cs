@@ -1,43 +1,36 @@
-// Stand-in for the tween library's tween types (AbstractGoTween, GoTween, GoTweenState): one tween
-// moves its target's properties linearly from their values at its first frame to the end values
-// over its duration, then calls onComplete.
+// Stand-in for the tween library's tween types (AbstractGoTween, GoTween): one tween moves its
+// target's properties linearly from their values at its first frame to the end values over its
+// duration, then calls onComplete.
 using System.Collections.Generic;
-
-public enum GoTweenState
-{
-    Running,
-    Complete,
-    Destroyed
-}
 
 public abstract class AbstractGoTween
 {
-    public GoTweenState state { get; internal set; }
-    public float duration { get; protected set; }
-    public float elapsed { get; protected set; }
 }
 
 public class GoTween : AbstractGoTween
 {
+    private readonly object _target;
+    private readonly float _duration;
     private readonly List<GoTweenProperty> _properties;
     private readonly System.Action<AbstractGoTween> _onComplete;
+    private float _elapsed;
     private bool _started;
 
-    public object target { get; private set; }
+    /// <summary>False once the tween has completed or been removed.</summary>
+    internal bool running = true;
 
     internal GoTween(object target, float duration, GoTweenConfig config)
     {
-        this.target = target;
-        this.duration = duration;
+        _target = target;
+        _duration = duration;
         _properties = new List<GoTweenProperty>(config.properties);
         _onComplete = config.onCompleteHandler;
-        state = GoTweenState.Running;
     }
 
     /// <summary>Moves one frame on; true once the end is reached.</summary>
     internal bool Advance(float deltaTime)
     {
-        bool alive = !(target is UnityEngine.Object engineObject && engineObject == null);
+        bool alive = !(_target is UnityEngine.Object engineObject && engineObject == null);
         if (!_started)
         {
             _started = true;
@@ -45,12 +38,12 @@ public class GoTween : AbstractGoTween
             {
                 foreach (GoTweenProperty property in _properties)
                 {
-                    property.Start(target);
+                    property.Start(_target);
                 }
             }
         }
-        elapsed += deltaTime;
-        float t = (duration <= 0f || elapsed >= duration) ? 1f : elapsed / duration;
+        _elapsed += deltaTime;
+        float t = (_duration <= 0f || _elapsed >= _duration) ? 1f : _elapsed / _duration;
         if (alive)
         {
             foreach (GoTweenProperty property in _properties)

@@ -11,25 +11,22 @@ public class GoTweenConfig
 
     public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
     {
-        properties.Add(new GoVector3Property("position", endValue, isRelative));
-        return this;
+        return Move("position", endValue, isRelative);
     }
 
     public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
     {
-        properties.Add(new GoVector3Property("localPosition", endValue, isRelative));
-        return this;
+        return Move("localPosition", endValue, isRelative);
     }
 
     public GoTweenConfig scale(Vector3 endValue, bool isRelative = false)
     {
-        properties.Add(new GoVector3Property("localScale", endValue, isRelative));
-        return this;
+        return Move("localScale", endValue, isRelative);
     }
 
     public GoTweenConfig localRotation(Quaternion endValue, bool isRelative = false)
     {
-        properties.Add(new GoQuaternionProperty("localRotation", endValue, isRelative));
+        properties.Add(new GoValueProperty<Quaternion>("localRotation", endValue, isRelative, (a, b) => a * b, Quaternion.Slerp));
         return this;
     }
 
@@ -43,6 +40,12 @@ public class GoTweenConfig
     public GoTweenConfig onComplete(Action<AbstractGoTween> onComplete)
     {
         onCompleteHandler = onComplete;
+        return this;
+    }
+
+    private GoTweenConfig Move(string name, Vector3 endValue, bool isRelative)
+    {
+        properties.Add(new GoValueProperty<Vector3>(name, endValue, isRelative, (a, b) => a + b, Vector3.Lerp));
         return this;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the tween library's property tweens: each sets one named property (or field) of the
 // target by reflection; a component without that member has it set on its transform.
+using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -59,81 +60,36 @@ internal abstract class GoTweenProperty
     protected abstract void Set(float t);
 }
 
-internal class GoVector3Property : GoTweenProperty
+/// <summary>
+/// Moves a value from its start to the end value (or, relative, to the start combined with it)
+/// through blend, landing on the end exactly.
+/// </summary>
+internal class GoValueProperty<T> : GoTweenProperty
 {
-    private readonly Vector3 _endValue;
+    private readonly T _endValue;
     private readonly bool _isRelative;
-    private Vector3 _start;
-    private Vector3 _end;
+    private readonly Func<T, T, T> _combine;
+    private readonly Func<T, T, float, T> _blend;
+    private T _start;
+    private T _end;
 
-    internal GoVector3Property(string name, Vector3 endValue, bool isRelative) : base(name)
+    internal GoValueProperty(string name, T endValue, bool isRelative, Func<T, T, T> combine, Func<T, T, float, T> blend) : base(name)
     {
         _endValue = endValue;
         _isRelative = isRelative;
+        _combine = combine;
+        _blend = blend;
     }
 
     protected override void OnStart()
     {
-        _start = (Vector3)Value;
-        _end = _isRelative ? _start + _endValue : _endValue;
+        _start = (T)Value;
+        _end = _isRelative ? _combine(_start, _endValue) : _endValue;
     }
 
     protected override void Set(float t)
     {
-        Value = _start + (_end - _start) * t;
-    }
-}
-
-internal class GoQuaternionProperty : GoTweenProperty
-{
-    private readonly Quaternion _endValue;
-    private readonly bool _isRelative;
-    private Quaternion _start;
-    private Quaternion _end;
-
-    internal GoQuaternionProperty(string name, Quaternion endValue, bool isRelative) : base(name)
-    {
-        _endValue = endValue;
-        _isRelative = isRelative;
-    }
-
-    protected override void OnStart()
-    {
-        _start = (Quaternion)Value;
-        _end = _isRelative ? _start * _endValue : _endValue;
-    }
-
-    protected override void Set(float t)
-    {
-        Value = t >= 1f ? _end : Slerp(_start, _end, t);
-    }
-
-    /// <summary>Spherical interpolation along the shorter arc.</summary>
-    private static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-    {
-        float dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        float sign = 1f;
-        if (dot < 0f)
-        {
-            dot = -dot;
-            sign = -1f;
-        }
-        float wa = 1f - t;
-        float wb = t;
-        if (dot < 0.9995f)
-        {
-            double angle = System.Math.Acos(dot);
-            double sin = System.Math.Sin(angle);
-            wa = (float)(System.Math.Sin((1f - t) * angle) / sin);
-            wb = (float)(System.Math.Sin(t * angle) / sin);
-        }
-        wb *= sign;
-        float x = wa * a.x + wb * b.x;
-        float y = wa * a.y + wb * b.y;
-        float z = wa * a.z + wb * b.z;
-        float w = wa * a.w + wb * b.w;
-        float length = (float)System.Math.Sqrt(x * x + y * y + z * z + w * w);
-        return new Quaternion(x / length, y / length, z / length, w / length);
+        Value = t >= 1f ? _end : _blend(_start, _end, t);
     }
 }
 

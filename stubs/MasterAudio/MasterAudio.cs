@@ -1,18 +1,7 @@
-// Stand-in for the audio library's static MasterAudio: plays nothing, records every sound asked for
+// Stand-in for the audio library's static MasterAudio: plays nothing (there is no sound device)
 // and holds the two volume levels the settings menu reads and writes.
-using System.Collections.Generic;
-
 public static class MasterAudio
 {
-    /// <summary>Every sound played, oldest first.</summary>
-    public static readonly List<string> PlayedSounds = new List<string>();
-
-    /// <summary>The sound played last, or null before the first.</summary>
-    public static string LastSound
-    {
-        get { return PlayedSounds.Count > 0 ? PlayedSounds[PlayedSounds.Count - 1] : null; }
-    }
-
     /// <summary>Sound effect volume, 0..1.</summary>
     public static float MasterVolumeLevel { get; set; } = 1f;
 
@@ -21,6 +10,5 @@ public static class MasterAudio
 
     public static void PlaySound(string soundName)
     {
-        PlayedSounds.Add(soundName);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's EventDelegate: a target component and a method name (or a plain callback), called by reflection.
+// Stand-in for NGUI's EventDelegate: a target component and a method name, called by reflection.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -8,70 +8,39 @@ using UnityEngine;
 [Serializable]
 public class EventDelegate
 {
-    public delegate void Callback();
-
-    [SerializeField] MonoBehaviour mTarget;
-    [SerializeField] string mMethodName;
-    Callback mCallback;
+    [SerializeField] MonoBehaviour _target;
+    [SerializeField] string _methodName;
 
     public EventDelegate() { }
 
-    public EventDelegate(Callback call)
-    {
-        mCallback = call;
-        if (call != null)
-        {
-            mTarget = call.Target as MonoBehaviour;
-            mMethodName = call.Method.Name;
-        }
-    }
-
     public EventDelegate(MonoBehaviour target, string methodName)
     {
-        mTarget = target;
-        mMethodName = methodName;
+        _target = target;
+        _methodName = methodName;
     }
 
-    public MonoBehaviour target
+    /// <summary>Calls the named method (public or not, no arguments) on the target.
+    /// An empty delegate does nothing.</summary>
+    public void Execute()
     {
-        get { return mTarget; }
-        set { mTarget = value; mCallback = null; }
-    }
-
-    public string methodName
-    {
-        get { return mMethodName; }
-        set { mMethodName = value; mCallback = null; }
-    }
-
-    /// <summary>Calls the callback, or the named method (public or not, no arguments) on the target.
-    /// An empty delegate does nothing and returns false.</summary>
-    public bool Execute()
-    {
-        if (mCallback != null)
+        if (_target == null || string.IsNullOrEmpty(_methodName))
         {
-            mCallback();
-            return true;
+            return;
         }
-        if (mTarget == null || string.IsNullOrEmpty(mMethodName))
-        {
-            return false;
-        }
-        MethodInfo method = FindMethod(mTarget.GetType(), mMethodName);
+        MethodInfo method = FindMethod(_target.GetType(), _methodName);
         if (method == null)
         {
-            Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
-            return false;
+            Debug.LogError("EventDelegate: " + _target.GetType().Name + " has no method " + _methodName + "()");
+            return;
         }
         try
         {
-            method.Invoke(method.IsStatic ? null : mTarget, null);
+            method.Invoke(method.IsStatic ? null : _target, null);
         }
         catch (TargetInvocationException e)
         {
             ExceptionDispatchInfo.Capture(e.InnerException).Throw();
         }
-        return true;
     }
 
     static MethodInfo FindMethod(Type type, string name)
@@ -94,20 +63,5 @@ public class EventDelegate
         {
             if (del != null) del.Execute();
         }
-    }
-
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        list.Clear();
-        return Add(list, callback);
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        EventDelegate del = new EventDelegate(callback);
-        list.Add(del);
-        return del;
     }
 }

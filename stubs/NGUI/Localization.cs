@@ -7,11 +7,11 @@ using UnityEngine;
 
 public static class Localization
 {
-    static bool mLoaded;
-    static string[] mLanguages = new string[0];
-    static Dictionary<string, string[]> mTable = new Dictionary<string, string[]>();
-    static Dictionary<string, Dictionary<string, string>> mSets = new Dictionary<string, Dictionary<string, string>>();
-    static string mLanguage;
+    static bool _loaded;
+    static string[] _languages = new string[0];
+    static Dictionary<string, string[]> _table = new Dictionary<string, string[]>();
+    static Dictionary<string, Dictionary<string, string>> _sets = new Dictionary<string, Dictionary<string, string>>();
+    static string _language;
 
     /// <summary>Raised when the language or its dictionary changes (UILocalize listens).</summary>
     public static Action onLocalize;
@@ -19,7 +19,7 @@ public static class Localization
     /// <summary>The languages of the resource's header, in column order.</summary>
     public static string[] knownLanguages
     {
-        get { Load(); return mLanguages; }
+        get { Load(); return _languages; }
     }
 
     /// <summary>The current language (at first the resource's first language); setting it raises onLocalize.</summary>
@@ -28,13 +28,13 @@ public static class Localization
         get
         {
             Load();
-            if (!string.IsNullOrEmpty(mLanguage)) return mLanguage;
-            return mLanguages.Length > 0 ? mLanguages[0] : "English";
+            if (!string.IsNullOrEmpty(_language)) return _language;
+            return _languages.Length > 0 ? _languages[0] : "English";
         }
         set
         {
             Load();
-            mLanguage = value;
+            _language = value;
             Raise();
         }
     }
@@ -43,36 +43,24 @@ public static class Localization
     public static void Set(string language, Dictionary<string, string> dictionary)
     {
         if (string.IsNullOrEmpty(language)) return;
-        mSets[language] = dictionary ?? new Dictionary<string, string>();
-        if (language == mLanguage) Raise();
+        _sets[language] = dictionary ?? new Dictionary<string, string>();
+        if (language == _language) Raise();
     }
 
     /// <summary>The text of key in the current language, else in the first language, else key itself.</summary>
     public static string Get(string key)
     {
-        string value;
-        return TryGet(key, out value) ? value : key;
-    }
-
-    public static bool Exists(string key)
-    {
-        string value;
-        return TryGet(key, out value);
-    }
-
-    static bool TryGet(string key, out string value)
-    {
-        value = null;
-        if (string.IsNullOrEmpty(key)) return false;
+        if (string.IsNullOrEmpty(key)) return key;
         string lang = language;
         Dictionary<string, string> set;
-        if (mSets.TryGetValue(lang, out set) && set.TryGetValue(key, out value)) return true;
+        string value;
+        if (_sets.TryGetValue(lang, out set) && set.TryGetValue(key, out value)) return value;
         string[] row;
-        if (!mTable.TryGetValue(key, out row)) return false;
-        int column = Array.IndexOf(mLanguages, lang);
-        if (column >= 0 && !string.IsNullOrEmpty(row[column])) value = row[column];
-        else if (row.Length > 0 && !string.IsNullOrEmpty(row[0])) value = row[0];
-        return value != null;
+        if (!_table.TryGetValue(key, out row)) return key;
+        int column = Array.IndexOf(_languages, lang);
+        if (column >= 0 && !string.IsNullOrEmpty(row[column])) return row[column];
+        if (row.Length > 0 && !string.IsNullOrEmpty(row[0])) return row[0];
+        return key;
     }
 
     static void Raise()
@@ -82,29 +70,29 @@ public static class Localization
 
     static void Load()
     {
-        if (mLoaded) return;
-        mLoaded = true;
+        if (_loaded) return;
+        _loaded = true;
         TextAsset asset = Resources.Load("Localization") as TextAsset;
         if (asset == null) return;
         ByteReader reader = new ByteReader(asset);
         List<string> header = reader.ReadCSV();
         if (header == null || header.Count < 2) return;
-        mLanguages = new string[header.Count - 1];
+        _languages = new string[header.Count - 1];
         for (int i = 1; i < header.Count; i++)
         {
-            mLanguages[i - 1] = header[i].Trim();
+            _languages[i - 1] = header[i].Trim();
         }
         List<string> fields;
         while ((fields = reader.ReadCSV()) != null)
         {
             string key = fields[0].Trim();
             if (key.Length == 0) continue;
-            string[] row = new string[mLanguages.Length];
+            string[] row = new string[_languages.Length];
             for (int i = 0; i < row.Length && i + 1 < fields.Count; i++)
             {
                 row[i] = fields[i + 1].Replace("\\n", "\n");
             }
-            mTable[key] = row;
+            _table[key] = row;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUITools: helpers to show, hide, layer and create interface objects.
+// Stand-in for NGUITools: helpers to show, hide and layer interface objects.
 using UnityEngine;
 
 public static class NGUITools
@@ -30,37 +30,5 @@ public static class NGUITools
         {
             SetLayer(t.GetChild(i).gameObject, layer);
         }
-    }
-
-    /// <summary>A new empty object under parent, at its origin, on its layer.</summary>
-    public static GameObject AddChild(GameObject parent)
-    {
-        GameObject go = new GameObject("GameObject");
-        if (parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = Vector3.zero;
-            t.localRotation = Quaternion.identity;
-            t.localScale = Vector3.one;
-            go.layer = parent.layer;
-        }
-        return go;
-    }
-
-    /// <summary>A copy of prefab under parent, with the prefab's local position, rotation and scale.</summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab)
-    {
-        GameObject go = (GameObject)Object.Instantiate(prefab);
-        if (go != null && parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = prefab.transform.localPosition;
-            t.localRotation = prefab.transform.localRotation;
-            t.localScale = prefab.transform.localScale;
-            go.layer = parent.layer;
-        }
-        return go;
     }
 }

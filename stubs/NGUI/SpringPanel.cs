@@ -3,11 +3,8 @@ using UnityEngine;
 
 public class SpringPanel : MonoBehaviour
 {
-    public delegate void OnFinished();
-
     public Vector3 target = Vector3.zero;
     public float strength = 10f;
-    public OnFinished onFinished;
 
     void Update()
     {
@@ -26,19 +23,6 @@ public class SpringPanel : MonoBehaviour
         if (arrived)
         {
             enabled = false;
-            if (onFinished != null) onFinished();
         }
-    }
-
-    /// <summary>Starts (adding it when missing) the spring of go towards pos.</summary>
-    public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
-    {
-        SpringPanel sp = go.GetComponent<SpringPanel>();
-        if (sp == null) sp = go.AddComponent<SpringPanel>();
-        sp.target = pos;
-        sp.strength = strength;
-        sp.onFinished = null;
-        sp.enabled = true;
-        return sp;
     }
 }

@@ -6,7 +6,7 @@ public class TweenAlpha : UITweener
     public float from = 1f;
     public float to = 1f;
 
-    float mValue = 1f;
+    float _value = 1f;
 
     /// <summary>The alpha of the UIRect on this object (held here when there is none).</summary>
     public float value
@@ -14,17 +14,17 @@ public class TweenAlpha : UITweener
         get
         {
             UIRect rect = GetComponent<UIRect>();
-            return rect != null ? rect.alpha : mValue;
+            return rect != null ? rect.alpha : _value;
         }
         set
         {
             UIRect rect = GetComponent<UIRect>();
             if (rect != null) rect.alpha = value;
-            else mValue = value;
+            else _value = value;
         }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    protected override void OnUpdate(float factor)
     {
         value = Mathf.Lerp(from, to, factor);
     }

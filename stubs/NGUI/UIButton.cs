@@ -11,24 +11,24 @@ public class UIButton : MonoBehaviour
     public Color defaultColor = Color.white;
     public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
-    [SerializeField] bool mIsEnabled = true;
-    [SerializeField] string mNormalSprite;
-    bool mClicking;
+    [SerializeField] bool _isEnabled = true;
+    [SerializeField] string _normalSprite;
+    bool _clicking;
 
     /// <summary>Whether the button takes clicks (the component must be enabled too).</summary>
     public bool isEnabled
     {
-        get { return enabled && mIsEnabled; }
-        set { mIsEnabled = value; }
+        get { return enabled && _isEnabled; }
+        set { _isEnabled = value; }
     }
 
     /// <summary>The sprite shown when idle; setting it also sets the UISprite on the object.</summary>
     public string normalSprite
     {
-        get { return mNormalSprite; }
+        get { return _normalSprite; }
         set
         {
-            mNormalSprite = value;
+            _normalSprite = value;
             UISprite sprite = GetComponent<UISprite>();
             if (sprite != null && isEnabled)
             {
@@ -46,7 +46,7 @@ public class UIButton : MonoBehaviour
         EngineLoop.RunStarts();
         UIButton previous = current;
         current = this;
-        mClicking = true;
+        _clicking = true;
         try
         {
             EventDelegate.Execute(onClick);
@@ -54,7 +54,7 @@ public class UIButton : MonoBehaviour
         }
         finally
         {
-            mClicking = false;
+            _clicking = false;
             current = previous;
         }
     }
@@ -62,7 +62,7 @@ public class UIButton : MonoBehaviour
     // An "OnClick" message sent by others clicks the button too; during Click it is ours, already handled.
     void OnClick()
     {
-        if (mClicking || !isEnabled) return;
+        if (_clicking || !isEnabled) return;
         UIButton previous = current;
         current = this;
         try

@@ -3,12 +3,9 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-    static Camera mMainCamera;
-
-    /// <summary>The interface camera: the one set here, else Camera.main.</summary>
+    /// <summary>The interface camera: Camera.main here.</summary>
     public static Camera mainCamera
     {
-        get { return mMainCamera != null ? mMainCamera : Camera.main; }
-        set { mMainCamera = value; }
+        get { return Camera.main; }
     }
 }

@@ -3,41 +3,18 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-    public enum Effect { None, Shadow, Outline, Outline8 }
+    public enum Effect { None, Shadow, Outline8 }
 
-    [SerializeField] string mText = "";
-    [SerializeField] int mFontSize = 16;
-    [SerializeField] FontStyle mFontStyle;
-    [SerializeField] Effect mEffectStyle = Effect.None;
-    [SerializeField] Vector2 mEffectDistance = new Vector2(1f, 1f);
+    public int fontSize = 16;
+    public FontStyle fontStyle;
+    public Effect effectStyle = Effect.None;
+    public Vector2 effectDistance = new Vector2(1f, 1f);
+
+    [SerializeField] string _text = "";
 
     public string text
     {
-        get { return mText; }
-        set { mText = value ?? ""; }
-    }
-
-    public int fontSize
-    {
-        get { return mFontSize; }
-        set { mFontSize = value; }
-    }
-
-    public FontStyle fontStyle
-    {
-        get { return mFontStyle; }
-        set { mFontStyle = value; }
-    }
-
-    public Effect effectStyle
-    {
-        get { return mEffectStyle; }
-        set { mEffectStyle = value; }
-    }
-
-    public Vector2 effectDistance
-    {
-        get { return mEffectDistance; }
-        set { mEffectDistance = value; }
+        get { return _text; }
+        set { _text = value ?? ""; }
     }
 }

@@ -3,11 +3,11 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-    [SerializeField] float mValue = 1f;
+    [SerializeField] float _value = 1f;
 
     public float value
     {
-        get { return mValue; }
-        set { mValue = Mathf.Clamp01(value); }
+        get { return _value; }
+        set { _value = Mathf.Clamp01(value); }
     }
 }

@@ -5,8 +5,8 @@ public class UIScrollView : MonoBehaviour
 {
     public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
 
-    bool mHasStart;
-    Vector3 mStart;
+    bool _hasStart;
+    Vector3 _start;
 
     /// <summary>The panel on the same object.</summary>
     public UIPanel panel
@@ -30,15 +30,15 @@ public class UIScrollView : MonoBehaviour
     public void ResetPosition()
     {
         RememberStart();
-        MoveRelative(mStart - transform.localPosition);
+        MoveRelative(_start - transform.localPosition);
     }
 
     void RememberStart()
     {
-        if (!mHasStart)
+        if (!_hasStart)
         {
-            mHasStart = true;
-            mStart = transform.localPosition;
+            _hasStart = true;
+            _start = transform.localPosition;
         }
     }
 }

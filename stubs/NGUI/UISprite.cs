@@ -3,25 +3,14 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-    [SerializeField] UIAtlas mAtlas;
-    [SerializeField] string mSpriteName;
-    [SerializeField] float mFillAmount = 1f;
+    public UIAtlas atlas;
+    public string spriteName;
 
-    public UIAtlas atlas
-    {
-        get { return mAtlas; }
-        set { mAtlas = value; }
-    }
-
-    public string spriteName
-    {
-        get { return mSpriteName; }
-        set { mSpriteName = value; }
-    }
+    [SerializeField] float _fillAmount = 1f;
 
     public float fillAmount
     {
-        get { return mFillAmount; }
-        set { mFillAmount = Mathf.Clamp01(value); }
+        get { return _fillAmount; }
+        set { _fillAmount = Mathf.Clamp01(value); }
     }
 }

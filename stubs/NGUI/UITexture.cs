@@ -3,14 +3,8 @@ using UnityEngine;
 
 public class UITexture : UIWidget
 {
-    [SerializeField] Texture mTexture;
+    public Texture mainTexture;
 
     /// <summary>Keep the texture's width to height ratio.</summary>
     public bool fixedAspect;
-
-    public Texture mainTexture
-    {
-        get { return mTexture; }
-        set { mTexture = value; }
-    }
 }

@@ -5,54 +5,37 @@ public class UIWidget : UIRect
 {
     public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
-    [SerializeField] protected Color mColor = Color.white;
-    [SerializeField] protected Pivot mPivot = Pivot.Center;
-    [SerializeField] protected int mWidth = 100;
-    [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth;
+    public Color color = Color.white;
+    public Pivot pivot = Pivot.Center;
+    public int depth;
 
     /// <summary>Width divided by height, used by SetDimensions when a side is given as 0.</summary>
     public float aspectRatio = 1f;
 
-    public Color color
-    {
-        get { return mColor; }
-        set { mColor = value; }
-    }
+    [SerializeField] int _width = 100;
+    [SerializeField] int _height = 100;
 
     public override float alpha
     {
-        get { return mColor.a; }
-        set { Color c = mColor; c.a = Mathf.Clamp01(value); mColor = c; }
-    }
-
-    public Pivot pivot
-    {
-        get { return mPivot; }
-        set { mPivot = value; }
+        get { return color.a; }
+        set { color.a = Mathf.Clamp01(value); }
     }
 
     public int width
     {
-        get { return mWidth; }
-        set { mWidth = Mathf.Max(0, value); }
+        get { return _width; }
+        set { _width = Mathf.Max(0, value); }
     }
 
     public int height
     {
-        get { return mHeight; }
-        set { mHeight = Mathf.Max(0, value); }
-    }
-
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
+        get { return _height; }
+        set { _height = Mathf.Max(0, value); }
     }
 
     public Vector2 localSize
     {
-        get { return new Vector2(mWidth, mHeight); }
+        get { return new Vector2(_width, _height); }
     }
 
     /// <summary>Where the pivot sits inside the rect: x 0 left to 1 right, y 0 bottom to 1 top.</summary>
@@ -76,15 +59,15 @@ public class UIWidget : UIRect
     {
         width = Mathf.RoundToInt(w);
         height = Mathf.RoundToInt(h);
-        Vector2 po = GetPivotOffset(mPivot);
+        Vector2 po = GetPivotOffset(pivot);
         Vector3 pos = transform.localPosition;
-        pos.x = x + po.x * mWidth;
-        pos.y = y + po.y * mHeight;
+        pos.x = x + po.x * _width;
+        pos.y = y + po.y * _height;
         transform.localPosition = pos;
     }
 
     /// <summary>Asks for a redraw; nothing is drawn here.</summary>
-    public virtual void MarkAsChanged()
+    public void MarkAsChanged()
     {
     }
 

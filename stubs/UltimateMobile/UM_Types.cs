@@ -2,10 +2,8 @@
 // the signed-in player (in SA.GameServices, the namespace the login view imports).
 public enum UM_ConnectionState
 {
-    UNDEFINED,
-    CONNECTING,
-    CONNECTED,
-    DISCONNECTED
+    DISCONNECTED,
+    CONNECTED
 }
 
 /// <summary>A leaderboard by the game's own id, with the per-platform ids.</summary>

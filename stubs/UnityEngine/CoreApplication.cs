@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine's Application, PlayerPrefs, Debug and Random (UnityEngine): data folders from GAME_DATA, language from GAME_LANGUAGE, plain logging.
+// Stand-in for the Unity engine's Application, Debug and Random (UnityEngine): data folders from GAME_DATA, language from GAME_LANGUAGE, plain logging.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -15,19 +13,9 @@ namespace UnityEngine
         ChineseSimplified, ChineseTraditional, Unknown,
     }
 
-    public enum RuntimePlatform
-    {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-    }
-
     public static class Application
     {
         private static string _dataFolder;
-        private static SystemLanguage? _language;
 
         // Set by Quit (or EngineLoop.SendApplicationQuit); the host ends when it sees it.
         public static bool quitRequested { get; private set; }
@@ -60,54 +48,15 @@ namespace UnityEngine
             get { return Folder(Path.Combine(DataFolder, "cache")); }
         }
 
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
-        // GAME_LANGUAGE names one (e.g. "German"), else English; the host may set it.
+        // GAME_LANGUAGE names one (e.g. "German"), else English.
         public static SystemLanguage systemLanguage
         {
             get
             {
-                if (_language.HasValue)
-                {
-                    return _language.Value;
-                }
                 string name = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
                 return Enum.TryParse(name, true, out SystemLanguage lang) ? lang : SystemLanguage.English;
             }
-            set { _language = value; }
         }
-
-        public static RuntimePlatform platform
-        {
-            get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         public static void Quit()
         {
@@ -117,7 +66,6 @@ namespace UnityEngine
             }
             quitRequested = true;
             EngineLoop.Broadcast("OnApplicationQuit", null);
-            PlayerPrefs.Save();
         }
 
         public static void OpenURL(string url)
@@ -137,110 +85,13 @@ namespace UnityEngine
             quitRequested = false;
             lastOpenedURL = null;
             _dataFolder = null;
-            _language = null;
-        }
-    }
-
-    // Kept in playerprefs.json in the data folder; written on Save and on quit.
-    public static class PlayerPrefs
-    {
-        private static Dictionary<string, string> _values;
-
-        private static string FilePath
-        {
-            get { return Path.Combine(Application.DataFolder, "playerprefs.json"); }
-        }
-
-        private static Dictionary<string, string> Values
-        {
-            get
-            {
-                if (_values == null)
-                {
-                    _values = File.Exists(FilePath)
-                        ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
-                        : new Dictionary<string, string>();
-                }
-                return _values;
-            }
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value ?? "";
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Values.TryGetValue(key, out string v) ? v : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out string v) && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int i) ? i : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        }
-
-        public static void Save()
-        {
-            if (_values != null)
-            {
-                File.WriteAllText(FilePath, JsonSerializer.Serialize(_values));
-            }
-        }
-
-        // Forgets what is in memory; the next use reads the file of the (possibly new) data folder.
-        internal static void Reset()
-        {
-            _values = null;
         }
     }
 
     // Messages go to standard error, so that standard output stays the host's.
     public static class Debug
     {
-        public static bool logEnabled = true;
-
-        public static bool isDebugBuild
-        {
-            get { return false; }
-        }
-
         public static void Log(object message)
-        {
-            Write("", message);
-        }
-
-        public static void Log(object message, Object context)
         {
             Write("", message);
         }
@@ -250,17 +101,7 @@ namespace UnityEngine
             Write("Warning: ", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning: ", message);
-        }
-
         public static void LogError(object message)
-        {
-            Write("Error: ", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write("Error: ", message);
         }
@@ -270,17 +111,9 @@ namespace UnityEngine
             Write("Exception: ", exception);
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            Write("Exception: ", exception);
-        }
-
         private static void Write(string kind, object message)
         {
-            if (logEnabled)
-            {
-                Console.Error.WriteLine(kind + (message ?? "Null"));
-            }
+            Console.Error.WriteLine(kind + (message ?? "Null"));
         }
     }
 
@@ -311,11 +144,6 @@ namespace UnityEngine
         public static float Range(float min, float max)
         {
             return min + (float)_random.NextDouble() * (max - min);
-        }
-
-        public static float value
-        {
-            get { return (float)_random.NextDouble(); }
         }
 
         public static Vector2 insideUnitCircle

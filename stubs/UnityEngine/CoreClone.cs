@@ -13,7 +13,7 @@ namespace UnityEngine
         private static readonly Assembly EngineAssembly = typeof(Object).Assembly;
         private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original)
             {
@@ -42,30 +42,9 @@ namespace UnityEngine
                 }
             }
 
-            Transform t = root._transform;
-            Transform s = source._transform;
-            if (parent != null)
-            {
-                t.SetParent(parent, false);
-                if (worldSpace)
-                {
-                    t.position = s.position;
-                    t.rotation = s.rotation;
-                }
-            }
-            else
-            {
-                t.localPosition = s.position;
-                t.localRotation = s.rotation;
-            }
-            if (position.HasValue)
-            {
-                t.position = position.Value;
-            }
-            if (rotation.HasValue)
-            {
-                t.rotation = rotation.Value;
-            }
+            // A root copy: the original's place in the world, or the one given.
+            root._transform.localPosition = position ?? source._transform.position;
+            root._transform.localRotation = rotation ?? source._transform.rotation;
             // Scripts wake only now that every field is in place.
             root.SetActive(source._activeSelf);
             return (Object)map[original];

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour and Camera.main (UnityEngine): what scripts see of their object, coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -8,7 +7,6 @@ namespace UnityEngine
     public partial class Component : Object
     {
         internal GameObject _gameObject;
-        internal long _order;
 
         public GameObject gameObject
         {
@@ -37,17 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public Renderer renderer
         {
             get { return GetComponent<Renderer>(); }
@@ -63,24 +50,9 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
         }
 
         public T GetComponentInChildren<T>()
@@ -93,11 +65,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentInChildren(type, includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>(false);
@@ -108,11 +75,6 @@ namespace UnityEngine
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>();
@@ -121,26 +83,6 @@ namespace UnityEngine
         public void SendMessage(string methodName)
         {
             _gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            _gameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.BroadcastMessage(methodName, parameter, options);
         }
     }
 
@@ -202,11 +144,6 @@ namespace UnityEngine
             EngineLoop.StopCoroutines(this, c => ReferenceEquals(c._routine, routine));
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineLoop.StopCoroutines(this, c => ReferenceEquals(c, routine));
-        }
-
         public void StopCoroutine(string methodName)
         {
             EngineLoop.StopCoroutines(this, c => c._methodName == methodName);
@@ -215,11 +152,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             EngineLoop.StopCoroutines(this, c => true);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

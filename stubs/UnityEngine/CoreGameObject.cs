@@ -6,11 +6,6 @@ namespace UnityEngine
 {
     public enum PrimitiveType
     {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
         Quad = 5,
     }
 
@@ -26,7 +21,6 @@ namespace UnityEngine
         internal readonly Transform _transform;
         internal bool _activeSelf = true;
         internal bool _inHierarchy;       // the activation state the components were last told about
-        internal bool _isPrefab;          // a clone source kept outside the scene (see EngineLoop.MarkAsPrefab)
         private string _tag = "Untagged";
 
         public int layer;
@@ -43,14 +37,6 @@ namespace UnityEngine
             _components.Add(_transform);
             EngineLoop.Register(this);
             _inHierarchy = true;
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         public Transform transform
@@ -88,21 +74,7 @@ namespace UnityEngine
                     return false;
                 }
                 Transform p = _transform._parent;
-                return p == null ? !_isPrefab : p._gameObject.activeInHierarchy;
-            }
-        }
-
-        // Active through the parent chain, ignoring whether the root is a prefab kept out of the scene.
-        internal bool ActiveIgnoringPrefab
-        {
-            get
-            {
-                if (!_activeSelf)
-                {
-                    return false;
-                }
-                Transform p = _transform._parent;
-                return p == null || p._gameObject.ActiveIgnoringPrefab;
+                return p == null || p._gameObject.activeInHierarchy;
             }
         }
 
@@ -138,12 +110,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (req.m_Type0 != componentType && GetComponent(req.m_Type0) == null)
                 {
-                    if (t != null && t != componentType && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
@@ -179,29 +148,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             Collect(this, typeof(T), false, true, false, result);
-            return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            Collect(this, type, false, true, false, result);
             return result.ToArray();
         }
 
@@ -234,13 +184,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> result = new List<Component>();
-            Collect(this, type, true, includeInactive, false, result);
-            return result.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             return (T)(object)GetComponentInParent(typeof(T));
@@ -250,7 +193,7 @@ namespace UnityEngine
         {
             for (Transform t = _transform; t != null; t = t._parent)
             {
-                if (t._gameObject.ActiveIgnoringPrefab)
+                if (t._gameObject.activeInHierarchy)
                 {
                     Component c = t._gameObject.GetComponent(type);
                     if (c != null)
@@ -269,7 +212,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (includeInactive || go.ActiveIgnoringPrefab)
+            if (includeInactive || go.activeInHierarchy)
             {
                 foreach (Component c in go._components)
                 {
@@ -321,19 +264,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (Component c in GetComponentsInChildren<Transform>())
-            {
-                received |= EngineLoop.Deliver(c.gameObject, methodName, parameter);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver on " + name + "!");
-            }
-        }
-
         // An active object by name, or by path ("a/b/c"; a leading "/" starts at a root).
         public static GameObject Find(string name)
         {
@@ -366,36 +296,11 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.LiveGameObjects())
-            {
-                if (go._tag == tag && go.activeInHierarchy)
-                {
-                    result.Add(go);
-                }
-            }
-            return result.ToArray();
-        }
-
         // A mesh object with a filter, a renderer and a collider; the quad is 1x1 facing -Z.
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject go = new GameObject(type.ToString());
-            MeshFilter filter = go.AddComponent<MeshFilter>();
-            Mesh mesh = new Mesh();
+            Mesh mesh = go.AddComponent<MeshFilter>().mesh;
             mesh.name = type.ToString();
             if (type == PrimitiveType.Quad)
             {
@@ -404,7 +309,6 @@ namespace UnityEngine
                 mesh.normals = new[] { -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward };
                 mesh.triangles = new[] { 0, 3, 1, 3, 0, 2 };
             }
-            filter.mesh = mesh;
             go.AddComponent<MeshRenderer>();
             go.AddComponent<MeshCollider>();
             return go;

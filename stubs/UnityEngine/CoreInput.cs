@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input, KeyCode and Touch (UnityEngine): keys, mouse buttons, axes and touches set by the host for one frame.
+// Stand-in for the Unity engine's Input, KeyCode and Touch (UnityEngine): keys (mouse buttons among them) and touches set by the host for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -42,16 +42,14 @@ namespace UnityEngine
         Moved = 1,
         Stationary = 2,
         Ended = 3,
-        Canceled = 4,
     }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
+        // The host gives no movement since the last frame.
+        public Vector2 deltaPosition { get; }
         public TouchPhase phase { get; set; }
     }
 
@@ -60,7 +58,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         private static Touch[] _touches = new Touch[0];
 
         public static bool GetKey(KeyCode key)
@@ -93,12 +90,15 @@ namespace UnityEngine
             return GetKeyUp(KeyCode.Mouse0 + button);
         }
 
-        // Kept until the host moves it.
-        public static Vector3 mousePosition { get; set; }
+        // The host moves no pointer and no axis (such as the scroll wheel), so they stay at rest.
+        public static Vector3 mousePosition
+        {
+            get { return Vector3.zero; }
+        }
 
         public static float GetAxis(string axisName)
         {
-            return _axes.TryGetValue(axisName, out float v) ? v : 0f;
+            return 0f;
         }
 
         public static int touchCount
@@ -109,11 +109,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index)
         {
             return _touches[index];
-        }
-
-        public static Touch[] touches
-        {
-            get { return (Touch[])_touches.Clone(); }
         }
 
         // --- set by the host for the next frame; cleared after EngineLoop.Step ---
@@ -136,26 +131,6 @@ namespace UnityEngine
             _up.Add(key);
         }
 
-        public static void SetMouseButtonDown(int button)
-        {
-            SetKeyDown(KeyCode.Mouse0 + button);
-        }
-
-        public static void SetMouseButton(int button)
-        {
-            SetKey(KeyCode.Mouse0 + button);
-        }
-
-        public static void SetMouseButtonUp(int button)
-        {
-            SetKeyUp(KeyCode.Mouse0 + button);
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            _axes[axisName] = value;
-        }
-
         public static void SetTouches(params Touch[] touches)
         {
             _touches = touches == null ? new Touch[0] : (Touch[])touches.Clone();
@@ -166,14 +141,7 @@ namespace UnityEngine
             _held.Clear();
             _down.Clear();
             _up.Clear();
-            _axes.Clear();
             _touches = new Touch[0];
-        }
-
-        internal static void Reset()
-        {
-            EndFrame();
-            mousePosition = Vector3.zero;
         }
     }
 }

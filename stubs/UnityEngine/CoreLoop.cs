@@ -12,7 +12,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
-        private static long _order;
         private static bool _beforeEndOfFrame;
 
         // Every exception thrown by a script during a message or coroutine (also written to the log).
@@ -69,10 +68,8 @@ namespace UnityEngine
             Errors.Clear();
             _beforeEndOfFrame = false;
             Time.Reset();
-            Input.Reset();
-            Screen.Reset();
+            Input.EndFrame();
             Application.Reset();
-            PlayerPrefs.Reset();
             Resources.UnloadUnusedAssets();
         }
 
@@ -81,23 +78,10 @@ namespace UnityEngine
             Broadcast("OnApplicationFocus", hasFocus);
         }
 
-        public static void SendApplicationPause(bool paused)
-        {
-            Broadcast("OnApplicationPause", paused);
-        }
-
-        // As Application.Quit: OnApplicationQuit once to all scripts, PlayerPrefs saved.
+        // As Application.Quit: OnApplicationQuit once to all scripts.
         public static void SendApplicationQuit()
         {
             Application.Quit();
-        }
-
-        // Keeps the object and its children out of the scene (as a prefab asset is): no messages,
-        // activeInHierarchy false, but Instantiate makes live copies of it.
-        public static void MarkAsPrefab(GameObject go)
-        {
-            go._isPrefab = true;
-            RefreshActive(go);
         }
 
         public static GameObject[] GetRootObjects()
@@ -117,7 +101,6 @@ namespace UnityEngine
 
         internal static void Register(Component c)
         {
-            c._order = ++_order;
             if (c is MonoBehaviour mb)
             {
                 _behaviours.Add(mb);

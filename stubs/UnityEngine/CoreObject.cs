@@ -28,11 +28,6 @@ namespace UnityEngine
             _name = value ?? "";
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         public override string ToString()
         {
             return (this ? name : "null") + " (" + GetType().FullName + ")";
@@ -97,49 +92,14 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
-        }
-
-        // There is only one scene, so nothing is unloaded anyway.
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, false, null, null);
+            return (T)Cloner.Clone(original, null, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, position, rotation);
+            return (T)Cloner.Clone(original, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object

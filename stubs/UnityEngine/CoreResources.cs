@@ -10,15 +10,6 @@ namespace UnityEngine
     {
         private readonly byte[] _bytes;
 
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            _bytes = Encoding.UTF8.GetBytes(text ?? "");
-        }
-
         internal TextAsset(byte[] bytes)
         {
             _bytes = bytes;
@@ -51,22 +42,15 @@ namespace UnityEngine
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg" };
         private static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
 
-        // The folder searched: Resources beside the running program; the host may set another.
-        public static string Folder { get; set; }
-
+        // The folder searched: Resources beside the running program.
         private static string Root
         {
-            get { return Folder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
 
         public static Object Load(string path)
         {
             return Load(path, typeof(Object));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
         }
 
         // The first file named path.* that gives an asset of the type: text files a TextAsset,

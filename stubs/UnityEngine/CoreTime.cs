@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Time, Screen and SystemInfo (UnityEngine): frame time from the host's steps, a fixed screen, plain machine facts.
+// Stand-in for the Unity engine's Time, Screen and SystemInfo (UnityEngine): frame time from the host's steps, a fixed 1280x720 screen, plain machine facts.
 using System;
 using System.Runtime.InteropServices;
 
@@ -7,87 +7,53 @@ namespace UnityEngine
     public static class Time
     {
         internal static double _time;
-        private static double _unscaledTime;
 
         public static float deltaTime { get; private set; }
 
-        public static float unscaledDeltaTime { get; private set; }
-
-        public static float time
+        // Nothing scales time, so this is deltaTime.
+        public static float unscaledDeltaTime
         {
-            get { return (float)_time; }
+            get { return deltaTime; }
         }
-
-        public static float unscaledTime
-        {
-            get { return (float)_unscaledTime; }
-        }
-
-        // The sum of the host's steps, so that waits measured with it are reproducible.
-        public static float realtimeSinceStartup
-        {
-            get { return (float)_unscaledTime; }
-        }
-
-        public static float timeScale { get; set; } = 1f;
 
         public static int frameCount { get; private set; }
-
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
-            deltaTime = step * timeScale;
-            _time += deltaTime;
-            _unscaledTime += step;
+            deltaTime = step;
+            _time += step;
         }
 
         internal static void Reset()
         {
             _time = 0;
-            _unscaledTime = 0;
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
-            timeScale = 1f;
             frameCount = 0;
         }
     }
 
-    // A fixed landscape screen; the host may change it with SetResolution.
+    // A fixed landscape screen.
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-
-        public static int height { get; private set; } = 720;
-
-        public static float dpi { get; set; } = 160f;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
+        public static int width
         {
-            Screen.width = width;
-            Screen.height = height;
+            get { return 1280; }
         }
 
-        internal static void Reset()
+        public static int height
         {
-            SetResolution(1280, 720, true);
+            get { return 720; }
         }
     }
 
     public enum DeviceType
     {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
         Desktop = 3,
     }
 
     public enum NPOTSupport
     {
-        None = 0,
-        Restricted = 1,
         Full = 2,
     }
 

@@ -1,23 +1,13 @@
 // Stand-in for the Unity engine's Transform (UnityEngine): parent and children, local values and the world values derived through the parent chain.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World = 0,
-        Self = 1,
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
-        private Vector3 _localPosition = Vector3.zero;
-        private Quaternion _localRotation = Quaternion.identity;
-        private Vector3 _localScale = Vector3.one;
 
         internal Transform()
         {
@@ -27,11 +17,6 @@ namespace UnityEngine
         {
             get { return _parent; }
             set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get { return _parent == null ? this : _parent.root; }
         }
 
         public int childCount
@@ -49,30 +34,6 @@ namespace UnityEngine
             return _children.ToArray().GetEnumerator();
         }
 
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent._children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Insert(Math.Max(0, Math.Min(index, _parent._children.Count)), this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public bool IsChildOf(Transform parent)
         {
             for (Transform t = this; t != null; t = t._parent)
@@ -83,11 +44,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         // With worldPositionStays the object keeps its place, turn and size in the world.
@@ -119,7 +75,7 @@ namespace UnityEngine
                 rotation = worldRotation;
                 position = worldPosition;
                 Vector3 parentScale = parent == null ? Vector3.one : parent.lossyScale;
-                _localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+                localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
             }
             EngineLoop.RefreshActive(_gameObject);
         }
@@ -130,14 +86,6 @@ namespace UnityEngine
             {
                 _parent._children.Remove(this);
                 _parent = null;
-            }
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray())
-            {
-                child.SetParent(null, true);
             }
         }
 
@@ -165,140 +113,55 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string name)
-        {
-            return Find(name);
-        }
+        public Vector3 localPosition { get; set; } = Vector3.zero;
 
-        public Vector3 localPosition
-        {
-            get { return _localPosition; }
-            set { _localPosition = value; }
-        }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Quaternion localRotation
-        {
-            get { return _localRotation; }
-            set { _localRotation = value; }
-        }
-
-        public Vector3 localScale
-        {
-            get { return _localScale; }
-            set { _localScale = value; }
-        }
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 position
         {
-            get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+            get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
+            set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
         public Vector3 lossyScale
         {
-            get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
+            get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
         }
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
+            Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, point);
             return _parent == null ? p : _parent.TransformPoint(p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = _parent == null ? point : _parent.InverseTransformPoint(point);
-            p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
-            return new Vector3(Divide(p.x, _localScale.x), Divide(p.y, _localScale.y), Divide(p.z, _localScale.z));
+            p = Quaternion.Inverse(localRotation) * (p - localPosition);
+            return new Vector3(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
+        // Turns about the object's own axes.
+        public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            return rotation * direction;
+            localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                _localRotation = _localRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
+        // Turns the object's forward axis to the point, its up axis towards the world's.
         public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 direction = worldPosition - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction, worldUp);
+                rotation = Quaternion.LookRotation(direction, Vector3.up);
             }
         }
 

@@ -2,13 +2,12 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private static int _pending;
@@ -60,34 +59,10 @@ namespace UnityEngine
             get { return _isDone ? _bytes : new byte[0]; }
         }
 
-        public string text
-        {
-            get
-            {
-                byte[] b = bytes;
-                int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-            }
-        }
-
         // A clip named after the file; nothing is decoded.
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             return new AudioClip(Path.GetFileNameWithoutExtension(url));
-        }
-
-        public AudioClip GetAudioClip(bool threeD, bool stream)
-        {
-            return GetAudioClip(threeD, stream, AudioType.UNKNOWN);
-        }
-
-        public AudioClip GetAudioClip(bool threeD)
-        {
-            return GetAudioClip(threeD, false, AudioType.UNKNOWN);
-        }
-
-        public void Dispose()
-        {
         }
 
         private async Task Download(string address)

@@ -9,12 +9,11 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
-        /// <summary>The screen's size in pixels (1280x720 when the screen reports none).</summary>
-        public int pixelWidth => Screen.width > 0 ? Screen.width : 1280;
-        public int pixelHeight => Screen.height > 0 ? Screen.height : 720;
+        /// <summary>The screen's size in pixels.</summary>
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
 
         // Half the view's width and height at distance 1 (perspective) or in world units (orthographic).

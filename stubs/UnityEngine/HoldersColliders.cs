@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled = true;
     }
 
     public class BoxCollider : Collider
@@ -14,6 +13,5 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh;
     }
 }

@@ -1,31 +1,20 @@
-// Stand-in for the Unity engine's immediate-mode GUI (UnityEngine): GUI, GUISkin, GUIStyle, TextAnchor and FontStyle hold the settings made and the last label drawn.
+// Stand-in for the Unity engine's immediate-mode GUI (UnityEngine): GUI, GUISkin, GUIStyle, TextAnchor and FontStyle hold the settings made; nothing is drawn.
 namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
         UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight,
     }
 
     public enum FontStyle
     {
         Normal,
-        Bold,
         Italic,
-        BoldAndItalic,
     }
 
     public class GUIStyle
     {
         public int fontSize;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
     }
 
@@ -40,14 +29,8 @@ namespace UnityEngine
         public static GUISkin skin = new GUISkin();
         public static Color contentColor = Color.white;
 
-        /// <summary>The text and place of the last label drawn.</summary>
-        public static string lastLabel { get; private set; }
-        public static Rect lastLabelRect { get; private set; }
-
         public static void Label(Rect position, string text)
         {
-            lastLabel = text;
-            lastLabelRect = position;
         }
     }
 }

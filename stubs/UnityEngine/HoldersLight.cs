@@ -5,14 +5,12 @@ namespace UnityEngine
     {
         None,
         Hard,
-        Soft,
     }
 
     public class Light : Behaviour
     {
         public LightShadows shadows = LightShadows.None;
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public static class RenderSettings

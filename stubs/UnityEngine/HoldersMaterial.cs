@@ -6,15 +6,12 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
     public enum FilterMode
     {
-        Point,
         Bilinear,
         Trilinear,
     }
@@ -109,21 +106,18 @@ namespace UnityEngine
     {
         private Color32[] _pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        public Texture2D(int width, int height)
         {
-        }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height, format, mipChain, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear)
-        {
-            this.format = format;
             SetSize(width, height);
         }
 
-        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height)
+        {
+        }
 
         private void SetSize(int w, int h)
         {

@@ -36,7 +36,7 @@ namespace UnityEngine
             set { _tangents = value ?? new Vector4[0]; }
         }
 
-        /// <summary>Three vertex indices per triangle; setting them recomputes the bounds.</summary>
+        /// <summary>Three vertex indices per triangle.</summary>
         public int[] triangles
         {
             get { return _triangles; }
@@ -53,7 +53,6 @@ namespace UnityEngine
                     }
                 }
                 _triangles = t;
-                RecalculateBounds();
             }
         }
 
@@ -67,19 +66,6 @@ namespace UnityEngine
             _tangents = new Vector4[0];
             _triangles = new int[0];
             bounds = new Bounds();
-        }
-
-        public void RecalculateBounds()
-        {
-            if (_vertices.Length == 0)
-            {
-                bounds = new Bounds();
-                return;
-            }
-            Bounds b = new Bounds(_vertices[0], Vector3.zero);
-            foreach (Vector3 v in _vertices)
-                b.Encapsulate(v);
-            bounds = b;
         }
 
         internal Mesh Copy()
@@ -102,13 +88,6 @@ namespace UnityEngine
         [SerializeField] internal Mesh _sharedMesh;
         internal Mesh _ownMesh;
 
-        /// <summary>The mesh as assigned, possibly shared with other filters.</summary>
-        public Mesh sharedMesh
-        {
-            get { return _sharedMesh; }
-            set { _sharedMesh = value; }
-        }
-
         /// <summary>
         /// This filter's own mesh: on first read a shared mesh is copied (or an empty one made), so
         /// changes stay with this filter.
@@ -124,7 +103,6 @@ namespace UnityEngine
                 }
                 return _ownMesh;
             }
-            set { _sharedMesh = _ownMesh = value; }
         }
     }
 
@@ -134,13 +112,6 @@ namespace UnityEngine
         public bool castShadows = true;
         [SerializeField] internal Material _sharedMaterial;
         internal Material _ownMaterial;
-
-        /// <summary>The material as assigned, possibly shared with other renderers.</summary>
-        public Material sharedMaterial
-        {
-            get { return _sharedMaterial; }
-            set { _sharedMaterial = value; }
-        }
 
         /// <summary>
         /// This renderer's own material: on first read a shared material is copied, so changes stay

@@ -10,10 +10,6 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time;
@@ -25,27 +21,14 @@ namespace UnityEngine
 
     public class AnimationCurve
     {
-        private List<Keyframe> _keys = new List<Keyframe>();
+        private readonly List<Keyframe> _keys;
 
+        /// <summary>A curve through the keys, taken in order of time.</summary>
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
+            _keys = new List<Keyframe>(keys);
+            _keys.Sort((a, b) => a.time.CompareTo(b.time));
         }
-
-        /// <summary>The keys sorted by time.</summary>
-        public Keyframe[] keys
-        {
-            get { return _keys.ToArray(); }
-            set
-            {
-                _keys = new List<Keyframe>(value ?? new Keyframe[0]);
-                _keys.Sort((a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
-        public int length => _keys.Count;
-
-        public Keyframe this[int index] => _keys[index];
 
         /// <summary>
         /// Value at time: clamped to the first and last key outside them; between two keys the
@@ -76,23 +59,11 @@ namespace UnityEngine
                 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
         }
 
-        public int AddKey(float time, float value)
-        {
-            keys = new List<Keyframe>(_keys) { new Keyframe(time, value) }.ToArray();
-            return _keys.FindIndex(k => k.time == time);
-        }
-
         /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        /// <summary>An S-curve with flat ends from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

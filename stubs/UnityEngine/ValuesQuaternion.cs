@@ -28,43 +28,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        /// <summary>Angles in degrees (0..360) that Euler turns back into this rotation.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float r02 = 2f * (x * z + w * y);
-                float r12 = 2f * (y * z - w * x);
-                float r22 = 1f - 2f * (x * x + y * y);
-                float r10 = 2f * (x * y + w * z);
-                float r11 = 1f - 2f * (x * x + z * z);
-                float ax, ay, az;
-                if (Math.Abs(r12) < 0.99999f)
-                {
-                    ax = (float)Math.Asin(-r12);
-                    ay = (float)Math.Atan2(r02, r22);
-                    az = (float)Math.Atan2(r10, r11);
-                }
-                else
-                {
-                    // Looking straight up or down: the y and z turns share one axis, so z is 0.
-                    float r20 = 2f * (x * z - w * y);
-                    float r00 = 1f - 2f * (y * y + z * z);
-                    ax = r12 < 0f ? (float)Math.PI / 2f : -(float)Math.PI / 2f;
-                    ay = (float)Math.Atan2(-r20, r00);
-                    az = 0f;
-                }
-                return new Vector3(Wrap360(ax * Mathf.Rad2Deg), Wrap360(ay * Mathf.Rad2Deg), Wrap360(az * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-
-        private static float Wrap360(float angle)
-        {
-            angle %= 360f;
-            return angle < 0f ? angle + 360f : angle + 0f;
-        }
-
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
@@ -72,8 +35,6 @@ namespace UnityEngine
             float s = (float)Math.Sin(half);
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -121,13 +82,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        /// <summary>Angle in degrees between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
-
         public Quaternion normalized
         {
             get
@@ -136,8 +90,6 @@ namespace UnityEngine
                 return m < 1e-6f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
             }
         }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {

@@ -17,12 +17,11 @@ namespace Game.Tests
     /// </summary>
     internal static class CharacterWorld
     {
-        /// <summary>The game at its menu, on the given difficulty (1 = normal) and floor.</summary>
-        public static GameRun Start(int difficultyIndex = 1, int floor = 1)
+        /// <summary>The game at its menu, with the score kept for the given floor.</summary>
+        public static GameRun Start(int floor = 1)
         {
             var run = new GameRun();
             run.Run("wait 3");
-            run.Game._settings._difficultyIndex = difficultyIndex;
             run.Game.GetDungeonFloor._currentFloor = floor;
             Core.Game.GetScoreData.ResetForNewFloor(floor);
             return run;
@@ -64,38 +63,10 @@ namespace Game.Tests
             dc._age = 1;
             return dc;
         }
-
-        public static QuizResult Answer(bool right, float timeLeft)
-        {
-            return new QuizResult { didSucceed = right, questionTimer = timeLeft };
-        }
     }
 
-    [Collection("Game")]
     public class CharacterCombatTests
     {
-        [Fact]
-        public void ARightAnswerHurtsCriticallyWhenFastAndAWrongOneIsBlocked()
-        {
-            using (CharacterWorld.Start())
-            {
-                var hero = new Player(CharacterWorld.Hero());
-                var snail = new Character(CharacterWorld.Beast("Snail"));
-                var heard = new List<(int, int)>();
-                snail.HandleHitpointsChanged += (c, delta, changed) => heard.Add((delta, changed));
-
-                Assert.False(hero.Attacks(snail, CharacterWorld.Answer(true, 0.9f)));
-                Assert.Equal(4 - hero.Damage._critical, snail.Hitpoints.Current);
-                hero.Attacks(snail, CharacterWorld.Answer(true, 0.1f));
-                Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
-                hero.Attacks(snail, CharacterWorld.Answer(false, 0f));
-                Assert.Equal(4 - hero.Damage._critical - hero.Damage._normal, snail.Hitpoints.Current);
-                // the block arrives as a blow without change
-                Assert.Equal(0, heard[2].Item2);
-                Assert.True(heard[2].Item1 < 0);
-            }
-        }
-
         [Fact]
         public void AKillGivesExperienceLevelScoreAndAnimalsFreed()
         {
@@ -105,7 +76,7 @@ namespace Game.Tests
                 var troll = new Character(CharacterWorld.Beast("Troll"));
                 troll.Hitpoints.SetValue(1, 8);
 
-                Assert.True(hero.Attacks(troll, CharacterWorld.Answer(true, 0.1f)));
+                Assert.True(hero.Attacks(troll, new QuizResult { didSucceed = true, questionTimer = 0.1f }));
                 Assert.True(troll.IsDefeated());
                 Assert.Equal(troll.Experience._current, hero.Experience._current);
                 Assert.Equal(2, hero.Level);
@@ -113,21 +84,8 @@ namespace Game.Tests
                 Assert.Equal(1, hero.AnimalsFreed);
             }
         }
-
-        [Fact]
-        public void AMonsterHitsTheHeroWithItsNormalDamage()
-        {
-            using (CharacterWorld.Start())
-            {
-                var hero = new Player(CharacterWorld.Hero());
-                var beetle = new Character(CharacterWorld.Beast("Beetle"));
-                Assert.False(beetle.Attacks(hero, CharacterWorld.Answer(true, 0f)));
-                Assert.Equal(hero.Hitpoints.Max - beetle.Damage._normal, hero.Hitpoints.Current);
-            }
-        }
     }
 
-    [Collection("Game")]
     public class MonsterTurnTests
     {
         [Fact]

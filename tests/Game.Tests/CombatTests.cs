@@ -44,6 +44,7 @@ namespace Game.Tests
                     run.Run("click " + Wrong().name, "wait 3");
                     Assert.Equal(2, maki._character.Hitpoints.Current);
                 }
+                Assert.Equal(hp - maki._character.Damage._normal, Hero.Hitpoints.Current);
 
                 // Right and fast: a critical hit (2) kills it.
                 Engage(run, maki);
@@ -317,18 +318,11 @@ namespace Game.Tests
         private static GameRun Start(int harder = 0)
         {
             GameRun run = new GameRun();
-            run.Run("wait 3", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnTutorialSelected", "key Escape", "key Escape",
-                "click OnMenuNewGame", "wait 1", "click *", "wait 1", "click [TPC:Languages", "wait 1", "click [TPC:German", "wait 1", "click [DGP:animals", "wait 2");
-            for (int i = 0; i < harder; i++)
-            {
-                run.Run("click OnChangeDifficultyInc");
-            }
-            run.Run("click OnPlayPressed", "wait 3");
-            Assert.Same(run.Game._gameStates.Explore, run.State);
+            PackageTests.Play(run, new[] { "click [TPC:Languages", "wait 1", "click [TPC:German", "wait 1", "click [DGP:animals", "wait 2" }, harder);
             return run;
         }
 
-        private static Player Hero
+        internal static Player Hero
         {
             get { return (Player)DungeonFloor.GetInstance.GetLocalPlayer._character; }
         }
@@ -352,7 +346,7 @@ namespace Game.Tests
             }
             if (nearest == null)
             {
-                nearest = floor.CreateCharacterInRandomRoom(MasterPool.CharacterTemplatePool.GetBestiaryByType(name)[0]);
+                nearest = floor.CreateCharacterInRandomRoom(CharacterWorld.Beast(name));
                 run.Run("wait 0.5");
             }
             return nearest;
@@ -413,7 +407,6 @@ namespace Game.Tests
             Dictionary<int2, int2> previous = new Dictionary<int2, int2> { { start, start } };
             Queue<int2> queue = new Queue<int2>();
             queue.Enqueue(start);
-            string[] names = { "up", "right", "down", "left" };
             while (queue.Count > 0)
             {
                 int2 position = queue.Dequeue();
@@ -431,7 +424,7 @@ namespace Game.Tests
                         {
                             next = previous[next];
                         }
-                        return names[Array.IndexOf(int2.Directions, next - start)];
+                        return ExploreTests.Toward(start, next);
                     }
                     // Monsters on the way are fought; chests are gone round.
                     if (!floor.HasItemsAtPosition(next))
@@ -444,7 +437,7 @@ namespace Game.Tests
         }
 
         /// <summary>The answer button whose card is the question's.</summary>
-        private static GuiQuizButton Right()
+        internal static GuiQuizButton Right()
         {
             GuiOneOfFourQuiz quiz = Quiz;
             return Array.Find(quiz._answerButtons, b => b.gameObject.activeSelf && MasterManager.Quiz.GetCard(b._cardIndex).FlippedFront.Text == quiz._questionButton._media.Text);
@@ -463,7 +456,7 @@ namespace Game.Tests
         }
 
         /// <summary>The hero gets these upgrades as a chest would give them.</summary>
-        private static void Give(GameRun run, params string[] upgrades)
+        internal static void Give(GameRun run, params string[] upgrades)
         {
             Hero.Geniuspoints.SetValue(Hero.Geniuspoints.Current, 5);
             foreach (string upgrade in upgrades)
@@ -480,7 +473,7 @@ namespace Game.Tests
             DungeonFloor floor = run.Game.GetDungeonFloor;
             if (floor.GetBeasts.Count < 2)
             {
-                floor.CreateCharacterInRandomRoom(MasterPool.CharacterTemplatePool.GetBestiaryByType("Beetle")[0]);
+                floor.CreateCharacterInRandomRoom(CharacterWorld.Beast("Beetle"));
             }
             List<DungeonCharacter> beasts = new List<DungeonCharacter>(floor.GetBeasts);
             List<DungeonCharacter> placed = new List<DungeonCharacter>();
@@ -497,7 +490,7 @@ namespace Game.Tests
                 {
                     int2 cell = hero + direction;
                     DungeonCharacter beast = beasts.Find(b => !placed.Contains(b) && !b.IsOnNeighbourFieldTo(floor.GetLocalPlayer));
-                    if (beast != null && floor.IsFloorPathAt(cell) && !floor.HasCharacterAtPosition(cell) && !floor.HasItemsAtPosition(cell))
+                    if (beast != null && ExploreTests.Free(floor, cell))
                     {
                         floor.MoveCharacterToPosition(beast, cell);
                         placed.Add(beast);

@@ -12,20 +12,31 @@ namespace Game.Tests
     /// </summary>
     public static class ContentServerRun
     {
-        public static HttpListener _listener;
-        public static string _address;
+        private static HttpListener _listener;
+        private static int _port;
 
         [ModuleInitializer]
         public static void Start()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            _port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            _listener = ContentServer.Program.Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
-            _address = "http://127.0.0.1:" + port;
-            Environment.SetEnvironmentVariable("PACKAGE_SERVER", _address + ContentServer.Program.PackagePrefix);
-            Environment.SetEnvironmentVariable("FLASHCARD_SERVER", _address + ContentServer.Program.FlashcardPrefix);
+            Restart();
+            string address = "http://127.0.0.1:" + _port;
+            Environment.SetEnvironmentVariable("PACKAGE_SERVER", address + ContentServer.Program.PackagePrefix);
+            Environment.SetEnvironmentVariable("FLASHCARD_SERVER", address + ContentServer.Program.FlashcardPrefix);
+        }
+
+        /// <summary>Serves again on the same port after Stop.</summary>
+        public static void Restart()
+        {
+            _listener = ContentServer.Program.Start(_port, Path.Combine(AppContext.BaseDirectory, "data"));
+        }
+
+        public static void Stop()
+        {
+            _listener.Close();
         }
     }
 }

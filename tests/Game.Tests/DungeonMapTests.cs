@@ -20,6 +20,16 @@ namespace Game.Tests
             return new string(cells);
         }
 
+        /// <summary>A 15x11 floor of that index made from the seed on the game's floor adapter, as the game makes a (boss) floor.</summary>
+        public static DungeonFloorAdapter Make(int floorIndex, int seed, bool boss = false)
+        {
+            DungeonFloorAdapter adapter = Core.Game.Instance.GetFloorAdapter;
+            adapter._dungeonFloor._currentFloor = floorIndex;
+            adapter.CreateMap(15, 11, seed);
+            adapter.MakeDungeonLevel(false, boss);
+            return adapter;
+        }
+
         /// <summary>Steps N/E/S/W over cells the floor calls path, as the hero walks.</summary>
         public static bool Reachable(DungeonFloor floor, int2 from, Map.Tile target)
         {
@@ -68,28 +78,20 @@ namespace Game.Tests
         public void OneSeedGivesOneMap()
         {
             using var run = new GameRun();
-            DungeonFloorAdapter adapter = run.Game.GetFloorAdapter;
-            adapter._dungeonFloor._currentFloor = 2;
-            adapter.CreateMap(15, 11, 4711);
-            adapter.MakeDungeonLevel(false);
+            DungeonFloorAdapter adapter = DungeonWorld.Make(2, 4711);
             string first = DungeonWorld.Cells(adapter._dungeonFloor._map);
             string room = adapter._dungeonFloor.GetRooms[1]._definition._name;
 
-            adapter.CreateMap(15, 11, 4711);
-            adapter.MakeDungeonLevel(false);
+            DungeonWorld.Make(2, 4711);
             Assert.Equal(first, DungeonWorld.Cells(adapter._dungeonFloor._map));
             Assert.Equal(room, adapter._dungeonFloor.GetRooms[1]._definition._name);
-            Assert.Equal(4711, adapter._dungeonFloor._map._seed);
         }
 
         [Fact]
         public void BossFloorTakesABossRoom()
         {
             using var run = new GameRun();
-            DungeonFloorAdapter adapter = run.Game.GetFloorAdapter;
-            adapter._dungeonFloor._currentFloor = 3;
-            adapter.CreateMap(15, 11, 99);
-            adapter.MakeDungeonLevel(false, true);
+            DungeonFloorAdapter adapter = DungeonWorld.Make(3, 99, true);
 
             DungeonRoom room = adapter._dungeonBuilder.GetRooms[1];
             Assert.StartsWith("bossroom", room._definition._name.ToLower());

@@ -108,7 +108,7 @@ namespace Game.Tests
             {
                 run.Run(NewGame());
                 Autoplay play = new Autoplay(run);
-                string save = Path.Combine(run._dataFolder, "persistent", "GameData", "progress.English.0.dgp");
+                string save = SaveAndLeaderboardTests.SaveFile(run._dataFolder);
                 bool bossDefeated = false;
                 for (int game = 0; game < 6 && !bossDefeated; game++)
                 {
@@ -157,7 +157,7 @@ namespace Game.Tests
             {
                 run.Run(NewGame());
                 Autoplay play = new Autoplay(run);
-                Player hero = (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
+                Player hero = CombatTests.Hero;
                 // Free one animal, then let the monsters win.
                 play._answerRight = () => hero.AnimalsFreed == 0;
                 Assert.True(play.Until(() => run.State == run.Game._gameStates.PreFinalResult));
@@ -181,7 +181,7 @@ namespace Game.Tests
                 run.Run("click OnRetryGame", "wait 2");
                 Assert.Same(run.Game._gameStates.Explore, run.State);
                 Assert.Contains("floor 1\n", run.Run("map"));
-                hero = (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
+                hero = CombatTests.Hero;
                 Assert.Equal(hero.Hitpoints.Max, hero.Hitpoints.Current);
                 Assert.Equal(0, hero.Score);
 
@@ -248,7 +248,8 @@ namespace Game.Tests
             return Grid(map).Sum(row => row.Count(c => c == ' '));
         }
 
-        private static string Toward(int2 from, int2 to)
+        /// <summary>The swipe from a cell to the one next to it.</summary>
+        internal static string Toward(int2 from, int2 to)
         {
             return Swipes.First(swipe => from + swipe.delta == to).name;
         }
@@ -261,7 +262,8 @@ namespace Game.Tests
                 .OrderBy(swipe => (target - (hero + swipe.delta)).SquareLength).First();
         }
 
-        private static bool Free(DungeonFloor floor, int2 cell)
+        /// <summary>A cell the hero can step onto: floor, nobody on it, no item.</summary>
+        internal static bool Free(DungeonFloor floor, int2 cell)
         {
             return !floor._map.IsOutOfBounds(cell.x, cell.y) && floor.IsFloorPathAt(cell) && !floor.HasCharacterAtPosition(cell) && !floor.HasItemsAtPosition(cell);
         }
@@ -383,9 +385,9 @@ namespace Game.Tests
                 }
                 else if (quiz is Gui.Quiz.OneOfFour.GuiOneOfFourQuiz)
                 {
-                    // The player knows the cards: the right answer is the one the quiz marks correct.
-                    string correct = ((UIButton)typeof(Gui.Quiz.GuiAbstractQuiz).GetMethod("GetCorrectAnswerButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(quiz, null)).name;
-                    _run.Run(Host.Program.FindButton(correct) == null ? "wait 0.1" : "click " + (right ? correct : "Answer" + ((correct[6] - '0' + 1) % 4)), "wait 0.5");
+                    // The player knows the cards: the right answer is the one whose card is the question's.
+                    Gui.Quiz.GuiQuizButton correct = CombatTests.Right();
+                    _run.Run(correct == null || Host.Program.FindButton(correct.name) == null ? "wait 0.1" : "click " + (right ? correct.name : "Answer" + ((correct.name[6] - '0' + 1) % 4)), "wait 0.5");
                 }
                 else
                 {

@@ -14,8 +14,8 @@ namespace Game.Tests
     /// </summary>
     public sealed class GameRun : IDisposable
     {
-        public readonly StringWriter _output = new StringWriter();
-        public readonly Host.Program _program;
+        private readonly StringWriter _output = new StringWriter();
+        private readonly Host.Program _program;
         public readonly string _dataFolder;
 
         public GameRun(string dataFolder = null, int seed = 1)
@@ -50,7 +50,6 @@ namespace Game.Tests
             UnityEngine.Random.seed = seed;
             typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
-            global::MasterAudio.PlayedSounds.Clear();
             global::MasterAudio.MasterVolumeLevel = 1f;
             global::MasterAudio.PlaylistMasterVolume = 1f;
         }
@@ -90,6 +89,15 @@ namespace Game.Tests
         public GameState.AbstractGameState State
         {
             get { return Core.Game.GetGameStateStack.GetCurrentGameState; }
+        }
+
+        /// <summary>The program ends as the host ends it after its last command: the game hears that the application quits.</summary>
+        public void Quit()
+        {
+            if (!Application.quitRequested)
+            {
+                EngineLoop.SendApplicationQuit();
+            }
         }
 
         public void Dispose()

@@ -14,13 +14,29 @@ namespace Game.Tests
         /// <summary>Tutorial off, New Game, all topics, into a topic: the steps of host/newgame.txt.</summary>
         public static readonly string[] ToTopics = { "wait 3", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnTutorialSelected", "key Escape", "key Escape", "click OnMenuNewGame", "wait 1", "click *", "wait 1" };
 
+        /// <summary>From all topics to the start view of the package "capitals".</summary>
+        internal static readonly string[] Capitals = { "click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2" };
+
+        /// <summary>New Game on a package (the commands from all topics to its start view), the difficulty raised harder times from Easy, Play.</summary>
+        internal static void Play(GameRun run, string[] package, int harder = 0)
+        {
+            run.Run(ToTopics);
+            run.Run(package);
+            for (int i = 0; i < harder; i++)
+            {
+                run.Run("click OnChangeDifficultyInc");
+            }
+            run.Run("click OnPlayPressed", "wait 3");
+            Assert.Same(run.Game._gameStates.Explore, run.State);
+        }
+
         [Fact]
         public void NewGameDownloadsAServerPackageAndExploresItsFirstFloor()
         {
             using (GameRun run = new GameRun())
             {
                 run.Run(ToTopics);
-                run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2");
+                run.Run(Capitals);
                 Assert.Same(run.Game._gameStates.PackageProgressStart, run.State);
                 Assert.True(File.Exists(Path.Combine(run._dataFolder, "persistent", "ContentData", "DGSP", "package.capitals.dgp")));
                 Assert.Contains("Topic: Capitals of Europe", run.Screen());
@@ -36,7 +52,7 @@ namespace Game.Tests
         }
 
         /// <summary>Settings, the flashcard install (its server answers), the info pages closed, the ID keypad opened.</summary>
-        public static readonly string[] ToKeypad = { "wait 3", "click OnMenuSettings", "click OnQuizletInstall", "wait 1", "click OnQuizletHideInfo", "click OnQuizletHideInfo", "wait 1", "click leftadd" };
+        private static readonly string[] ToKeypad = { "wait 3", "click OnMenuSettings", "click OnQuizletInstall", "wait 1", "click OnQuizletHideInfo", "click OnQuizletHideInfo", "wait 1", "click leftadd" };
 
         [Fact]
         public void FlashcardSetTypedByIdIsInstalledListedAndDeleted()
@@ -127,7 +143,7 @@ namespace Game.Tests
                 using (GameRun run = new GameRun())
                 {
                     run.Run(ToTopics);
-                    run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2");
+                    run.Run(Capitals);
                     Assert.False(MasterManager.Packages.RemotePackagePool.CheckNewContent("[DGP:capitals"));
                     folder = run._dataFolder;
                 }
@@ -154,8 +170,7 @@ namespace Game.Tests
         [Fact]
         public void WithTheServerStoppedTheGameSaysSoAndStaysOnTheMenu()
         {
-            int port = new Uri(ContentServerRun._address).Port;
-            ContentServerRun._listener.Close();
+            ContentServerRun.Stop();
             try
             {
                 using (GameRun run = new GameRun())
@@ -170,7 +185,7 @@ namespace Game.Tests
             }
             finally
             {
-                ContentServerRun._listener = ContentServer.Program.Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
+                ContentServerRun.Restart();
             }
         }
 
@@ -181,28 +196,25 @@ namespace Game.Tests
             using (GameRun run = new GameRun())
             {
                 // A card-bringing monster next to the hero, a swipe into it: its card joins the pool; focus off saves.
-                run.Run(ToTopics);
-                run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2", "click OnPlayPressed", "wait 3");
+                Play(run, Capitals);
                 DungeonFloor floor = run.Game.GetDungeonFloor;
-                DungeonCharacter maki = floor.CreateCharacterInRandomRoom(MasterPool.CharacterTemplatePool.GetBestiaryByType("Maki")[0]);
-                string[] names = { "up", "right", "down", "left" };
+                DungeonCharacter maki = floor.CreateCharacterInRandomRoom(CharacterWorld.Beast("Maki"));
                 for (int i = 0; i < 10 && run.State == run.Game._gameStates.Explore; i++)
                 {
                     int2 hero = floor.GetLocalPlayer._position;
-                    int side = Array.IndexOf(int2.Directions, maki._position - hero);
-                    if (side < 0)
+                    if ((maki._position - hero).AbsLength != 1)
                     {
-                        side = Array.FindIndex(int2.Directions, d => floor.IsFloorPathAt(hero + d) && !floor.HasCharacterAtPosition(hero + d) && !floor.HasItemsAtPosition(hero + d));
-                        floor.MoveCharacterToPositionWithoutTurn(maki, hero + int2.Directions[side]);
+                        floor.MoveCharacterToPositionWithoutTurn(maki, hero + Array.Find(int2.Directions, d => ExploreTests.Free(floor, hero + d)));
                         run.Game.GetFloorAdapter.UpdateVisibility();
                     }
-                    run.Run("swipe " + names[side], "wait 0.5");
+                    run.Run("swipe " + ExploreTests.Toward(hero, maki._position), "wait 0.5");
                 }
                 run.Run("click OnOkButtonPressed", "wait 1");
                 Assert.True(run.State == run.Game._gameStates.QuestionsAdded, run.Screen());
                 // Focus lost (progress and game saved), then the program ends as the host's does.
                 run.Run("focus off");
-                UnityEngine.EngineLoop.SendApplicationQuit();
+                run.Run("quit");
+                run.Quit();
                 folder = run._dataFolder;
             }
             using (GameRun run = new GameRun(folder))

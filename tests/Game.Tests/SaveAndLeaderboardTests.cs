@@ -8,38 +8,19 @@ namespace Game.Tests
     /// <summary>Jobs 15 and 16: the leaderboard of the final result, saving and resuming a game.</summary>
     public class SaveAndLeaderboardTests
     {
-        /// <summary>New Game on the capitals package at the given difficulty steps above Easy, to Explore.</summary>
-        private static void StartCapitals(GameRun run, int harder)
-        {
-            run.Run(PackageTests.ToTopics);
-            run.Run("click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2");
-            for (int i = 0; i < harder; i++)
-            {
-                run.Run("click OnChangeDifficultyInc");
-            }
-            run.Run("click OnPlayPressed", "wait 3");
-            Assert.Same(run.Game._gameStates.Explore, run.State);
-        }
-
-        private static Player Hero(GameRun run)
-        {
-            return (Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
-        }
-
         /// <summary>The hero falls: one more move ends the turn, and the final result follows.</summary>
         private static void Defeat(GameRun run)
         {
-            Hero(run).Hitpoints.Add(-Hero(run).Hitpoints.Current);
+            Player hero = CombatTests.Hero;
+            hero.Hitpoints.Add(-hero.Hitpoints.Current);
             run.Run("swipe left", "swipe right", "wait 6");
         }
 
         /// <summary>The hero gets Firebolt and Fifty-fifty as a chest would give them, and a monster falls to him as to a bolt: the animal is freed and scores.</summary>
         private static void FreeAnAnimal(GameRun run)
         {
-            Player hero = Hero(run);
-            MasterManager.Upgrades.GetUpgradeByName("UpgradeAddDSFirebolt").Apply(hero);
-            MasterManager.Upgrades.GetUpgradeByName("UpgradeAddQSFiftyFiftySkill").Apply(hero);
-            run.Game._skillPanelControl.ResetSkillPanels();
+            CombatTests.Give(run, "UpgradeAddDSFirebolt", "UpgradeAddQSFiftyFiftySkill");
+            Player hero = CombatTests.Hero;
             Character beast = run.Game.GetDungeonFloor.GetBeasts.First(b => b._character.IsSolid)._character;
             beast.Hitpoints.Add(-beast.Hitpoints.Current);
             hero.SetEnemyDead(beast);
@@ -50,7 +31,7 @@ namespace Game.Tests
         /// <summary>What a save must keep: the hero's points, score and skills, and each monster and item on the floor.</summary>
         private static string Describe(GameRun run)
         {
-            Player hero = Hero(run);
+            Player hero = CombatTests.Hero;
             Model.Dungeon.DungeonFloor floor = run.Game.GetDungeonFloor;
             return hero.Hitpoints + " " + hero.Geniuspoints + " " + hero.Score + " " + hero.AnimalsFreed + " "
                 + string.Join(",", hero._dungeonSkills.Concat(hero._questionSkills).Select(s => s.AssetName)) + "\n"
@@ -58,7 +39,7 @@ namespace Game.Tests
                 + string.Join(",", floor.GetItems.Select(i => i._item.Type.ToString() + i._position)) + "\n" + run.Run("map");
         }
 
-        private static string SaveFile(string folder)
+        internal static string SaveFile(string folder)
         {
             return Path.Combine(folder, "persistent", "GameData", "progress.English.0.dgp");
         }
@@ -68,11 +49,11 @@ namespace Game.Tests
         {
             using (GameRun run = new GameRun())
             {
-                StartCapitals(run, 2);
+                PackageTests.Play(run, PackageTests.Capitals, 2);
                 Assert.Equal("capitals", run.Game._packageWithLeaderboard);
                 FreeAnAnimal(run);
                 Defeat(run);
-                string entry = "Leaderboard capitals: Player " + Hero(run).Score;
+                string entry = "Leaderboard capitals: Player " + CombatTests.Hero.Score;
                 Assert.Contains("[FinalResult]", run.Screen());
                 Assert.Contains(entry, UM_GameServiceManager.LastShownLeaderboard);
                 Assert.True(run.Game.WasGameScoreSent);
@@ -90,7 +71,7 @@ namespace Game.Tests
             {
                 run.Run("wait 3", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnLeaderboardSelected", "key Escape", "key Escape");
                 Assert.Equal(0, GamePrefs.GetInt("LeaderboardOn", 1));
-                StartCapitals(run, 2);
+                PackageTests.Play(run, PackageTests.Capitals, 2);
                 FreeAnAnimal(run);
                 string shown = UM_GameServiceManager.LastShownLeaderboard;
                 Defeat(run);
@@ -108,10 +89,10 @@ namespace Game.Tests
             using (GameRun run = new GameRun())
             {
                 folder = run._dataFolder;
-                StartCapitals(run, 1);
+                PackageTests.Play(run, PackageTests.Capitals, 1);
                 FreeAnAnimal(run);
-                Hero(run).Hitpoints.Add(-1);
-                Hero(run).Geniuspoints.Add(2);
+                CombatTests.Hero.Hitpoints.Add(-1);
+                CombatTests.Hero.Geniuspoints.Add(2);
                 run.Run("focus off");
                 hero = Describe(run);
                 Assert.Equal("[DGP:capitals", MasterManager.GameData.GetGameSlotPackageID(0));
@@ -135,7 +116,7 @@ namespace Game.Tests
         {
             using (GameRun run = new GameRun())
             {
-                StartCapitals(run, 0);
+                PackageTests.Play(run, PackageTests.Capitals, 0);
                 run.Run("click OnExploreOpenPack", "wait 1", "click OnQuitGamePressed", "click OnFinishCurrentGame", "wait 1");
                 Assert.Same(run.Game._gameStates.Menu, run.State);
                 Assert.Contains("button OnResumePressed", run.Screen());
@@ -164,7 +145,7 @@ namespace Game.Tests
             }
             using (GameRun run = new GameRun())
             {
-                StartCapitals(run, 0);
+                PackageTests.Play(run, PackageTests.Capitals, 0);
                 run.Run("focus off");
                 Assert.True(File.Exists(SaveFile(run._dataFolder)));
                 Defeat(run);

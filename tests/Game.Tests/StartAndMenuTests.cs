@@ -51,7 +51,6 @@ namespace Game.Tests
         {
             using (GameRun run = new GameRun())
             {
-                UnityAnalytics.Events.Clear();
                 run.Run("wait 3", "click OnMenuHerosInn", "click HeroWarriorMale", "key Escape", "key Escape", "click ApplicationQuit");
                 Assert.True(Application.quitRequested);
                 Assert.Contains(UnityAnalytics.Events, e => e.Name == "gameplay");

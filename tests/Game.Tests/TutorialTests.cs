@@ -30,7 +30,7 @@ namespace Game.Tests
                 Assert.Equal(1, GamePrefs.GetInt("TutorialPlayed"));
                 run.Run("click OnSkipButtonPressed", "wait 3");
                 Assert.Same(run.Game._gameStates.Tutorial, run.State);
-                Model.RPG.Characters.Player player = (Model.RPG.Characters.Player)run.Game.GetDungeonFloor.GetLocalPlayer._character;
+                Model.RPG.Characters.Player player = CombatTests.Hero;
 
                 Step(run, 0, "tutorial.welcome", null);
                 Step(run, 1, "tutorial.move", null);

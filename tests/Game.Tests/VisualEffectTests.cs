@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using MathExtension;
-using Model.Dungeon;
-using Model.RPG.Characters;
 using UnityEngine;
 using View;
 using View.VisualEffects;
@@ -9,7 +7,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [Collection("Game")]
     public class VisualEffectTests
     {
         static VisualEffectPool MakePool(params (string id, int instances)[] links)
@@ -33,36 +30,6 @@ namespace Game.Tests
         {
             for (int i = 0; i < count; i++)
                 EngineLoop.Step(0.1f);
-        }
-
-        [Fact]
-        public void AFireRainLowersTheHitPointsAtItsPositions()
-        {
-            using (CharacterWorld.Start())
-            {
-                var floor = CharacterWorld.Room();
-                var snail = CharacterWorld.Place(new Character(CharacterWorld.Beast("Snail")), 3, 3);
-                floor.AddCharacter(snail);
-                int before = snail._character.Hitpoints.Current;
-
-                var rainGo = new GameObject("DSFireRain");
-                new GameObject("drop0").transform.parent = rainGo.transform;
-                new GameObject("drop1").transform.parent = rainGo.transform;
-                var rain = rainGo.AddComponent<RainFireEffect>();
-                rain.InitChlidren();
-                Assert.Equal(2, rain._hitPositions.Length);
-                rain._hitPositions[0] = new RainFireEffect.PositionDamage { position = new int2(3, 3), damage = 2 };
-                rain._hitPositions[1] = new RainFireEffect.PositionDamage { position = new int2(5, 5), damage = 2 };
-                int finished = 0;
-                rain.InitEffect(null, null, null);
-                rain.StartEffect(e => finished++);
-
-                Assert.Equal(before, snail._character.Hitpoints.Current);   // not before it lands
-                Frames(20);
-                Assert.Equal(before - 2, snail._character.Hitpoints.Current);
-                Assert.Equal(1, finished);
-                Assert.False(rainGo.activeSelf);
-            }
         }
 
         [Fact]

@@ -13,10 +13,5 @@ namespace MathExtension
             _sides = sides;
             _plus = plus;
         }
-
-        public override string ToString()
-        {
-            return _count + "d" + _sides + "+" + _plus;
-        }
     }
 }

@@ -11,10 +11,5 @@ namespace MathExtension
             _min = min;
             _max = max;
         }
-
-        public override string ToString()
-        {
-            return _min + "-" + _max;
-        }
     }
 }

@@ -59,9 +59,7 @@ namespace View.VisualEffects
 
         public virtual void ForceStopEffect()
         {
-            _running = false;
-            gameObject.SetActive(false);
-            CallEffectFinishMethod();
+            FinishEffect();
         }
 
         /// <summary>

@@ -13,12 +13,6 @@ namespace Model.Dungeon.AI
 		public bool _canMove = true;
 		protected DungeonCharacter _aim;
 
-		public DungeonBaseAI()
-		{
-		}
-
-		public DungeonCharacter Aim { get { return _aim; } }
-
 		/// <summary>
 		/// Counts the reference on the aim (_refCount), so a removed character is unset here.
 		/// </summary>

@@ -14,10 +14,6 @@ namespace Model.Dungeon.AI
 
 		private bool _isAwake;
 
-		public DungeonSleepAI()
-		{
-		}
-
 		public bool IsAwake
 		{
 			get { return _isAwake; }

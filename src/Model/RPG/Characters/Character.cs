@@ -103,7 +103,7 @@ namespace Model.RPG.Characters
 		{
 			foreach(string effect in _roundEffects)
 			{
-				if(_effects.HasEffect(effect) && _effects.GetEffect(effect) is CharacterEffect)
+				if(_effects.HasEffect(effect))
 					_effects.ConsumeSpecialEffectValue(effect, this);
 			}
 		}

@@ -9,9 +9,9 @@ namespace Model.Dungeon.AI.Attack
 	/// shoots along a clear straight line within view range (the effect, a projectile, defaults to
 	/// SwordBlueFireTrail); "touch" strikes at once whoever shares its cell (for non-solid
 	/// obstacles); "none" never attacks. A strike always hits; the hero's damage comes from the
-	/// monster's normal damage.
+	/// monster's normal damage. The aim is kept as DungeonBaseAI keeps it.
 	/// </summary>
-	public class DungeonBaseAttack
+	public class DungeonBaseAttack : DungeonBaseAI
 	{
 		public enum Kind
 		{
@@ -25,11 +25,6 @@ namespace Model.Dungeon.AI.Attack
 
 		public Kind		_kind = Kind.Melee;
 		public string	_projectile = DefaultProjectile;
-		protected DungeonCharacter _aim;
-
-		public DungeonBaseAttack()
-		{
-		}
 
 		public static DungeonBaseAttack Create(string attackId)
 		{
@@ -46,27 +41,10 @@ namespace Model.Dungeon.AI.Attack
 			return attack;
 		}
 
-		public DungeonCharacter Aim { get { return _aim; } }
-
-		public void SetAim(DungeonCharacter aim)
-		{
-			if(_aim != null && _aim._refCount > 0)
-				_aim._refCount--;
-			_aim = aim;
-			if(_aim != null)
-				_aim._refCount++;
-		}
-
-		public void UnsetAimIfReferenced(DungeonCharacter character)
-		{
-			if(_aim == character)
-				SetAim(null);
-		}
-
 		/// <summary>
 		/// True when an attack was started; the explore state lands it.
 		/// </summary>
-		public virtual bool Apply(DungeonCharacter me, DungeonFloor floor)
+		public override bool Apply(DungeonCharacter me, DungeonFloor floor)
 		{
 			if(_kind == Kind.None || _aim == null || !_aim._alive || _aim._character.IsDefeated())
 				return false;
