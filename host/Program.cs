@@ -155,12 +155,23 @@ namespace Host
         {
             foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
             {
-                if (button.name == name && button.gameObject.activeInHierarchy && button.isEnabled)
+                if (ButtonName(button) == name && button.gameObject.activeInHierarchy && button.isEnabled)
                 {
                     return button;
                 }
             }
             return null;
+        }
+
+        /// <summary>The name a button is clicked by: its own; in a list, where a package or topic button carries the id the game gave it, that id (a delete button's after "Delete").</summary>
+        public static string ButtonName(UIButton button)
+        {
+            Gui.Menu.Package.GuiPackageButton package = button.GetComponent<Gui.Menu.Package.GuiPackageButton>();
+            if (package == null || string.IsNullOrEmpty(package._packageId) || button.GetComponentInParent<UIGrid>() == null)
+            {
+                return button.name;
+            }
+            return (button.name == "Delete" ? button.name : string.Empty) + package._packageId;
         }
 
         /// <summary>A finger drawn across the screen's middle over a few frames, as TouchInput reads it.</summary>
@@ -220,7 +231,10 @@ namespace Host
                 string caption = captions.Length > 0 ? " \"" + captions + "\"" : string.Empty;
                 UISprite sprite = parent.GetComponent<UISprite>();
                 string colour = sprite == null || string.IsNullOrEmpty(sprite.spriteName) ? string.Empty : sprite.spriteName.EndsWith("G") ? " (green)" : sprite.spriteName.EndsWith("R") ? " (red)" : string.Empty;
-                text.AppendLine("  button " + button.name + caption + colour + (button.isEnabled ? string.Empty : " (disabled)"));
+                // A skill button shows its skill by the icon the game set and its cost by the genius-point lights switched on.
+                Gui.Combat.GuiSkillButton skill = parent.GetComponent<Gui.Combat.GuiSkillButton>();
+                string icon = skill == null || !skill._skillIcon.gameObject.activeSelf ? string.Empty : " icon \"" + Localization.Get(skill._skillIcon.spriteName + ".type") + "\" " + Array.FindAll(skill._geniusPointsNeededIcons, light => light.gameObject.activeSelf).Length + " GP";
+                text.AppendLine("  button " + ButtonName(button) + caption + icon + colour + (button.isEnabled ? string.Empty : " (disabled)"));
             }
             else
             {
@@ -253,7 +267,7 @@ namespace Host
         public static string Map()
         {
             Core.Game game = Core.Game.Instance;
-            if (game == null || game.GetFloorAdapter == null || game.GetFloorAdapter._dungeonFloor == null)
+            if (game == null || game.GetFloorAdapter == null || game.GetFloorAdapter._dungeonFloor == null || game.GetFloorAdapter._dungeonFloor._map == null)
             {
                 return "no floor\n";
             }

@@ -95,6 +95,7 @@ namespace Host
             T panel = (T)Child(parent ?? _uiRoot.transform, name, typeof(T));
             Nest(panel, "_notFound", "_notFoundLabel");
             Nest(panel, "_loading", "_loadingLabel");
+            Nest(panel, "_serverInfo", "_serverInfoLabel", "_serverInfoBackground");
             if (panel.GetComponent<UIPanel>() == null)
             {
                 panel.gameObject.AddComponent<UIPanel>();
@@ -149,6 +150,9 @@ namespace Host
             UIPanel quit = Child(_uiRoot.transform, "QuitGame").AddComponent<UIPanel>();
             quit.gameObject.SetActive(false);
             Buttons(quit.transform, _game, "ApplicationQuit");
+            UIButtonActivate quitNo = Named(Child<UIButton>(quit.transform, "QuitGameNo"), "QuitGameNo", "QuitGameNo").gameObject.AddComponent<UIButtonActivate>();
+            quitNo.target = quit.gameObject;
+            quitNo.state = false;
             states.Menu._quitGamePanel = quit;
 
             GuiMenuSettingsHeroIns heroes = Panel<GuiMenuSettingsHeroIns>("MenuHerosInn");
@@ -176,13 +180,14 @@ namespace Host
             Buttons(settings.transform, settings, "OnSoundSelected", "OnMoreSettingsSelected", "OnEnglishSelected", "OnGermanSelected", "OnLanguageSelected", "OnQuizletInstall");
             settings._serverButtons = new GuiMenuSettingsContent.ServerButton[] { new GuiMenuSettingsContent.ServerButton { _serverName = FlashcardServer ?? string.Empty, _serverButton = settings.transform.Find("OnQuizletInstall").GetComponent<UIButton>() } };
             GuiMenuSettingsDifficulty difficulty = Child<GuiMenuSettingsDifficulty>(settings.transform, "Difficulty");
+            Nest(difficulty, "_serverInfo", "_serverInfoLabel", "_serverInfoBackground");
             difficulty._buttons = new GuiButton[_game._settings._difficultySettings.Length];
             for (int i = 0; i < difficulty._buttons.Length; i++)
             {
                 UIButton button = Named(Button(difficulty.transform, difficulty, "OnButtonPressed"), "Difficulty" + i);
                 difficulty._buttons[i] = button.gameObject.AddComponent<GuiButton>();
             }
-            State(states.Settings, "Settings", settings);
+            State(states.Settings, "Settings", settings, difficulty);
 
             GuiMenuSettingsGame sound = Panel<GuiMenuSettingsGame>("SettingsSound");
             foreach (string name in new[] { "Sound", "Music", "Media" })
@@ -206,13 +211,16 @@ namespace Host
 
             GuiEmptyPanel credits = Panel<GuiEmptyPanel>("Credits");
             ScrollCreditTextPanel scroll = Child<ScrollCreditTextPanel>(credits.transform, "CreditText");
-            scroll._direction = new Vector2(0f, 1f);
+            scroll._direction = new Vector2(0f, 25f);
             scroll._website = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Website", "Website");
             scroll._facebook = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Facebook", "Facebook");
             scroll._twitter = Named(Button(scroll.transform, scroll, "OnButtonPressed"), "Twitter", "Twitter");
             scroll._websiteAddress = "https://example.org/quiz-dungeon";
             scroll._facebookAddress = "https://example.org/quiz-dungeon/facebook";
             scroll._twitterAddress = "https://example.org/quiz-dungeon/twitter";
+            // The panel scrolls itself, as the tutorial's credits do.
+            scroll._scrollView = scroll.gameObject.AddComponent<UIScrollView>();
+            scroll._container = scroll.gameObject;
             Fill(scroll);
             View.Tools.LabelFromTextData creditText = scroll._label.gameObject.AddComponent<View.Tools.LabelFromTextData>();
             creditText._label = scroll._label;

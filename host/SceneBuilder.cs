@@ -148,18 +148,22 @@ namespace Host
             }
         }
 
-        /// <summary>Where a view has both fields, puts the label named labelField under the sprite named spriteField, so showing the one shows the other.</summary>
-        public static void Nest(Component component, string spriteField, string labelField)
+        /// <summary>Where a view has all the fields, puts the widgets named childFields under the object or widget named parentField, so showing the one shows the others.</summary>
+        public static void Nest(Component component, string parentField, params string[] childFields)
         {
-            FieldInfo sprite = component.GetType().GetField(spriteField);
-            FieldInfo label = component.GetType().GetField(labelField);
-            if (sprite == null || label == null)
+            FieldInfo parent = component.GetType().GetField(parentField);
+            if (parent == null || Array.Exists(childFields, name => component.GetType().GetField(name) == null))
             {
                 return;
             }
-            Component parent = Child(component.transform, spriteField, sprite.FieldType);
-            sprite.SetValue(component, parent);
-            label.SetValue(component, Child(parent.transform, labelField, label.FieldType));
+            Component widget = parent.FieldType == typeof(GameObject) ? null : Child(component.transform, parentField, parent.FieldType);
+            GameObject holder = widget == null ? Child(component.transform, parentField) : widget.gameObject;
+            parent.SetValue(component, widget == null ? (object)holder : widget);
+            foreach (string name in childFields)
+            {
+                FieldInfo child = component.GetType().GetField(name);
+                child.SetValue(component, Child(holder.transform, name, child.FieldType));
+            }
         }
 
         public static T[] Children<T>(Transform parent, string name, int count) where T : Component

@@ -58,6 +58,8 @@ namespace Host
             // The start and resume views sit under a view selector, so showing the state's panel resets them.
             GuiPackageSelectProgressStartView start = ViewPanel<GuiPackageSelectProgressStartView>("PackageProgressStart");
             StartViewParts(start, "OnPlayPressed");
+            // The start view shows the stored progress of the package it shows, not that of the package in memory.
+            start._resetProgress._current = Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Cached;
             Buttons(start.transform, start, "OnChangeDifficultyDec", "OnChangeDifficultyInc", "OnResetProgress");
             start._rankingButton = Child<GuiRankingButton>(start.transform, "Ranking");
             Fill(start._rankingButton);
@@ -182,19 +184,17 @@ namespace Host
 
         /// <summary>
         /// A package row: the labelled button selects the package, the other (the delete button on
-        /// flashcard rows) carries only the id; both are named after the package id once it is set.
+        /// flashcard rows) carries only the id.
         /// </summary>
         private static GameObject PackageWidget(Transform parent, string id, GuiPackageViewSelector selector, string select, GuiPackageViewQuizlet quizlet)
         {
             GuiPackageWidget widget = Child<UISprite>(parent, id).gameObject.AddComponent<GuiPackageWidget>();
             UIButton main = Named(Button(widget.transform, selector, select), "Package");
             widget._packageProgressButton = main.gameObject.AddComponent<GuiPackageButton>();
-            main.gameObject.AddComponent<PackageButtonName>();
             if (quizlet != null)
             {
                 UIButton delete = Named(Button(widget.transform, quizlet, "OnPackageDeletePressed"), "Delete", "OnPackageDeletePressed");
                 widget._packageButton = delete.gameObject.AddComponent<GuiPackageButton>();
-                delete.gameObject.AddComponent<PackageButtonName>()._prefix = "Delete";
             }
             else
             {
@@ -209,7 +209,6 @@ namespace Host
         {
             UIButton topic = Named(Button(parent, selector, "OnSelectTopic"), "topic");
             topic.gameObject.AddComponent<GuiPackageButton>();
-            topic.gameObject.AddComponent<PackageButtonName>();
             return topic.gameObject;
         }
 
@@ -236,18 +235,4 @@ namespace Host
         }
     }
 
-    /// <summary>Names a package or topic button after the id the code gives it (with a prefix), so a user can click it by name.</summary>
-    public class PackageButtonName : MonoBehaviour
-    {
-        public string _prefix = string.Empty;
-
-        void LateUpdate()
-        {
-            GuiPackageButton button = GetComponent<GuiPackageButton>();
-            if (button != null && !string.IsNullOrEmpty(button._packageId))
-            {
-                name = _prefix + button._packageId;
-            }
-        }
-    }
 }

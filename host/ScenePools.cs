@@ -69,6 +69,7 @@ namespace Host
             {
                 GameObject view = Child(parent, id);
                 view.SetActive(false);
+                view.AddComponent<MeshRenderer>();
                 links.Add(new GraphicAssetMultiPool.GraphicAssetIDLink { _assetID = id, _assetView = view, _maxInstances = 4 });
             }
             return links.ToArray();
@@ -80,7 +81,7 @@ namespace Host
             Animator animator = character.AddComponent<Animator>();
             View.Characters.DungeonCharacterView view = character.AddComponent<View.Characters.DungeonCharacterView>();
             view._animator = animator;
-            Child(character.transform, "ScrollOverlay");
+            Child(character.transform, "ScrollOverlay").AddComponent<MeshRenderer>();
             return character;
         }
 
@@ -188,6 +189,7 @@ namespace Host
             {
                 GameObject view = Child(parent, id);
                 view.SetActive(false);
+                view.AddComponent<MeshRenderer>();
                 links.Add(new GraphicAssetMultiPool.GraphicAssetIDLink { _assetID = id, _assetView = view, _maxInstances = 4 });
             }
             return links.ToArray();

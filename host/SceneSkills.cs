@@ -1,4 +1,3 @@
-using System;
 using Core;
 using GameState;
 using Gui.Menu;
@@ -69,7 +68,6 @@ namespace Host
                 skill._activeGpLedName = "GeniusPointLit";
                 skill._inactiveGpLedName = "GeniusPointDark";
                 Fill(skill);
-                button.gameObject.AddComponent<SkillCaption>()._skill = skill;
                 panel._skills[i] = skill;
             }
             Fill(panel);
@@ -87,19 +85,4 @@ namespace Host
         }
     }
 
-    /// <summary>
-    /// Writes on a skill button's label what its pictures show: the skill's name, from the icon
-    /// the game set, and the genius points it costs, from the lights the game switched on.
-    /// </summary>
-    public class SkillCaption : MonoBehaviour
-    {
-        public Gui.Combat.GuiSkillButton _skill;
-
-        private void LateUpdate()
-        {
-            UILabel label = GetComponentInChildren<UILabel>(true);
-            int cost = Array.FindAll(_skill._geniusPointsNeededIcons, icon => icon.gameObject.activeSelf).Length;
-            label.text = _skill._skill == null ? string.Empty : Localization.Get(_skill._skillIcon.spriteName + ".type") + " (" + cost + " GP)";
-        }
-    }
 }

@@ -150,8 +150,8 @@ namespace Game.Tests
                 Engage(run, Some(run, "Maki"));
                 Hero.Geniuspoints.SetValue(1, 5);
                 string quiz = run.Screen();
-                Assert.Contains("button QuizSkillsSkill0 \"Fifty-Fifty (2 GP)\"", quiz);
-                Assert.Contains("button QuizSkillsSkill3 \"Full Time (3 GP)\"", quiz);
+                Assert.Contains("button QuizSkillsSkill0 icon \"Fifty-Fifty\" 2 GP", quiz);
+                Assert.Contains("button QuizSkillsSkill3 icon \"Full Time\" 3 GP", quiz);
 
                 // Too few genius points: refused.
                 run.Run("click QuizSkillsSkill0", "wait 0.1");
@@ -222,7 +222,7 @@ namespace Game.Tests
                     Hero._dungeonSkills.Clear();
                     Give(run, name);
                     Model.RPG.Characters.Skills.DungeonSkill skill = (Model.RPG.Characters.Skills.DungeonSkill)Hero._dungeonSkills[0];
-                    Assert.Contains("button DungeonSkillsSkill0 \"" + Localization.Get(skill.AssetName + ".type") + " (" + skill.GetGPCost + " GP)\"", run.Screen());
+                    Assert.Contains("button DungeonSkillsSkill0 icon \"" + Localization.Get(skill.AssetName + ".type") + "\" " + skill.GetGPCost + " GP", run.Screen());
                     List<DungeonCharacter> near = PlaceNextToHero(run);
                     bool acted = false;
                     // Fire rain falls at random: a few casts.

@@ -15,6 +15,8 @@ namespace Game.Tests
     public sealed class GameRun : IDisposable
     {
         private readonly StringWriter _output = new StringWriter();
+        private readonly StringWriter _log = new StringWriter();
+        private readonly TextWriter _standardError = Console.Error;
         private readonly Host.Program _program;
         public readonly string _dataFolder;
 
@@ -22,6 +24,7 @@ namespace Game.Tests
         {
             _dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             ForgetEarlierRuns(seed);
+            Console.SetError(_log);
             _program = new Host.Program(_output, _dataFolder);
         }
 
@@ -100,9 +103,18 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>The engine's log (standard error) of this run.</summary>
+        public string Log
+        {
+            get { return _log.ToString(); }
+        }
+
+        /// <summary>Ends the run; a run whose engine log holds an exception fails its test.</summary>
         public void Dispose()
         {
             EngineLoop.Reset();
+            Console.SetError(_standardError);
+            Assert.DoesNotContain("Exception: ", Log);
         }
     }
 }

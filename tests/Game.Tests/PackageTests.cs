@@ -71,6 +71,10 @@ namespace Game.Tests
                 run.Run("wait 2", "click Delete[quizlet:1002", "wait 0.5");
                 Assert.DoesNotContain("[quizlet:1002", run.Screen());
                 Assert.False(File.Exists(file));
+                // Back in Settings, the server check's notice is gone with its box.
+                run.Run("key Escape", "wait 1");
+                Assert.Contains("[Settings]", run.Screen());
+                Assert.DoesNotContain("Checking the server", run.Screen());
             }
         }
 
@@ -222,7 +226,10 @@ namespace Game.Tests
                 // The tutorial setting was kept: straight to New Game.
                 run.Run("wait 3", "click OnMenuNewGame", "wait 1", "click *", "wait 1", "click [TPC:Geography", "wait 1");
                 Assert.Equal(1f / 8f, Row("[DGP:capitals")._progressCircle.fillAmount);
-                run.Run("key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "click OnResumePressed", "wait 2");
+                // Its start view shows the stored progress of this package, not of the one in memory (the tutorial's).
+                run.Run("click [DGP:capitals", "wait 2");
+                Assert.Contains("Results: 1/8", run.Screen());
+                run.Run("key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "click OnResumePressed", "wait 2");
                 Assert.True(run.State == run.Game._gameStates.PackageProgressResume, run.Screen());
                 run.Run("click OnReviewButtonPressed", "wait 1");
                 Assert.Contains("Counter: 1/1", run.Screen());

@@ -42,6 +42,9 @@ namespace Game.Tests
                 Assert.Contains("[Settings]", run.Screen());
                 run.Run("key Escape", "key Escape");
                 Assert.Contains("[QuitGame]", run.Screen());
+                run.Run("click QuitGameNo", "click OnMenuCredits");
+                Assert.DoesNotContain("[QuitGame]", run.Screen());
+                Assert.Contains("[Credits]", run.Screen());
                 Assert.Contains("error: no button Nothing on screen", run.Run("click Nothing"));
             }
         }
@@ -66,14 +69,18 @@ namespace Game.Tests
         {
             using (GameRun run = new GameRun())
             {
-                run.Run("wait 3", "click OnMenuSettings", "click Difficulty2", "click OnGermanSelected", "wait 1");
+                run.Run("wait 3", "click OnMenuSettings");
+                Assert.Contains("button Difficulty0 \"Easy / [0000ff]:[-][ff0000][-]\" (green)", run.Screen());
+                run.Run("click Difficulty2", "click OnGermanSelected", "wait 1");
                 Assert.Equal("ui.difficulty.hard", run.Game.CurrentDifficulty._name);
                 Assert.Equal("German", Core.Game.Language);
                 Assert.Contains("button OnSoundSelected \"Ton\"", run.Screen());
                 run.Run("click OnSoundSelected", "click VolumeMusic", "click VolumeSound", "click VolumeSound");
                 Assert.Equal(0.75f, MasterAudio.PlaylistMasterVolume);
                 Assert.Equal(0.5f, MasterAudio.MasterVolumeLevel);
-                run.Run("key Escape", "click OnMoreSettingsSelected", "click OnLeaderboardSelected", "click OnTutorialSelected", "click OnGraphicsDetailSelected");
+                run.Run("key Escape");
+                Assert.Contains("button Difficulty2 \"Schwer / [0000ff]:[-][ff0000][-]\" (green)", run.Screen());
+                run.Run("click OnMoreSettingsSelected", "click OnLeaderboardSelected", "click OnTutorialSelected", "click OnGraphicsDetailSelected");
                 Assert.Contains("_leaderboardOn: Aus", run.Screen());
                 Assert.Equal(0, GamePrefs.GetInt("LeaderboardOn", 1));
                 Assert.Equal(1, GamePrefs.GetInt("TutorialPlayed", 0));
@@ -131,6 +138,11 @@ namespace Game.Tests
                 Assert.Contains("All quiz progress is reset.", run.Screen());
                 run.Run("key Escape", "key Escape", "click OnMenuCredits", "wait 1");
                 Assert.Contains("Thank you for playing!", run.Screen());
+                // The text scrolls up.
+                Transform label = GameObject.Find("CreditText").GetComponent<View.ScrollCreditTextPanel>()._label.transform;
+                float start = label.position.y;
+                run.Run("wait 3");
+                Assert.True(label.position.y > start);
                 run.Run("click Facebook");
                 Assert.Equal("https://example.org/quiz-dungeon/facebook", Application.lastOpenedURL);
             }
