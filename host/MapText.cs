@@ -19,7 +19,7 @@ namespace Host
             DungeonFloor floor = adapter._dungeonFloor;
             Map map = floor._map;
             StringBuilder text = new StringBuilder();
-            text.AppendLine("floor " + floor._currentFloor);
+            text.AppendLine("floor " + floor._currentFloor + ", camera size " + UnityEngine.Camera.main.orthographicSize.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             for (int y = map._height - 1; y >= 0; y--)
             {
                 for (int x = 0; x < map._width; x++)

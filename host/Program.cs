@@ -119,6 +119,18 @@ namespace Host
                         _output.WriteLine("error: swipe up, down, left or right");
                     }
                     break;
+                case "press" when words.Length == 2:
+                case "release" when words.Length == 2:
+                    if (!Press(words[1], words[0] == "press"))
+                    {
+                        _output.WriteLine("error: nothing to press named " + words[1] + " on screen");
+                    }
+                    break;
+                case "pinch" when words.Length == 2 && (words[1] == "in" || words[1] == "out"):
+                    // In: the fingers move apart; out: together.
+                    float apart = words[1] == "in" ? 20f : -20f;
+                    Fingers(new[] { new Vector2(540f, 360f), new Vector2(740f, 360f) }, new[] { new Vector2(-apart, 0f), new Vector2(apart, 0f) });
+                    break;
                 case "wait" when words.Length == 2 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds):
                     Wait(seconds);
                     break;
@@ -186,19 +198,51 @@ namespace Host
                 case "right": delta = new Vector2(1f, 0f); break;
                 default: return false;
             }
-            Vector2 start = new Vector2(640f, 360f);
-            int steps = 4;
-            for (int i = 0; i <= steps + 1; i++)
-            {
-                Touch touch = new Touch();
-                touch.fingerId = 0;
-                touch.position = start + delta * 40f * Mathf.Min(i, steps);
-                touch.phase = i == 0 ? TouchPhase.Began : (i <= steps ? TouchPhase.Moved : TouchPhase.Ended);
-                Input.SetTouches(touch);
-                Frames(1);
-            }
+            Fingers(new[] { new Vector2(640f, 360f) }, new[] { delta * 40f });
             Wait(0.5f);
             return true;
+        }
+
+        /// <summary>Fingers put down at their starts, each moved by its step a frame for four frames, then lifted.</summary>
+        private void Fingers(Vector2[] starts, Vector2[] steps)
+        {
+            int frames = 4;
+            for (int i = 0; i <= frames + 1; i++)
+            {
+                Touch[] touches = new Touch[starts.Length];
+                for (int finger = 0; finger < touches.Length; finger++)
+                {
+                    touches[finger].fingerId = finger;
+                    touches[finger].position = starts[finger] + steps[finger] * Mathf.Min(i, frames);
+                    touches[finger].deltaPosition = i == 0 || i > frames ? Vector2.zero : steps[finger];
+                    touches[finger].phase = i == 0 ? TouchPhase.Began : (i <= frames ? TouchPhase.Moved : TouchPhase.Ended);
+                }
+                Input.SetTouches(touches);
+                Frames(1);
+            }
+        }
+
+        /// <summary>
+        /// A finger put down on (pressed) or lifted from (released) the active object of that name that
+        /// takes presses, as NGUI sends OnPress; lifted from a button, it is a click too.
+        /// </summary>
+        private bool Press(string name, bool pressed)
+        {
+            foreach (UIEventTrigger trigger in UnityEngine.Object.FindObjectsOfType<UIEventTrigger>())
+            {
+                if (trigger.name == name && trigger.gameObject.activeInHierarchy)
+                {
+                    trigger.gameObject.SendMessage("OnPress", pressed);
+                    UIButton button = trigger.GetComponent<UIButton>();
+                    if (!pressed && button != null)
+                    {
+                        button.Click();
+                    }
+                    Frames(1);
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>The active panels, each with its labels' text and its buttons' names.</summary>
@@ -234,7 +278,9 @@ namespace Host
                 // A skill button shows its skill by the icon the game set and its cost by the genius-point lights switched on.
                 Gui.Combat.GuiSkillButton skill = parent.GetComponent<Gui.Combat.GuiSkillButton>();
                 string icon = skill == null || !skill._skillIcon.gameObject.activeSelf ? string.Empty : " icon \"" + Localization.Get(skill._skillIcon.spriteName + ".type") + "\" " + Array.FindAll(skill._geniusPointsNeededIcons, light => light.gameObject.activeSelf).Length + " GP";
-                text.AppendLine("  button " + ButtonName(button) + caption + icon + colour + (button.isEnabled ? string.Empty : " (disabled)"));
+                // The game greys a skill's icon while the genius points don't reach its cost.
+                string grey = skill != null && skill._skillIcon.color.Equals(typeof(Gui.Combat.GuiSkillButton).GetField("_grey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)) ? " (grey)" : string.Empty;
+                text.AppendLine("  button " + ButtonName(button) + caption + icon + colour + grey + (button.isEnabled ? string.Empty : " (disabled)"));
             }
             else
             {
@@ -247,6 +293,13 @@ namespace Host
                 if (texture != null && texture.mainTexture != null)
                 {
                     text.AppendLine("  " + parent.name + ": image " + texture.width + "x" + texture.height);
+                }
+                // A bar of steps: those drawn full, of all it shows.
+                Gui.Bar.GuiStepProgressBar steps = parent.GetComponent<Gui.Bar.GuiStepProgressBar>();
+                if (steps != null)
+                {
+                    UISprite[] shown = Array.FindAll(steps._sprites, step => step.gameObject.activeSelf);
+                    text.AppendLine("  " + parent.name + ": " + Array.FindAll(shown, step => step.spriteName == steps._foregroundSpriteName).Length + "/" + shown.Length);
                 }
                 UIProgressBar bar = parent.GetComponent<UIProgressBar>();
                 if (bar != null)

@@ -55,6 +55,10 @@ namespace Host
             cameraObject.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
             View.Camera.GameCamera gameCamera = cameraObject.AddComponent<View.Camera.GameCamera>();
             gameCamera._shakeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            View.Camera.PinchZoomOrthographic pinchZoom = cameraObject.AddComponent<View.Camera.PinchZoomOrthographic>();
+            pinchZoom._ZoomSpeed = 0.01f;
+            pinchZoom._MinValue = 3f;
+            pinchZoom._MaxValue = 10f;
             Shared[typeof(View.Camera.GameCamera)] = gameCamera;
             Shared[typeof(UnityEngine.Camera)] = camera;
 
@@ -136,6 +140,7 @@ namespace Host
 
             GuiEmptyPanel menu = Panel<GuiEmptyPanel>("Menu");
             Buttons(menu.transform, _game, "OnMenuNewGame", "OnMenuSettings", "OnMenuCredits", "OnMenuHerosInn", "OnMenuTutorial");
+            Buttons(menu.transform, _game._gameServiceLogin, "OnShowAllLeaderboards");
             GuiMenuStart menuStart = menu.gameObject.AddComponent<GuiMenuStart>();
             menuStart._resumeGame = Button(menu.transform, menuStart, "OnResumePressed").gameObject;
             menuStart._resumeGame.AddComponent<GuiPackageButton>();

@@ -86,6 +86,14 @@ namespace Host
             return button;
         }
 
+        /// <summary>A trigger on go that calls target's press handler while go is held and its release handler when it is let go.</summary>
+        public static void Trigger(GameObject go, MonoBehaviour target, string press, string release)
+        {
+            UIEventTrigger trigger = go.AddComponent<UIEventTrigger>();
+            trigger.onPress.Add(new EventDelegate(target, press));
+            trigger.onRelease.Add(new EventDelegate(target, release));
+        }
+
         public static void Buttons(Transform parent, MonoBehaviour target, params string[] handlers)
         {
             foreach (string handler in handlers)

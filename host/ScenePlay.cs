@@ -18,9 +18,20 @@ namespace Host
             GuiEmptyPanel hud = Panel<GuiEmptyPanel>("Hud");
             Gui.Bar.GuiHGPointBars bars = Panel<Gui.Bar.GuiHGPointBars>("HitGeniusPoints", hud.transform);
             bars.gameObject.SetActive(true);
+            // Each bar's current/max shows in its info box while the bar is held.
+            Nest(bars, "_hitpointInfo", "_hitpointInfoLabel");
+            Nest(bars, "_geniuspointInfo", "_geniuspointInfoLabel");
             Fill(bars);
             bars._hitPointsBar._sprites = Children<UISprite>(bars._hitPointsBar.transform, "Step", 10);
             bars._geniusPointsBar._sprites = Children<UISprite>(bars._geniusPointsBar.transform, "Step", 10);
+            bars._hitPointsBar._foregroundSpriteName = "Heart";
+            bars._hitPointsBar._backgroundSpriteName = "HeartEmpty";
+            bars._geniusPointsBar._foregroundSpriteName = "GeniusPoint";
+            bars._geniusPointsBar._backgroundSpriteName = "GeniusPointEmpty";
+            InfoBox(bars._hitpointInfo, bars._hitPointsBar);
+            InfoBox(bars._geniuspointInfo, bars._geniusPointsBar);
+            Trigger(bars._hitPointsBar.gameObject, bars, "OnHitpointInfoButtonPressed", "OnHitpointInfoButtonReleased");
+            Trigger(bars._geniusPointsBar.gameObject, bars, "OnGeniusPointInfoButtonPressed", "OnGeniusPointInfoButtonReleased");
             _game._guiManager._hitGeniusPointsPanel = bars.GetComponent<UIPanel>();
 
             BuildSkills(hud, bars);
@@ -28,6 +39,10 @@ namespace Host
             GuiEmptyPanel explore = Panel<GuiEmptyPanel>("Explore");
             Buttons(explore.transform, _game, "OnExploreOpenPack");
             _game._guiPlayerStats = Child<Gui.PlayerInfo.GuiPlayerStats>(hud.transform, "PlayerStats");
+            // The hero's damage shows while the stats button over the hero is held.
+            Nest(_game._guiPlayerStats, "_playerStatsInfoSprite", "_damageNormal", "_damageCritical");
+            Fill(_game._guiPlayerStats);
+            Trigger(_game._guiPlayerStats._playerStatsInfoButton.gameObject, _game._guiPlayerStats, "OnPlayerStatsInfoButtonPressed", "OnPlayerStatsInfoButtonReleased");
             Child<GuiIngameScore>(hud.transform, "IngameScore")._scoreLabel = Child<UILabel>(hud.transform, "Score");
             Child<GuiFloorNumber>(hud.transform, "FloorNumber")._floorLabel = Child<UILabel>(hud.transform, "Floor");
             State(states.Explore, "Explore", explore, hud);
@@ -88,6 +103,13 @@ namespace Host
             State(states.FinalResultAdvanced, "FinalResultAdvanced", finalResultAdvanced);
 
             BuildTutorialStates(states, hud);
+        }
+
+        /// <summary>A bar's info box: a widget anchored to the bar, hidden until the bar is held.</summary>
+        private static void InfoBox(GameObject info, Component bar)
+        {
+            info.AddComponent<UIWidget>().leftAnchor.target = bar.transform;
+            info.SetActive(false);
         }
 
         /// <summary>A label on the panel; with a key it shows that localisation, without one the text the code writes.</summary>

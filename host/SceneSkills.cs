@@ -68,8 +68,11 @@ namespace Host
                 skill._activeGpLedName = "GeniusPointLit";
                 skill._inactiveGpLedName = "GeniusPointDark";
                 Fill(skill);
+                Trigger(button.gameObject, panel, "OnSkillInfoButtonPressed", "OnSkillInfoButtonReleased");
                 panel._skills[i] = skill;
             }
+            // A held skill's picture, type, info and level.
+            Nest(panel, "_skillInfoWidget", "_skillInfoSprite", "_skillInfoHeader", "_skillInfoStats", "_skillInfoLevel");
             Fill(panel);
         }
 

@@ -48,8 +48,8 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        // The host gives no movement since the last frame.
-        public Vector2 deltaPosition { get; }
+        // The movement since the last frame.
+        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 

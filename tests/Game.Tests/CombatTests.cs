@@ -150,15 +150,16 @@ namespace Game.Tests
                 Engage(run, Some(run, "Maki"));
                 Hero.Geniuspoints.SetValue(1, 5);
                 string quiz = run.Screen();
-                Assert.Contains("button QuizSkillsSkill0 icon \"Fifty-Fifty\" 2 GP", quiz);
-                Assert.Contains("button QuizSkillsSkill3 icon \"Full Time\" 3 GP", quiz);
+                Assert.Contains("button QuizSkillsSkill0 icon \"Fifty-Fifty\" 2 GP (grey)", quiz);
+                Assert.Contains("button QuizSkillsSkill3 icon \"Full Time\" 3 GP (grey)", quiz);
 
                 // Too few genius points: refused.
                 run.Run("click QuizSkillsSkill0", "wait 0.1");
                 Assert.Equal(4, Array.FindAll(Quiz._answerButtons, b => b.gameObject.activeSelf).Length);
                 Assert.Equal(1, Hero.Geniuspoints.Current);
 
-                Hero.Geniuspoints.SetValue(5, 5);
+                Hero.Geniuspoints.Add(4);
+                Assert.Contains("button QuizSkillsSkill0 icon \"Fifty-Fifty\" 2 GP\n", run.Screen());
                 run.Run("click QuizSkillsSkill0", "wait 0.1");
                 Assert.Equal(2, Array.FindAll(Quiz._answerButtons, b => b.gameObject.activeSelf).Length);
                 Assert.True(Right().gameObject.activeSelf);
@@ -181,6 +182,31 @@ namespace Game.Tests
                 run.Run("wait 2");
                 Assert.Equal(frozen, Quiz._playerTimeBar.Progress);
                 Assert.Equal(0, Hero.Geniuspoints.Current);
+            }
+        }
+
+        [Fact]
+        public void HeldButtonsShowTheirInfoUntilReleased()
+        {
+            using (GameRun run = Start())
+            {
+                Give(run, "UpgradeAddDSFirebolt");
+                Hero.Geniuspoints.Add(4);
+                run.Run("press _playerStatsInfoButton", "wait 1");
+                Assert.Contains("_damageNormal: +" + Hero.Damage._normal + "\n  _damageCritical: +" + Hero.Damage._critical, run.Screen());
+                run.Run("release _playerStatsInfoButton", "press _hitPointsBar", "wait 1");
+                Assert.DoesNotContain("_damageNormal", run.Screen());
+                Assert.Contains("_hitpointInfoLabel: 5/5", run.Screen());
+                run.Run("release _hitPointsBar", "press _geniusPointsBar", "wait 1");
+                Assert.DoesNotContain("_hitpointInfoLabel", run.Screen());
+                Assert.Contains("_geniuspointInfoLabel: 4/5", run.Screen());
+                run.Run("release _geniusPointsBar", "press DungeonSkillsSkill0", "wait 1");
+                Assert.DoesNotContain("_geniuspointInfoLabel", run.Screen());
+                Assert.Contains("_skillInfoHeader: Firebolt", run.Screen());
+                // Let go after the info showed, the button is no cast.
+                run.Run("release DungeonSkillsSkill0", "wait 1");
+                Assert.DoesNotContain("_skillInfoHeader", run.Screen());
+                Assert.Equal(4, Hero.Geniuspoints.Current);
             }
         }
 

@@ -57,6 +57,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PinchingZoomsTheCameraWithinItsLimits()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                Assert.Contains("floor 1, camera size 6\n", run.Run("map"));
+                run.Run("pinch in");
+                Assert.Contains("camera size 4.4\n", run.Run("map"));
+                run.Run("pinch in", "pinch in");
+                Assert.Contains("camera size 3\n", run.Run("map"));
+                run.Run("pinch out", "pinch out", "pinch out", "pinch out", "pinch out");
+                Assert.Contains("camera size 10\n", run.Run("map"));
+            }
+        }
+
+        [Fact]
         public void AMonsterChestLetsMonstersOutAndAQuizChestRunsTheMatchingQuizThenUpgrades()
         {
             using (GameRun run = new GameRun())
@@ -180,7 +196,7 @@ namespace Game.Tests
 
                 run.Run("click OnRetryGame", "wait 2");
                 Assert.Same(run.Game._gameStates.Explore, run.State);
-                Assert.Contains("floor 1\n", run.Run("map"));
+                Assert.Contains("floor 1,", run.Run("map"));
                 hero = CombatTests.Hero;
                 Assert.Equal(hero.Hitpoints.Max, hero.Hitpoints.Current);
                 Assert.Equal(0, hero.Score);
