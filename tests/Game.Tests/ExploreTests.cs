@@ -101,6 +101,8 @@ namespace Game.Tests
                     {
                         Open(run, chest);
                         Assert.Contains("[MatchingQuiz]", run.Screen());
+                        // Three distinct cards, though the pool may hold just three.
+                        Assert.Equal(3, run.Screen().Split('\n').Where(line => line.Contains("button Left")).Select(line => line.Substring(line.IndexOf('"'))).Distinct().Count());
                         Assert.True(play.Until(() => run.State != run.Game._gameStates.Quiz));
                         Assert.True(run.Game._gameStates.Quiz._quizResult.didSucceed);
                         run.Run("wait 0.5");

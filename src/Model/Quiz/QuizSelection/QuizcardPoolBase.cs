@@ -106,7 +106,8 @@ namespace Model.Quiz.QuizSelection
 
         /// <summary>
         /// Draws a card to ask; null when the pool is empty. The last asked cards are left out
-        /// unless ignoreForbidden is set or nothing else is left. minTestStart is the position of
+        /// unless ignoreForbidden is set or the others are too few for distinct questions (no
+        /// more than minTestStart). minTestStart is the position of
         /// the question within the quiz: the first question (0) takes an untested card if there
         /// is one, so a card new to the pool is asked soon; otherwise the draw follows the weights.
         /// </summary>
@@ -115,7 +116,7 @@ namespace Model.Quiz.QuizSelection
             List<QuizcardStats> candidates = new List<QuizcardStats>(_stats.Count);
             foreach (QuizcardStats stats in _stats)
             {
-                if (ignoreForbidden || !_forbidden.Contains(stats.cardIndex))
+                if (ignoreForbidden || _stats.Count - _forbidden.Count <= minTestStart || !_forbidden.Contains(stats.cardIndex))
                     candidates.Add(stats);
             }
             if (candidates.Count == 0)
