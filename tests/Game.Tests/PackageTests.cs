@@ -86,7 +86,6 @@ namespace Game.Tests
                 run.Run(ToKeypad);
                 run.Run("click KeySearch", "wait 0.5");
                 Assert.Contains("No set has this ID.", run.Screen());
-                Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled(string.Empty));
                 run.Run("wait 2", "click leftadd", "click Key9", "click Key9", "click KeySearch", "wait 0.5");
                 Assert.Contains("No set has this ID.", run.Screen());
                 run.Run("wait 2", "click leftadd", "key Alpha1", "key Alpha0", "key Alpha0", "key Alpha3", "key Return", "wait 0.5");

@@ -194,8 +194,6 @@ namespace Model.Quiz
 			try
 			{
 				List<QuizletServerAdapter.ServletCard> quizletCards = _quizletServerAdapter.GetQuizletById(quizletID, ref packageName);
-				// No cards (an empty ID gives none): nothing to save or list.
-				if (quizletCards.Count == 0) return 0;
 				try
 				{
 					SaveServletCardList(quizletID, quizletCards);
