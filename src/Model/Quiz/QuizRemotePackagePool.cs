@@ -137,7 +137,7 @@ namespace Model.Quiz
 				string wwwRequestFileName = GetFilename(wwwRequestContentPackage);
 				string wwwRequestAddress = Adapter.MasterAdapter.PackageServer.GetDownloadPackageAddress(wwwRequestContentPackage);
 
-				Adapter.MasterAdapter.PackageServer.DownloadAndSaveServerContent(wwwRequestFileName, wwwRequestAddress, RuneStone);
+				Adapter.MasterAdapter.PackageServer.DownloadAndSaveServerContent(wwwRequestFileName, wwwRequestAddress, 0);
 
 				return true;
 			}
