@@ -72,8 +72,7 @@ namespace Tools.IO
 
 		public UniqueID ReadUniqueID()
 		{
-			// The first eight bytes become the lower part; BigEndianWriter writes the upper part
-			// first, so the two do not mirror each other.
+			// The first eight bytes go to UniqueID's upper half, which BigEndianWriter writes first.
 			ulong lower = this.ReadUInt64();
 			ulong upper = this.ReadUInt64();
 			return new UniqueID(lower, upper);
