@@ -35,7 +35,7 @@ namespace Tools
                 _lower = lower;
                 return;
             }
-            byte[] hash = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(id ?? string.Empty));
+            byte[] hash = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(id ?? string.Empty));
             using (IO.BigEndianReader reader = new IO.BigEndianReader(new System.IO.MemoryStream(hash)))
             {
                 _upper = reader.ReadUInt64();

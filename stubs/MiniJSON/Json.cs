@@ -1,5 +1,6 @@
 // Stand-in for the small JSON helper MiniJSON.Json: reads JSON through System.Text.Json into plain
-// objects (Dictionary<string, object>, List<object>, long, double, string, bool, null).
+// objects (Dictionary<string, object>, List<object>, long, double, string, bool, null) and writes
+// such objects back as JSON.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -25,6 +26,12 @@ namespace MiniJSON
             {
                 return null;
             }
+        }
+
+        /// <summary>The JSON text of the value.</summary>
+        public static string Serialize(object obj)
+        {
+            return JsonSerializer.Serialize(obj);
         }
 
         private static object ToObject(JsonElement element)

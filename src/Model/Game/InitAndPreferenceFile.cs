@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
+using MiniJSON;
 using UnityEngine;
 
 namespace Model.Game
@@ -14,13 +14,6 @@ namespace Model.Game
     public class InitAndPreferenceFile
     {
         private const string FileName = "init.json";
-
-        private class FileData
-        {
-            public string Version { get; set; }
-            public Dictionary<string, int> Ints { get; set; }
-            public Dictionary<string, string> Strings { get; set; }
-        }
 
         private string _version;
         private bool _isNotCurrentVersion = true;
@@ -54,25 +47,18 @@ namespace Model.Game
 
         public void Init()
         {
-            FileData data = null;
+            Dictionary<string, object> data = null;
             if (File.Exists(FilePath))
             {
-                try
-                {
-                    data = JsonSerializer.Deserialize<FileData>(File.ReadAllText(FilePath));
-                }
-                catch (JsonException)
-                {
-                    data = null;
-                }
+                data = Json.Deserialize(File.ReadAllText(FilePath)) as Dictionary<string, object>;
             }
             if (data == null)
             {
-                data = new FileData();
+                data = new Dictionary<string, object>();
             }
-            _version = data.Version;
+            _version = data.ContainsKey("Version") ? data["Version"] as string : null;
             _isNotCurrentVersion = _version != CurrentVersion;
-            GamePrefs.Replace(data.Ints, data.Strings);
+            GamePrefs.Replace(Entries<int>(data, "Ints"), Entries<string>(data, "Strings"));
             if (_isNotCurrentVersion)
             {
                 Write();
@@ -86,12 +72,27 @@ namespace Model.Game
 
         private void Write()
         {
-            FileData data = new FileData();
-            data.Version = CurrentVersion;
-            data.Ints = GamePrefs.Ints;
-            data.Strings = GamePrefs.Strings;
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data["Version"] = CurrentVersion;
+            data["Ints"] = GamePrefs.Ints;
+            data["Strings"] = GamePrefs.Strings;
             Directory.CreateDirectory(GetInitFolder);
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(data));
+            File.WriteAllText(FilePath, Json.Serialize(data));
+        }
+
+        /// <summary>The entries of the object under key (none if there is none); Json gives whole numbers as long.</summary>
+        private static Dictionary<string, T> Entries<T>(Dictionary<string, object> data, string key)
+        {
+            Dictionary<string, T> entries = new Dictionary<string, T>();
+            Dictionary<string, object> json = data.ContainsKey(key) ? data[key] as Dictionary<string, object> : null;
+            if (json != null)
+            {
+                foreach (KeyValuePair<string, object> pair in json)
+                {
+                    entries[pair.Key] = (T)System.Convert.ChangeType(pair.Value, typeof(T));
+                }
+            }
+            return entries;
         }
     }
 }
