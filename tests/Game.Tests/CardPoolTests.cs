@@ -104,6 +104,12 @@ namespace Game.Tests
                 int drawn = (int)pool.GetRandomIndex(1, false);
                 Assert.InRange(drawn, 1, 2);
             }
+            // The questions of one quiz differ while the pool holds enough cards, the last asked among them.
+            for (int i = 0; i < 20; i++)
+            {
+                QuizcardId[] quiz = { pool.GetRandomIndex(0, false), pool.GetRandomIndex(1, false), pool.GetRandomIndex(2, false) };
+                Assert.Equal(3, quiz.Distinct().Count());
+            }
         }
     }
 

@@ -28,6 +28,8 @@ namespace Model.Quiz.QuizSelection
         protected List<QuizcardStats> _stats = new List<QuizcardStats>();
         protected Dictionary<QuizcardId, QuizcardStats> _statsById = new Dictionary<QuizcardId, QuizcardStats>();
         protected List<QuizcardId> _forbidden = new List<QuizcardId>();
+        // The cards drawn for the current quiz, by position.
+        private List<QuizcardId> _drawnForQuiz = new List<QuizcardId>();
         protected RandomExt _random = new RandomExt();
 
         /// <summary>
@@ -105,25 +107,37 @@ namespace Model.Quiz.QuizSelection
         }
 
         /// <summary>
-        /// Draws a card to ask; null when the pool is empty. The last asked cards are left out
-        /// unless ignoreForbidden is set or the others are too few for distinct questions (no
-        /// more than minTestStart). minTestStart is the position of
-        /// the question within the quiz: the first question (0) takes an untested card if there
-        /// is one, so a card new to the pool is asked soon; otherwise the draw follows the weights.
+        /// Draws a card to ask; null when the pool is empty. minTestStart is the position of the
+        /// question within the quiz: the cards drawn for its earlier positions are left out while
+        /// others remain, so a quiz asks distinct cards. The last asked cards are left out too,
+        /// unless ignoreForbidden is set or nothing else is left. The first question (0) takes an
+        /// untested card if there is one, so a card new to the pool is asked soon; otherwise the
+        /// draw follows the weights.
         /// </summary>
         public QuizcardId GetRandomIndex(int minTestStart, bool ignoreForbidden)
         {
+            // A draw for a position replaces the draws for it and the later ones.
+            if (_drawnForQuiz.Count > minTestStart)
+                _drawnForQuiz.RemoveRange(minTestStart, _drawnForQuiz.Count - minTestStart);
+            List<QuizcardStats> unasked = _stats.FindAll(s => !_drawnForQuiz.Contains(s.cardIndex));
             List<QuizcardStats> candidates = new List<QuizcardStats>(_stats.Count);
-            foreach (QuizcardStats stats in _stats)
+            foreach (QuizcardStats stats in unasked)
             {
-                if (ignoreForbidden || _stats.Count - _forbidden.Count <= minTestStart || !_forbidden.Contains(stats.cardIndex))
+                if (ignoreForbidden || !_forbidden.Contains(stats.cardIndex))
                     candidates.Add(stats);
             }
             if (candidates.Count == 0)
-                candidates.AddRange(_stats);
+                candidates.AddRange(unasked.Count > 0 ? unasked : _stats);
             if (candidates.Count == 0)
                 return null;
 
+            QuizcardId card = Draw(candidates, minTestStart);
+            _drawnForQuiz.Add(card);
+            return card;
+        }
+
+        private QuizcardId Draw(List<QuizcardStats> candidates, int minTestStart)
+        {
             if (minTestStart <= 0)
             {
                 List<QuizcardStats> untested = candidates.FindAll(s => s.tested == 0);
