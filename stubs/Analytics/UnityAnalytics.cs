@@ -1,5 +1,5 @@
 // Stand-in for the engine's old cloud analytics service (UnityEngine.Cloud.Analytics): sends
-// nothing; records each custom event in memory and writes one line per event to stderr.
+// nothing; writes one line per custom event to stderr.
 namespace UnityEngine.Cloud.Analytics
 {
     using System;
@@ -13,22 +13,8 @@ namespace UnityEngine.Cloud.Analytics
         InvalidData
     }
 
-    /// <summary>One recorded custom event.</summary>
-    public class AnalyticsEvent
-    {
-        public string Name { get; private set; }
-
-        public AnalyticsEvent(string name)
-        {
-            Name = name;
-        }
-    }
-
     public static class UnityAnalytics
     {
-        /// <summary>Every custom event sent, oldest first.</summary>
-        public static readonly List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
-
         /// <summary>Nothing to start: nothing is sent.</summary>
         public static AnalyticsResult StartSDK(string projectId)
         {
@@ -41,8 +27,6 @@ namespace UnityEngine.Cloud.Analytics
             {
                 return AnalyticsResult.InvalidData;
             }
-            Events.Add(new AnalyticsEvent(customEventName));
-
             StringBuilder line = new StringBuilder("analytics ").Append(customEventName);
             foreach (KeyValuePair<string, object> pair in eventData ?? new Dictionary<string, object>())
             {

@@ -1,6 +1,6 @@
 // Stand-in for the mobile services plug-in's UM_GameServiceManager: a local sign-in and
 // leaderboard service. Connect signs the local player in at once; submitted scores are kept in
-// memory per leaderboard id; "showing" a board prints its entries to stdout and keeps the text.
+// memory per leaderboard id; "showing" a board prints its entries to stdout.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,9 +10,6 @@ public class UM_GameServiceManager : SA_Singleton<UM_GameServiceManager>
 {
     private readonly SortedDictionary<string, List<KeyValuePair<string, long>>> _scores =
         new SortedDictionary<string, List<KeyValuePair<string, long>>>(StringComparer.Ordinal);
-
-    /// <summary>The text of the board(s) shown last, or null before any was shown.</summary>
-    public static string LastShownLeaderboard { get; private set; }
 
     public UM_ConnectionState ConnectionSate { get; private set; } = UM_ConnectionState.DISCONNECTED;
 
@@ -75,7 +72,6 @@ public class UM_GameServiceManager : SA_Singleton<UM_GameServiceManager>
         {
             lines.Add("Leaderboards: (no scores)");
         }
-        LastShownLeaderboard = string.Join(Environment.NewLine, lines);
-        Console.WriteLine(LastShownLeaderboard);
+        Console.WriteLine(string.Join(Environment.NewLine, lines));
     }
 }

@@ -20,9 +20,6 @@ namespace UnityEngine
         // Set by Quit (or EngineLoop.SendApplicationQuit); the host ends when it sees it.
         public static bool quitRequested { get; private set; }
 
-        // The address last given to OpenURL.
-        public static string lastOpenedURL { get; private set; }
-
         // The folder the game keeps its data in: GAME_DATA, else ~/.quizdungeon; the host may set it.
         public static string DataFolder
         {
@@ -70,7 +67,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            lastOpenedURL = url;
             Console.Out.WriteLine("OpenURL " + url);
         }
 
@@ -83,7 +79,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             quitRequested = false;
-            lastOpenedURL = null;
             _dataFolder = null;
         }
     }

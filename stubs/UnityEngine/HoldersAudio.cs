@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's AudioSource, AudioClip and AudioType (UnityEngine): they hold the sound settings and remember what was played; no sound is made.
+// Stand-in for the Unity engine's AudioSource, AudioClip and AudioType (UnityEngine): they hold the sound settings; no sound is made, a clip played is named in the engine log (standard error).
 namespace UnityEngine
 {
     public enum AudioType
@@ -23,14 +23,9 @@ namespace UnityEngine
         public bool bypassListenerEffects;
         public bool bypassReverbZones;
 
-        /// <summary>The clip last started by PlayOneShot, and how many were started.</summary>
-        public AudioClip lastPlayedClip { get; private set; }
-        public int playCount { get; private set; }
-
         public void PlayOneShot(AudioClip oneShot)
         {
-            lastPlayedClip = oneShot;
-            playCount++;
+            System.Console.Error.WriteLine("audio " + oneShot.name);
         }
     }
 }

@@ -323,7 +323,6 @@ namespace Game.Tests
         {
             using (GameRun run = Start())
             {
-                AudioSource audio = run.Game.GetQuizAudioSource;
                 List<string> seen = Engage(run, Some(run, "Maki"));
                 // The first new card is the cat: an image and a sound on its back.
                 Model.Quiz.QuizCard cat = MasterManager.Quiz.CurrentPackage.Cards[0];
@@ -332,11 +331,10 @@ namespace Game.Tests
                 string size = "image " + (png[18] << 8 | png[19]) + "x" + (png[22] << 8 | png[23]);
                 Assert.Contains(seen, s => s.StartsWith("[QuestionsAdded]") && s.Contains("\"die Katze\"\n  _texture: " + size));
                 Assert.Contains(size, run.Screen());
-                Assert.Same(cat.Back.Audio, audio.lastPlayedClip);
-                int played = audio.playCount;
+                string log = run.Log;
+                Assert.EndsWith("audio " + cat.Back.Audio.name + "\n", log);
                 run.Run("click " + (Quiz._questionButton._media.HasAudio ? "Question" : Right().name));
-                Assert.Equal(played + 1, audio.playCount);
-                Assert.Same(cat.Back.Audio, audio.lastPlayedClip);
+                Assert.Equal("audio " + cat.Back.Audio.name + "\n", run.Log.Substring(log.Length));
             }
         }
 

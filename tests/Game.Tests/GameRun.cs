@@ -17,6 +17,7 @@ namespace Game.Tests
         private readonly StringWriter _output = new StringWriter();
         private readonly StringWriter _log = new StringWriter();
         private readonly TextWriter _standardError = Console.Error;
+        private readonly TextWriter _standardOutput = Console.Out;
         private readonly Host.Program _program;
         public readonly string _dataFolder;
 
@@ -25,13 +26,14 @@ namespace Game.Tests
             _dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             ForgetEarlierRuns(seed);
             Console.SetError(_log);
+            // What the stand-ins print to standard output joins the host's output, as in the host.
+            Console.SetOut(_output);
             _program = new Host.Program(_output, _dataFolder);
         }
 
         /// <summary>
         /// Each run is a new start of the program, as a new process would be: the game's static
-        /// managers and folders, made once per process, are dropped, and so are the stand-ins'
-        /// records.
+        /// managers and folders, made once per process, are dropped.
         /// </summary>
         private static void ForgetEarlierRuns(int seed)
         {
@@ -52,7 +54,6 @@ namespace Game.Tests
             // One seed a run (as GAME_SEED gives the host), so a test meets the same game each time.
             UnityEngine.Random.seed = seed;
             typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            UnityEngine.Cloud.Analytics.UnityAnalytics.Events.Clear();
             global::MasterAudio.MasterVolumeLevel = 1f;
             global::MasterAudio.PlaylistMasterVolume = 1f;
         }
@@ -114,6 +115,7 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             Console.SetError(_standardError);
+            Console.SetOut(_standardOutput);
             Assert.DoesNotContain("Exception: ", Log);
         }
     }

@@ -9,11 +9,11 @@ namespace Game.Tests
     public class SaveAndLeaderboardTests
     {
         /// <summary>The hero falls: one more move ends the turn, and the final result follows.</summary>
-        private static void Defeat(GameRun run)
+        private static string Defeat(GameRun run)
         {
             Player hero = CombatTests.Hero;
             hero.Hitpoints.Add(-hero.Hitpoints.Current);
-            run.Run("swipe left", "swipe right", "wait 6");
+            return run.Run("swipe left", "swipe right", "wait 6");
         }
 
         /// <summary>The hero gets Firebolt and Fifty-fifty as a chest would give them, and a monster falls to him as to a bolt: the animal is freed and scores.</summary>
@@ -52,15 +52,12 @@ namespace Game.Tests
                 PackageTests.Play(run, PackageTests.Capitals, 2);
                 Assert.Equal("capitals", run.Game._packageWithLeaderboard);
                 FreeAnAnimal(run);
-                Defeat(run);
-                string entry = "Leaderboard capitals: Player " + CombatTests.Hero.Score;
+                string shown = Defeat(run);
+                string entry = "Leaderboard capitals: Player " + CombatTests.Hero.Score + "\n";
                 Assert.Contains("[FinalResult]", run.Screen());
-                Assert.Contains(entry, UM_GameServiceManager.LastShownLeaderboard);
+                Assert.Contains(entry, shown);
                 Assert.True(run.Game.WasGameScoreSent);
-                string shown = UM_GameServiceManager.LastShownLeaderboard;
-                run.Run("click OnRankings", "wait 1");
-                Assert.NotSame(shown, UM_GameServiceManager.LastShownLeaderboard);
-                Assert.Contains(entry, UM_GameServiceManager.LastShownLeaderboard);
+                Assert.Contains(entry, run.Run("click OnRankings", "wait 1"));
             }
         }
 
@@ -73,12 +70,10 @@ namespace Game.Tests
                 Assert.Equal(0, GamePrefs.GetInt("LeaderboardOn", 1));
                 PackageTests.Play(run, PackageTests.Capitals, 2);
                 FreeAnAnimal(run);
-                string shown = UM_GameServiceManager.LastShownLeaderboard;
-                Defeat(run);
-                run.Run("click OnRankings", "wait 6");
+                string shown = Defeat(run) + run.Run("click OnRankings", "wait 6");
                 Assert.Contains("[FinalResult]", run.Screen());
                 Assert.False(run.Game.WasGameScoreSent);
-                Assert.Same(shown, UM_GameServiceManager.LastShownLeaderboard);
+                Assert.DoesNotContain("Leaderboard", shown);
             }
         }
 

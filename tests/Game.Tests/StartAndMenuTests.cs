@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Cloud.Analytics;
 using Xunit;
 
 namespace Game.Tests
@@ -56,8 +55,8 @@ namespace Game.Tests
             {
                 run.Run("wait 3", "click OnMenuHerosInn", "click HeroWarriorMale", "key Escape", "key Escape", "click ApplicationQuit");
                 Assert.True(Application.quitRequested);
-                Assert.Contains(UnityAnalytics.Events, e => e.Name == "gameplay");
-                Assert.Contains(UnityAnalytics.Events, e => e.Name == "framerate");
+                Assert.Contains("analytics gameplay ", run.Log);
+                Assert.Contains("analytics framerate ", run.Log);
                 string preferences = File.ReadAllText(Path.Combine(Application.persistentDataPath, "init.json"));
                 Assert.Contains("\"PlayerType\":3", preferences);
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "progress", "progressal.dgp")));
@@ -143,8 +142,7 @@ namespace Game.Tests
                 float start = label.position.y;
                 run.Run("wait 3");
                 Assert.True(label.position.y > start);
-                run.Run("click Facebook");
-                Assert.Equal("https://example.org/quiz-dungeon/facebook", Application.lastOpenedURL);
+                Assert.Contains("OpenURL https://example.org/quiz-dungeon/facebook\n", run.Run("click Facebook"));
             }
         }
     }
