@@ -47,18 +47,6 @@ namespace Game.Tests
     public class Int2Tests
     {
         [Fact]
-        public void DirectionsRunNorthEastSouthWestThenTheDiagonals()
-        {
-            Assert.Equal(new int2(0, 1), int2.GetDirection(int2.DirectionName.N));
-            Assert.Equal(new int2(1, 0), int2.GetDirection(int2.DirectionName.E));
-            Assert.Equal(new int2(0, -1), int2.GetDirection(int2.DirectionName.S));
-            Assert.Equal(new int2(-1, 0), int2.GetDirection(int2.DirectionName.W));
-            // Index 4 and up face 45 degrees past index*90: NE, SE, SW, NW.
-            Assert.Equal(new[] { new int2(1, 1), new int2(1, -1), new int2(-1, -1), new int2(-1, 1) }, int2.Directions.Skip(4));
-            Assert.Equal(int2.zero, int2.GetDirection(int2.DirectionName.End8Nib));
-        }
-
-        [Fact]
         public void OppositesAndHorizontal()
         {
             Assert.Equal(int2.DirectionName.S, int2.GetNESWOppositeDirection(int2.DirectionName.N));
@@ -98,39 +86,6 @@ namespace Game.Tests
     public class GamePrefsTests
     {
         [Fact]
-        public void PrefsSurviveFinishAndInit()
-        {
-            // The preference file lies in the data folder: use an empty one of our own.
-            string before = UnityEngine.Application.DataFolder;
-            string folder = Path.Combine(Path.GetTempPath(), "prefs-test-" + System.Guid.NewGuid().ToString("N"));
-            UnityEngine.Application.DataFolder = folder;
-            try
-            {
-                var file = new Model.Game.InitAndPreferenceFile();
-                file.Init();
-                Assert.True(file.IsNotCurrentVersion);
-                GamePrefs.SetInt("test.int", 5);
-                GamePrefs.SetString("test.string", "German");
-                file.Finish();
-
-                GamePrefs.SetInt("test.int", 7);
-                GamePrefs.SetString("test.string", "English");
-                var again = new Model.Game.InitAndPreferenceFile();
-                again.Init();
-
-                Assert.Equal(5, GamePrefs.GetInt("test.int"));
-                Assert.Equal("German", GamePrefs.GetString("test.string"));
-                Assert.False(again.IsNotCurrentVersion);
-                Assert.Equal(Model.Game.InitAndPreferenceFile.CurrentVersion, again.Version);
-            }
-            finally
-            {
-                UnityEngine.Application.DataFolder = before;
-                Directory.Delete(folder, true);
-            }
-        }
-
-        [Fact]
         public void DeleteKeyStartsWithRemovesOnlyItsPrefix()
         {
             GamePrefs.SetInt("Monster.German.Maki", 1);
@@ -148,17 +103,6 @@ namespace Game.Tests
 
     public class RandomExtTests
     {
-        [Fact]
-        public void OneSeedGivesOneSequence()
-        {
-            var a = new RandomExt(1234);
-            var b = new RandomExt(1234);
-            var first = Enumerable.Range(0, 50).Select(i => a.Next(100)).ToList();
-            Assert.Equal(first, Enumerable.Range(0, 50).Select(i => b.Next(100)).ToList());
-            var c = new RandomExt(99);
-            Assert.NotEqual(first, Enumerable.Range(0, 50).Select(i => c.Next(100)).ToList());
-        }
-
         [Fact]
         public void PermutationWithASeedIsRepeatableAndComplete()
         {

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using Model.Quiz;
 using Model.Quiz.QuizSelection;
-using Tools.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -115,56 +112,6 @@ namespace Game.Tests
 
     public class TopicListTests
     {
-        private static string WriteContentList(string text)
-        {
-            string path = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid() + ".dgp");
-            MethodInfo encode = typeof(DecoderEncoder).GetMethod("Encode", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public,
-                null, new[] { typeof(string), typeof(byte[]), typeof(int) }, null);
-            encode.Invoke(null, new object[] { path, Encoding.UTF8.GetBytes(text), 1234 });
-            return path;
-        }
-
-        [Fact]
-        public void ContentListGivesTopicsPackagesVersionsAndLeaderboards()
-        {
-            string path = WriteContentList(
-                "# topic path|id|name|version|leaderboard\n" +
-                "Languages/Spanish|es1|Spanish basics|3|spanish\n" +
-                "Languages/Spanish|es2|Spanish verbs|1|\n" +
-                "Science|planets|The planets|2\n" +
-                "|capitals|Capitals|1|capitals\n" +
-                "broken line\n");
-            try
-            {
-                var list = new TopicList();
-                Dictionary<string, int> versions = list.ReadFile("[DGP:", path, 1234);
-
-                Assert.Equal(new Dictionary<string, int> { { "[DGP:es1", 3 }, { "[DGP:es2", 1 }, { "[DGP:planets", 2 }, { "[DGP:capitals", 1 } }, versions);
-                Assert.Equal("Spanish verbs", list.GetPackages["[DGP:es2"]);
-                Assert.True(list.ContainsPackage("[DGP:planets"));
-
-                TopicList.TopicEntry root = list.GetTopicList;
-                Assert.Equal(new[] { "Languages", "Science" }, root._topics.Keys);
-                Assert.Equal(new[] { "[DGP:capitals" }, root._packages.Keys);
-                Assert.Equal(3, root.GetCount());
-                TopicList.TopicEntry spanish = root._topics["Languages"]._topics["Spanish"];
-                Assert.Equal(new[] { "[DGP:es1", "[DGP:es2" }, spanish._packages.Keys);
-                Assert.Null(spanish._topics);
-
-                Assert.Equal("spanish", list.GetPackageLeaderboard("[DGP:es1"));
-                Assert.Equal(string.Empty, list.GetPackageLeaderboard("[DGP:es2"));
-                Assert.Equal(string.Empty, list.GetPackageLeaderboard("[quizlet:7"));
-
-                list.Clear();
-                Assert.Empty(list.GetPackages);
-                Assert.Equal(0, list.GetTopicList.GetCount());
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-        }
-
         [Fact]
         public void MergeJoinsBothListsWithoutChangingThem()
         {

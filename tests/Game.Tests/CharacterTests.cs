@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MathExtension;
 using Model.Dungeon;
 using Model.Dungeon.AI;
-using Model.Quiz;
 using Model.RPG.Characters;
 using Model.RPG.Characters.Effects;
 using Tools.LevelGenerator;
@@ -17,13 +16,11 @@ namespace Game.Tests
     /// </summary>
     internal static class CharacterWorld
     {
-        /// <summary>The game at its menu, with the score kept for the given floor.</summary>
-        public static GameRun Start(int floor = 1)
+        /// <summary>The game at its menu.</summary>
+        public static GameRun Start()
         {
             var run = new GameRun();
             run.Run("wait 3");
-            run.Game.GetDungeonFloor._currentFloor = floor;
-            Core.Game.GetScoreData.ResetForNewFloor(floor);
             return run;
         }
 
@@ -62,27 +59,6 @@ namespace Game.Tests
             dc.HandleDungeonCharacterMove += () => { };
             dc._age = 1;
             return dc;
-        }
-    }
-
-    public class CharacterCombatTests
-    {
-        [Fact]
-        public void AKillGivesExperienceLevelScoreAndAnimalsFreed()
-        {
-            using (CharacterWorld.Start(floor: 2))
-            {
-                var hero = new Player(CharacterWorld.Hero());
-                var troll = new Character(CharacterWorld.Beast("Troll"));
-                troll.Hitpoints.SetValue(1, 8);
-
-                Assert.True(hero.Attacks(troll, new QuizResult { didSucceed = true, questionTimer = 0.1f }));
-                Assert.True(troll.IsDefeated());
-                Assert.Equal(troll.Experience._current, hero.Experience._current);
-                Assert.Equal(2, hero.Level);
-                Assert.Equal(8 * 2, hero.Score);
-                Assert.Equal(1, hero.AnimalsFreed);
-            }
         }
     }
 

@@ -46,12 +46,14 @@ namespace Game.Tests
                 }
                 Assert.Equal(hp - maki._character.Damage._normal, Hero.Hitpoints.Current);
 
-                // Right and fast: a critical hit (2) kills it.
+                // Right and fast: a critical hit (2) kills it; its experience (2) reaches the next level.
                 Engage(run, maki);
-                int experience = Hero.Experience._current, score = Hero.Score, freed = Hero.AnimalsFreed;
+                Hero.Experience._current = Hero.Experience._max - 2;
+                int experience = Hero.Experience._current, score = Hero.Score, freed = Hero.AnimalsFreed, level = Hero.Level;
                 run.Run("click " + Right().name, "wait 3");
                 Assert.False(maki._alive);
                 Assert.Equal(experience + 2, Hero.Experience._current);
+                Assert.Equal(level + 1, Hero.Level);
                 Assert.Equal(freed + 1, Hero.AnimalsFreed);
                 Assert.Equal(score + 2, Hero.Score);
                 Assert.Contains("Score: " + Hero.Score, run.Screen());
