@@ -58,6 +58,27 @@ namespace Game.Tests
                 Assert.Contains(entry, shown);
                 Assert.True(run.Game.WasGameScoreSent);
                 Assert.Contains(entry, run.Run("click OnRankings", "wait 1"));
+                // Signed in, the menu shows every board.
+                Assert.Contains(entry, run.Run("click OnFinishCurrentGame", "wait 3", "click OnShowAllLeaderboards"));
+            }
+        }
+
+        [Fact]
+        public void WithoutASignInAllLeaderboardsSayNoConnectionUntilTheLeaderboardSignsIn()
+        {
+            string folder;
+            using (GameRun run = new GameRun())
+            {
+                folder = run._dataFolder;
+                run.Run("wait 3", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnLeaderboardSelected", "key Escape", "key Escape", "key Escape", "click ApplicationQuit");
+            }
+            using (GameRun run = new GameRun(folder))
+            {
+                // Started with the leaderboard off: not signed in.
+                Assert.DoesNotContain("\nLeaderboard", run.Run("wait 3", "click OnShowAllLeaderboards"));
+                Assert.Contains("No connection to the game service.", run.Screen());
+                run.Run("wait 2", "click OnMenuSettings", "click OnMoreSettingsSelected", "click OnLeaderboardSelected", "wait 1", "key Escape", "key Escape");
+                Assert.Contains("Leaderboards: (no scores)", run.Run("click OnShowAllLeaderboards"));
             }
         }
 
