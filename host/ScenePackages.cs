@@ -234,5 +234,4 @@ namespace Host
             view._resetProgress._results = Child<UILabel>(view._resetProgress.transform, "Results");
         }
     }
-
 }

@@ -87,5 +87,4 @@ namespace Host
             return group;
         }
     }
-
 }
