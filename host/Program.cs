@@ -199,11 +199,10 @@ namespace Host
                 default: return false;
             }
             Fingers(new[] { new Vector2(640f, 360f) }, new[] { delta * 40f });
-            Wait(0.5f);
             return true;
         }
 
-        /// <summary>Fingers put down at their starts, each moved by its step a frame for four frames, then lifted.</summary>
+        /// <summary>Fingers put down at their starts, each moved by its step a frame for four frames, then lifted for a moment.</summary>
         private void Fingers(Vector2[] starts, Vector2[] steps)
         {
             int frames = 4;
@@ -220,20 +219,21 @@ namespace Host
                 Input.SetTouches(touches);
                 Frames(1);
             }
+            Wait(0.5f);
         }
 
         /// <summary>
         /// A finger put down on (pressed) or lifted from (released) the active object of that name that
-        /// takes presses, as NGUI sends OnPress; lifted from a button, it is a click too.
+        /// takes presses (a disabled button takes none), as NGUI sends OnPress; lifted from a button, it is a click too.
         /// </summary>
         private bool Press(string name, bool pressed)
         {
             foreach (UIEventTrigger trigger in UnityEngine.Object.FindObjectsOfType<UIEventTrigger>())
             {
-                if (trigger.name == name && trigger.gameObject.activeInHierarchy)
+                UIButton button = trigger.GetComponent<UIButton>();
+                if (trigger.name == name && trigger.gameObject.activeInHierarchy && (button == null || button.isEnabled))
                 {
                     trigger.gameObject.SendMessage("OnPress", pressed);
-                    UIButton button = trigger.GetComponent<UIButton>();
                     if (!pressed && button != null)
                     {
                         button.Click();

@@ -209,6 +209,10 @@ namespace Game.Tests
                 run.Run("release DungeonSkillsSkill0", "wait 1");
                 Assert.DoesNotContain("_skillInfoHeader", run.Screen());
                 Assert.Equal(4, Hero.Geniuspoints.Current);
+                // An empty slot is disabled and takes no press; the next tap casts.
+                Assert.Contains("error: nothing to press named DungeonSkillsSkill1 on screen", run.Run("press DungeonSkillsSkill1", "wait 1"));
+                run.Run("click DungeonSkillsSkill0", "wait 3");
+                Assert.True(Hero.Geniuspoints.Current < 4);
             }
         }
 

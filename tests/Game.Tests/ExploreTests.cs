@@ -69,6 +69,12 @@ namespace Game.Tests
                 Assert.Contains("camera size 3\n", run.Run("map"));
                 run.Run("pinch out", "pinch out", "pinch out", "pinch out", "pinch out");
                 Assert.Contains("camera size 10\n", run.Run("map"));
+                // A swipe right after a pinch moves the hero.
+                DungeonCharacter hero = run.Game.GetDungeonFloor.GetLocalPlayer;
+                (int2 delta, string name) step = FreeSwipe(run.Game.GetDungeonFloor, hero._position);
+                int2 start = hero._position;
+                run.Run("pinch in", "swipe " + step.name);
+                Assert.Equal(start + step.delta, hero._position);
             }
         }
 
