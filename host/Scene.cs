@@ -27,7 +27,7 @@ namespace Host
         public static string FlashcardServer = Environment.GetEnvironmentVariable("FLASHCARD_SERVER");
 
         /// <summary>Builds the scene afresh; dataFolder, where given, takes the place of the GAME_DATA setting.</summary>
-        public static Scene Build(string dataFolder = null)
+        public static void Build(string dataFolder = null)
         {
             EngineLoop.Reset();
             Shared.Clear();
@@ -35,9 +35,7 @@ namespace Host
             {
                 Application.DataFolder = dataFolder;
             }
-            Scene scene = new Scene();
-            scene.BuildAll();
-            return scene;
+            new Scene().BuildAll();
         }
 
         private void BuildAll()
@@ -107,6 +105,15 @@ namespace Host
             panel.gameObject.SetActive(false);
             Shared[typeof(T)] = panel;
             return panel;
+        }
+
+        /// <summary>The sound, music and media volume buttons of a settings panel.</summary>
+        private static void VolumeButtons(GuiMenuSettingsGame panel)
+        {
+            GuiButton Volume(string name) => Named(Button(panel.transform, panel, "OnMenuSoundSettingsButtonPressed"), name, name).gameObject.AddComponent<GuiButton>();
+            panel._sound = Volume("VolumeSound");
+            panel._music = Volume("VolumeMusic");
+            panel._media = Volume("VolumeMedia");
         }
 
         private static void State(AbstractGameState state, string name, params Component[] panels)
@@ -195,11 +202,7 @@ namespace Host
             State(states.Settings, "Settings", settings, difficulty);
 
             GuiMenuSettingsGame sound = Panel<GuiMenuSettingsGame>("SettingsSound");
-            foreach (string name in new[] { "Sound", "Music", "Media" })
-            {
-                UIButton button = Named(Button(sound.transform, sound, "OnMenuSoundSettingsButtonPressed"), "Volume" + name, "Volume" + name);
-                typeof(GuiMenuSettingsGame).GetField("_" + name.ToLowerInvariant()).SetValue(sound, button.gameObject.AddComponent<GuiButton>());
-            }
+            VolumeButtons(sound);
             State(states.SettingsSound, "SettingsSound", sound);
 
             GuiMenuSettingsContent more = Panel<GuiMenuSettingsContent>("SettingsMore");

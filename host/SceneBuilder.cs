@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Small helpers to make the objects a scene would hold. Fill is the one reflective helper:
-    /// it gives each empty widget or object field of a component a child object to point at, as
+    /// Small helpers to make the objects a scene would hold. Fill and Nest work by reflection:
+    /// they give a component's empty widget or object fields a child object to point at, as
     /// a scene's author would have dragged one in.
     /// </summary>
     public static class SceneBuilder

@@ -61,14 +61,8 @@ namespace Host
             // The start view shows the stored progress of the package it shows, not that of the package in memory.
             start._resetProgress._current = Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Cached;
             Buttons(start.transform, start, "OnChangeDifficultyDec", "OnChangeDifficultyInc", "OnResetProgress");
-            start._rankingButton = Child<GuiRankingButton>(start.transform, "Ranking");
-            Fill(start._rankingButton);
-            start._rankingButton._button.onClick.Add(new EventDelegate(_game, "OnRankings"));
-            start._rankingButton._button.name = "OnRankings";
-            GuiPackageAttributionButton attributionButton = Child<UIButton>(start.transform, "OnAttributionPressed").gameObject.AddComponent<GuiPackageAttributionButton>();
-            attributionButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(attributionButton, "OnAttributionPressed"));
-            attributionButton.GetComponentInChildren<UILocalize>(true).key = "OnAttributionPressed";
-            start._attributionButton = attributionButton;
+            start._rankingButton = RankingButton(start.transform);
+            start._attributionButton = AttributionButton(start.transform);
             Buttons(start.transform, _game, "OnBackPressedPopState");
             Fill(start);
             State(states.PackageProgressStart, "PackageProgressStart", start.GetComponent<UIPanel>());
@@ -93,6 +87,24 @@ namespace Host
             attribution._label = Child<UILabel>(attribution.transform, "Attributions");
             Buttons(attribution.transform, _game, "OnBackPressedPopState");
             State(states.PackageAttribution, "PackageAttribution", attribution);
+        }
+
+        /// <summary>The ranking button: its button, named after the handler it calls, shows the package's leaderboard.</summary>
+        private GuiRankingButton RankingButton(Transform parent)
+        {
+            GuiRankingButton ranking = Child<GuiRankingButton>(parent, "Ranking");
+            Fill(ranking);
+            ranking._button.onClick.Add(new EventDelegate(_game, "OnRankings"));
+            ranking._button.name = "OnRankings";
+            return ranking;
+        }
+
+        private static GuiPackageAttributionButton AttributionButton(Transform parent)
+        {
+            GuiPackageAttributionButton attribution = Child<UIButton>(parent, "OnAttributionPressed").gameObject.AddComponent<GuiPackageAttributionButton>();
+            attribution.GetComponent<UIButton>().onClick.Add(new EventDelegate(attribution, "OnAttributionPressed"));
+            attribution.GetComponentInChildren<UILocalize>(true).key = "OnAttributionPressed";
+            return attribution;
         }
 
         private T ViewPanel<T>(string name) where T : GuiPackageAbstractView
@@ -153,12 +165,12 @@ namespace Host
             enterID._sortedButtonKeys = new UIButton[10];
             for (int i = 0; i < 10; i++)
             {
-                enterID._sortedButtonKeys[i] = KeyButton(enterID, "Key" + i, i.ToString());
+                enterID._sortedButtonKeys[i] = KeyButton(enterID, "Key" + i);
             }
-            enterID._buttonDelete = KeyButton(enterID, "KeyDelete", "<-");
-            enterID._buttonLeft = KeyButton(enterID, "KeyLeft", "<");
-            enterID._buttonRight = KeyButton(enterID, "KeyRight", ">");
-            enterID._buttonSearch = KeyButton(enterID, "KeySearch", "OK");
+            enterID._buttonDelete = KeyButton(enterID, "KeyDelete");
+            enterID._buttonLeft = KeyButton(enterID, "KeyLeft");
+            enterID._buttonRight = KeyButton(enterID, "KeyRight");
+            enterID._buttonSearch = KeyButton(enterID, "KeySearch");
             quizlet._guiEnterID = enterID;
 
             quizlet._quizletInfo = Child(quizlet.transform, "QuizletInfo");
@@ -174,12 +186,10 @@ namespace Host
             Buttons(quizlet._quizletHelp.transform, quizlet, "OnQuizletShowInfo");
         }
 
-        /// <summary>A keypad button: named KeyN, showing its digit or sign, calling GuiEnterID.OnButtonPressed.</summary>
-        private static UIButton KeyButton(GuiEnterID enterID, string name, string text)
+        /// <summary>A keypad button: named KeyN (a digit) or after its sign, calling GuiEnterID.OnButtonPressed.</summary>
+        private static UIButton KeyButton(GuiEnterID enterID, string name)
         {
-            UIButton button = Named(Button(enterID.transform, enterID, "OnButtonPressed"), name);
-            button.GetComponentInChildren<UILabel>(true).text = text;
-            return button;
+            return Named(Button(enterID.transform, enterID, "OnButtonPressed"), name);
         }
 
         /// <summary>

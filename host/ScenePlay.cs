@@ -60,14 +60,8 @@ namespace Host
             backpack._pauseObjects = Child(backpack.transform, "Pause");
             backpack._settingsObjects = Child(backpack.transform, "Settings");
             Buttons(backpack._pauseObjects.transform, backpack, "OnResumeGame", "OnQuitGamePressed");
-            backpack._attributionButton = Child<UIButton>(backpack._pauseObjects.transform, "OnAttributionPressed").gameObject.AddComponent<GuiPackageAttributionButton>();
-            backpack._attributionButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(backpack._attributionButton, "OnAttributionPressed"));
-            backpack._attributionButton.GetComponentInChildren<UILocalize>(true).key = "OnAttributionPressed";
-            foreach (string name in new[] { "Sound", "Music", "Media" })
-            {
-                UIButton button = Named(Button(backpack.transform, backpack, "OnMenuSoundSettingsButtonPressed"), "Volume" + name, "Volume" + name);
-                typeof(GuiMenuSettingsGame).GetField("_" + name.ToLowerInvariant()).SetValue(backpack, button.gameObject.AddComponent<GuiButton>());
-            }
+            backpack._attributionButton = AttributionButton(backpack._pauseObjects.transform);
+            VolumeButtons(backpack);
             backpack._quitConfirmOverlay = Child(backpack.transform, "QuitConfirm");
             Buttons(backpack._quitConfirmOverlay.transform, _game, "OnFinishCurrentGame");
             Buttons(backpack._quitConfirmOverlay.transform, backpack, "OnQuitGameNoPressed");
@@ -90,10 +84,7 @@ namespace Host
             animals._animalsFreedText = Label(animals, "AnimalsFreed");
             ProgressViews(finalResult, Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Total);
             Child<Gui.PlayerInfo.FinalResult.GuiPlayerSubmitScore>(finalResult.transform, "SubmitScore");
-            GuiRankingButton ranking = Child<GuiRankingButton>(finalResult.transform, "Ranking");
-            Fill(ranking);
-            ranking._button.onClick.Add(new EventDelegate(_game, "OnRankings"));
-            ranking._button.name = "OnRankings";
+            RankingButton(finalResult.transform);
             Buttons(finalResult.transform, _game, "OnRetryGame", "OnFinalResultMore", "OnFinishCurrentGame");
             State(states.FinalResult, "FinalResult", finalResult);
             // "More": the same views for this game's cards only.

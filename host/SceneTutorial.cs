@@ -14,12 +14,7 @@ namespace Host
     {
         private void BuildTutorialStates(GameStates states, GuiEmptyPanel hud)
         {
-            // The start view sits under a view selector, so showing the state's panel resets it.
-            GuiUpdateViewSelector startPanel = Panel<GuiUpdateViewSelector>("TutorialStart");
-            GuiTutorialStartView tutorialStart = startPanel.gameObject.AddComponent<GuiTutorialStartView>();
-            startPanel._updateView = new AbstractUpdateView[] { tutorialStart };
-            Nest(tutorialStart, "_notFound", "_notFoundLabel");
-            Nest(tutorialStart, "_loading", "_loadingLabel");
+            GuiTutorialStartView tutorialStart = ViewPanel<GuiTutorialStartView>("TutorialStart");
             tutorialStart._skipButton = Button(tutorialStart.transform, tutorialStart, "OnSkipButtonPressed");
             // The credits scroll while the package loads: the panel scrolls itself, the label's text comes from the credits file.
             tutorialStart._creditPanel = Child<ScrollTextPanel>(tutorialStart.transform, "TutorialCredits");
@@ -32,7 +27,7 @@ namespace Host
             credits._label = tutorialStart._creditPanel._label;
             credits._localised = true;
             Fill(tutorialStart);
-            State(states.TutorialStart, "TutorialStart", startPanel);
+            State(states.TutorialStart, "TutorialStart", tutorialStart);
 
             GuiEmptyPanel tutorial = Panel<GuiEmptyPanel>("Tutorial");
             GameObject modeObject = Child(tutorial.transform, "TutorialMode");

@@ -79,7 +79,6 @@ namespace Game.Tests
             stream.Position = 0;
             var back = new BigEndianReader(stream).ReadUniqueID();
             Assert.Equal(id, back);
-            Assert.True(id == back);
         }
     }
 

@@ -14,8 +14,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs 8 to 12 and 22: fighting by quiz, the quiz rules, question and dungeon skills,
-    /// upgrades and card media, played on the server's package "animals" (image and audio cards).
+    /// Jobs 8 to 12, 22 and 24: fighting by quiz, the quiz rules, question and dungeon skills,
+    /// upgrades, card media and info while held, played on the server's package "animals" (image and audio cards).
     /// </summary>
     public class CombatTests
     {
@@ -58,17 +58,10 @@ namespace Game.Tests
                 Assert.Equal(score + 2, Hero.Score);
                 Assert.Contains("Score: " + Hero.Score, run.Screen());
 
-                // Another Maki: no first encounter, but a new card; right but slow (easy: under a quarter of the time left): a normal hit (1).
-                maki = Some(run, "Maki");
-                seen = Engage(run, maki);
+                // Another Maki: no first encounter, but a new card.
+                seen = Engage(run, Some(run, "Maki"));
                 Assert.DoesNotContain(seen, s => s.StartsWith("[FirstEncounter]") && s.Contains("_characterName: Maki"));
                 Assert.Contains(seen, s => s.StartsWith("[QuestionsAdded]"));
-                while (Quiz._playerTimeBar.Progress >= 0.25f)
-                {
-                    run.Run("wait 0.5");
-                }
-                run.Run("click " + Right().name, "wait 3");
-                Assert.Equal(1, maki._character.Hitpoints.Current);
             }
         }
 
@@ -134,6 +127,7 @@ namespace Game.Tests
                 }
                 else
                 {
+                    // Right but slow (easy: halted below a quarter of the time): a normal hit (1).
                     Assert.True(Quiz._playerTimeBar.Progress > 0f);
                     run.Run("click " + right.name, "wait 3");
                     Assert.Equal(correct + 1, Stats(right._cardIndex).correct);
@@ -433,37 +427,8 @@ namespace Game.Tests
         /// <summary>The first swipe of a shortest walk to a cell that isGoal accepts, around walls and chests.</summary>
         private static string Path(DungeonFloor floor, Predicate<int2> isGoal)
         {
-            int2 start = floor.GetLocalPlayer._position;
-            Dictionary<int2, int2> previous = new Dictionary<int2, int2> { { start, start } };
-            Queue<int2> queue = new Queue<int2>();
-            queue.Enqueue(start);
-            while (queue.Count > 0)
-            {
-                int2 position = queue.Dequeue();
-                for (int i = 0; i < 4; i++)
-                {
-                    int2 next = position + int2.Directions[i];
-                    if (previous.ContainsKey(next) || next.x < 0 || next.y < 0 || next.x >= floor._map._width || next.y >= floor._map._height || !floor.IsFloorPathAt(next))
-                    {
-                        continue;
-                    }
-                    previous[next] = position;
-                    if (isGoal(next))
-                    {
-                        while (previous[next] != start)
-                        {
-                            next = previous[next];
-                        }
-                        return ExploreTests.Toward(start, next);
-                    }
-                    // Monsters on the way are fought; chests are gone round.
-                    if (!floor.HasItemsAtPosition(next))
-                    {
-                        queue.Enqueue(next);
-                    }
-                }
-            }
-            return null;
+            // Monsters on the way are fought; chests are gone round.
+            return ExploreTests.FirstSwipe(floor, p => floor.IsFloorPathAt(p) && isGoal(p), p => floor.IsFloorPathAt(p) && !floor.HasItemsAtPosition(p));
         }
 
         /// <summary>The answer button whose card is the question's.</summary>

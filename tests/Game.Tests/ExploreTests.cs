@@ -10,8 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs 6, 7, 13 and 14: exploring a floor, chests, floors and bosses, defeat and the final
-    /// result. Each game starts with host/newgame.txt's commands (menu, a server package, Play).
+    /// Jobs 6, 7, 13, 14 and 26: exploring a floor, chests, floors and bosses, defeat and the final
+    /// result, pinch zoom. Each game starts with host/newgame.txt's commands (menu, a server package, Play).
     /// The floors are random, so a test reads the floor to choose its swipes, as a player looks
     /// at the screen; Autoplay plays on through fights, upgrades and floors where a test needs it.
     /// </summary>
@@ -447,36 +447,41 @@ namespace Game.Tests
                 return best;
             }
 
-            /// <summary>The first swipe of a shortest walk to one of the goal cells (the last swipe enters it).</summary>
+            /// <summary>The first swipe of a shortest walk over free cells to one of the goal cells (the last swipe enters it).</summary>
             private static string Walk(DungeonFloor floor, IEnumerable<int2> goals)
             {
-                HashSet<int2> goal = new HashSet<int2>(goals);
-                int2 start = floor.GetLocalPlayer._position;
-                Dictionary<int2, string> first = new Dictionary<int2, string> { { start, null } };
-                Queue<int2> queue = new Queue<int2>(new[] { start });
-                while (queue.Count > 0)
+                return FirstSwipe(floor, new HashSet<int2>(goals).Contains, cell => Free(floor, cell));
+            }
+        }
+
+        /// <summary>The first swipe of a shortest walk over cells that passable accepts to one that isGoal accepts (the last swipe enters it).</summary>
+        internal static string FirstSwipe(DungeonFloor floor, Predicate<int2> isGoal, Predicate<int2> passable)
+        {
+            int2 start = floor.GetLocalPlayer._position;
+            Dictionary<int2, string> first = new Dictionary<int2, string> { { start, null } };
+            Queue<int2> queue = new Queue<int2>(new[] { start });
+            while (queue.Count > 0)
+            {
+                int2 cell = queue.Dequeue();
+                foreach ((int2 delta, string name) swipe in Swipes)
                 {
-                    int2 cell = queue.Dequeue();
-                    foreach ((int2 delta, string name) swipe in Swipes)
+                    int2 next = cell + swipe.delta;
+                    if (first.ContainsKey(next) || floor._map.IsOutOfBounds(next.x, next.y))
                     {
-                        int2 next = cell + swipe.delta;
-                        if (first.ContainsKey(next) || floor._map.IsOutOfBounds(next.x, next.y))
-                        {
-                            continue;
-                        }
-                        if (goal.Contains(next))
-                        {
-                            return first[cell] ?? swipe.name;
-                        }
-                        if (Free(floor, next))
-                        {
-                            first[next] = first[cell] ?? swipe.name;
-                            queue.Enqueue(next);
-                        }
+                        continue;
+                    }
+                    if (isGoal(next))
+                    {
+                        return first[cell] ?? swipe.name;
+                    }
+                    if (passable(next))
+                    {
+                        first[next] = first[cell] ?? swipe.name;
+                        queue.Enqueue(next);
                     }
                 }
-                return null;
             }
+            return null;
         }
     }
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 15 and 16: the leaderboard of the final result, saving and resuming a game.</summary>
+    /// <summary>Jobs 15, 16 and 25: the leaderboard of the final result, saving and resuming a game, all leaderboards.</summary>
     public class SaveAndLeaderboardTests
     {
         /// <summary>The hero falls: one more move ends the turn, and the final result follows.</summary>

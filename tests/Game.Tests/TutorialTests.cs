@@ -5,16 +5,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Job 4: the tutorial. In the game TutorialMode's Animator calls its animation events; here
-    /// `send` does, in the order TutorialMode's code implies (host/tutorial.txt runs the same).
-    /// A step: ProceedToNextInfoDisplay (the next _displayText: its text from Localization, the
-    /// hero placed), ResetPlayerStats N where the step has monsters or stats, FadeInComplete, then
-    /// the step's own events; the player's Next (FadeOutJumpToNextDisplay) ends it.
-    /// 0 welcome; 1 move: SetSwipePositions N, MovePlayer; 2-4 fight, quiz, critical: the same into
-    /// a Maki, the quiz opens and the click motion's GetCorrectAnswerPosition, AnimationFinished
-    /// tap the right answer; 5 hitpoints (UpdateTooltips); 6 genius points (stats 1); 7 skills
-    /// (stats 4 gives Fire Rain; SetButtonPosition 0, SendClickMessageToButton 0 casts it);
-    /// 8 chest (ResetChestPosition, swipe; button 1 takes an upgrade); 9 stairs; 10 end; one more
-    /// ProceedToNextInfoDisplay ends the tutorial.
+    /// `send` does, step by step in the order that host/tutorial.txt runs and explains.
     /// </summary>
     public class TutorialTests
     {
