@@ -73,10 +73,10 @@ namespace Model.Dungeon
 
 		private void ReadLayout()
 		{
-			DungeonRoomLayout layout = new DungeonRoomLayout(_definition._layoutexpander);
-			_maptile = ToRows(layout.GetLayout("maptile"));
-			_layout = ToRows(layout.GetLayout("layout"));
-			_rotation = ToRows(layout.GetLayout("rotation"));
+			Dictionary<string, string[]> grids = _definition._layoutexpander.Current;
+			_maptile = grids["maptile"];
+			_layout = grids["layout"];
+			_rotation = grids["rotation"];
 			int width = _maptile[0].Length;
 			int height = _maptile.Length;
 			_size = new int2(width - 1, height - 1);
@@ -97,16 +97,6 @@ namespace Model.Dungeon
 					_anchors.Add(new AnchorPoint(new int2(x, y), direction, 50, null));
 				}
 			}
-		}
-
-		private static string[] ToRows(DungeonRoomLayout.LayoutMap map)
-		{
-			string[] rows = new string[map._height];
-			for (int y = 0; y < map._height; y++)
-			{
-				rows[y] = new string(map._values, y * map._width, map._width);
-			}
-			return rows;
 		}
 	}
 }

@@ -30,15 +30,11 @@ namespace Model.Dungeon
 		public DungeonObstacleDefinition _obstacles = new DungeonObstacleDefinition();
 
 		/// <summary>
-		/// Special rooms by lower-case name; loads the definitions on first use.
+		/// Special rooms by lower-case name.
 		/// </summary>
 		public static Dictionary<string, DungeonRoomDefinition> GetSpecialRoomNames
 		{
-			get
-			{
-				EnsureLoaded();
-				return _specialRooms;
-			}
+			get { return _specialRooms; }
 		}
 
 		public static void LoadRoomDefinitions()
@@ -80,34 +76,17 @@ namespace Model.Dungeon
 		/// </summary>
 		public static DungeonRoomDefinition GetCommonRoomInFloor(int floor, int chance)
 		{
-			EnsureLoaded();
 			return PickInFloor(_commonRooms, floor, chance);
 		}
 
 		public static DungeonRoomDefinition GetCommonCorridorInFloor(int floor, int chance)
 		{
-			EnsureLoaded();
 			return PickInFloor(_commonCorridors, floor, chance);
 		}
 
-		private static void EnsureLoaded()
-		{
-			if (_specialRooms == null)
-			{
-				LoadRoomDefinitions();
-			}
-		}
-
-		/// <summary>
-		/// When no entry allows the floor, all entries are candidates; null only for an empty list.
-		/// </summary>
 		private static DungeonRoomDefinition PickInFloor(List<DungeonRoomDefinition> all, int floor, int chance)
 		{
 			List<DungeonRoomDefinition> candidates = all.FindAll(r => r._floors._min <= floor && floor <= r._floors._max);
-			if (candidates.Count == 0)
-			{
-				candidates = all;
-			}
 			int total = 0;
 			foreach (DungeonRoomDefinition room in candidates)
 			{
@@ -122,7 +101,7 @@ namespace Model.Dungeon
 					return room;
 				}
 			}
-			return candidates.Count > 0 ? candidates[candidates.Count - 1] : null;
+			return null;
 		}
 
 		private static DungeonRoomDefinition ReadFromJson(Dictionary<string, object> entry)

@@ -12,17 +12,14 @@ namespace Model.Dungeon
 	{
 		public class LayoutMap : Tools.LevelGenerator.MapTemplate<char>
 		{
-			/// <summary>
-			/// Rows shorter than width are padded with ' '.
-			/// </summary>
-			public LayoutMap(string[] rows, int width)
-				: base(width, rows.Length)
+			public LayoutMap(string[] rows)
+				: base(rows[0].Length, rows.Length)
 			{
 				for (int y = 0; y < rows.Length; y++)
 				{
-					for (int x = 0; x < width; x++)
+					for (int x = 0; x < _width; x++)
 					{
-						SetCellValue(x, y, x < rows[y].Length ? rows[y][x] : ' ');
+						SetCellValue(x, y, rows[y][x]);
 					}
 				}
 			}
@@ -112,15 +109,9 @@ namespace Model.Dungeon
 
 		public DungeonRoomLayout(Expander expander)
 		{
-			Dictionary<string, string[]> grids = expander.Current;
-			int width = 0;
-			foreach (string line in grids["maptile"])
+			foreach (KeyValuePair<string, string[]> grid in expander.Current)
 			{
-				width = System.Math.Max(width, line.Length);
-			}
-			foreach (KeyValuePair<string, string[]> grid in grids)
-			{
-				_layouts[grid.Key] = new LayoutMap(grid.Value, width);
+				_layouts[grid.Key] = new LayoutMap(grid.Value);
 			}
 		}
 
