@@ -74,10 +74,7 @@ namespace Host
             State(states.PackageProgressResume, "PackageProgressResume", resume.GetComponent<UIPanel>());
 
             Gui.Quiz.Review.GuiReviewPanel review = Panel<Gui.Quiz.Review.GuiReviewPanel>("PackageReview");
-            review._counter = Child<UILabel>(review.transform, "Counter");
-            review._front = Child<UILabel>(review.transform, "Front");
-            review._back = Child<UILabel>(review.transform, "Back");
-            Buttons(review.transform, review, "OnPreviousCard", "OnNextCard", "OnFinishButtonPressed");
+            Buttons(review.transform, review, "OnFinishButtonPressed");
             review._scrollView = Child<UIPanel>(review.transform, "CardList").gameObject.AddComponent<UIScrollView>();
             review._cardList = Child<UILabel>(review._scrollView.transform, "Cards");
             Fill(review);

@@ -231,9 +231,8 @@ namespace Game.Tests
                 run.Run("key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "key Escape", "wait 1", "click OnResumePressed", "wait 2");
                 Assert.True(run.State == run.Game._gameStates.PackageProgressResume, run.Screen());
                 run.Run("click OnReviewButtonPressed", "wait 1");
-                Assert.Contains("Counter: 1/1", run.Screen());
                 Assert.Contains("Cards: France = Paris", run.Screen());
-                run.Run("click OnNextCard", "click OnFinishButtonPressed", "wait 3");
+                run.Run("click OnFinishButtonPressed", "wait 3");
                 Assert.Same(run.Game._gameStates.Explore, run.State);
             }
         }
