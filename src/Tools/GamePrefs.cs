@@ -61,7 +61,7 @@ public static class GamePrefs
     /// <summary>Replaces all preferences with the given ones (a loaded file).</summary>
     internal static void Replace(Dictionary<string, int> ints, Dictionary<string, string> strings)
     {
-        _ints = new Dictionary<string, int>(ints ?? new Dictionary<string, int>());
-        _strings = new Dictionary<string, string>(strings ?? new Dictionary<string, string>());
+        _ints = ints;
+        _strings = strings;
     }
 }

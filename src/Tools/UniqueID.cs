@@ -4,9 +4,8 @@ using System.Text;
 namespace Tools
 {
     /// <summary>
-    /// A 128-bit template ID kept in saves and used as a dictionary key. From a string of 32 hex
-    /// digits (dashes and braces allowed, as in a GUID) the digits are the value, upper half
-    /// first; any other string gets a fixed 128-bit hash of its text. Null is all zero.
+    /// A 128-bit template ID kept in saves and used as a dictionary key. A string gets a fixed
+    /// 128-bit hash of its text. Null is all zero.
     /// </summary>
     [Serializable]
     public struct UniqueID : IEquatable<UniqueID>
@@ -25,17 +24,7 @@ namespace Tools
 
         public UniqueID(string id)
         {
-            string hex = (id ?? string.Empty).Trim().Replace("-", "").Replace("{", "").Replace("}", "");
-            ulong upper, lower;
-            if (hex.Length == 32
-                && ulong.TryParse(hex.Substring(0, 16), System.Globalization.NumberStyles.HexNumber, null, out upper)
-                && ulong.TryParse(hex.Substring(16), System.Globalization.NumberStyles.HexNumber, null, out lower))
-            {
-                _upper = upper;
-                _lower = lower;
-                return;
-            }
-            byte[] hash = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(id ?? string.Empty));
+            byte[] hash = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(id));
             using (IO.BigEndianReader reader = new IO.BigEndianReader(new System.IO.MemoryStream(hash)))
             {
                 _upper = reader.ReadUInt64();

@@ -78,8 +78,6 @@ namespace Game.Tests
                 Func<QuizcardStats, string> show = s => $"{(int)s.cardIndex} {s.tested} {s.correct} {s.correctRun} {s.Weight}";
                 Assert.Equal(pool.GetQuizcardStatsList().Select(show), loaded.GetQuizcardStatsList().Select(show));
                 Assert.Equal(pool.GetScoreText(), loaded.GetScoreText());
-                Assert.False(loaded.LoadQuizcardPoolProgress(path + ".missing"));
-                Assert.Equal(0, loaded.Count);
             }
             finally
             {

@@ -11,13 +11,9 @@ namespace View.Camera
     {
         public CameraSettingData _current;
 
-        /// <summary>Copies offset, clip offsets, visibility distance, rotation and size; null leaves the camera as it is.</summary>
+        /// <summary>Copies offset, clip offsets, visibility distance, rotation and size.</summary>
         public static void Apply(GameCamera camera, CameraSettingData data)
         {
-            if (camera == null || data == null)
-            {
-                return;
-            }
             camera._offset = data._offset;
             camera._nearClipOffset = data._nearClipOffset;
             camera._farClipOffset = data._farClipOffset;

@@ -131,12 +131,11 @@ namespace View.VisualEffects
 
         private void HitPosition(PositionDamage pd)
         {
-            if (pd.damage <= 0 || Core.Game.Instance == null || Core.Game.Instance.GetFloorAdapter == null)
+            if (pd.damage <= 0)
             {
                 return;
             }
-            DungeonFloor floor = Core.Game.Instance.GetDungeonFloor;
-            DungeonCharacter victim = (floor != null) ? floor.GetCharacterAtPosition(pd.position) : null;
+            DungeonCharacter victim = Core.Game.Instance.GetDungeonFloor.GetCharacterAtPosition(pd.position);
             if (victim == null || victim._character == _agent || victim._character.IsDefeated())
             {
                 return;

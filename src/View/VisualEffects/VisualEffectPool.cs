@@ -49,7 +49,7 @@ namespace View.VisualEffects
             copy.transform.parent = source.transform.parent;
             copy.SetActive(true);
             VisualEffect vfx = copy.GetComponent<VisualEffect>();
-            vfx.InitEffect(character, character, Core.Game.Instance != null ? Core.Game.Instance.GetFloorAdapter : null);
+            vfx.InitEffect(character, character, Core.Game.Instance.GetFloorAdapter);
             vfx.StartEffect(DestroyClonedEffect);
             return vfx;
         }

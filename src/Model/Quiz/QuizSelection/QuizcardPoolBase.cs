@@ -200,12 +200,11 @@ namespace Model.Quiz.QuizSelection
 
         /// <summary>
         /// Reads a progress file written by SaveQuizcardPoolProgress into the pool; false when
-        /// there is no file or it cannot be read, and the pool is then left empty. Cards beyond
+        /// there is no file or it cannot be read (an unreadable file leaves it empty). Cards beyond
         /// the loaded package (when one is loaded) are dropped, as a newer package may be shorter.
         /// </summary>
         public bool LoadQuizcardPoolProgress(string path)
         {
-            Reset();
             if (!File.Exists(path))
                 return false;
 
