@@ -11,22 +11,22 @@ public class GoTweenConfig
 
     public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
     {
-        return Move("position", endValue, isRelative);
+        return Move("position", endValue);
     }
 
     public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
     {
-        return Move("localPosition", endValue, isRelative);
+        return Move("localPosition", endValue);
     }
 
     public GoTweenConfig scale(Vector3 endValue, bool isRelative = false)
     {
-        return Move("localScale", endValue, isRelative);
+        return Move("localScale", endValue);
     }
 
     public GoTweenConfig localRotation(Quaternion endValue, bool isRelative = false)
     {
-        properties.Add(new GoValueProperty<Quaternion>("localRotation", endValue, isRelative, (a, b) => a * b, Quaternion.Slerp));
+        properties.Add(new GoValueProperty<Quaternion>("localRotation", endValue, Quaternion.Slerp));
         return this;
     }
 
@@ -43,9 +43,9 @@ public class GoTweenConfig
         return this;
     }
 
-    private GoTweenConfig Move(string name, Vector3 endValue, bool isRelative)
+    private GoTweenConfig Move(string name, Vector3 endValue)
     {
-        properties.Add(new GoValueProperty<Vector3>(name, endValue, isRelative, (a, b) => a + b, Vector3.Lerp));
+        properties.Add(new GoValueProperty<Vector3>(name, endValue, Vector3.Lerp));
         return this;
     }
 }
