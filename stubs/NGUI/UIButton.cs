@@ -13,7 +13,6 @@ public class UIButton : MonoBehaviour
 
     [SerializeField] bool _isEnabled = true;
     [SerializeField] string _normalSprite;
-    bool _clicking;
 
     /// <summary>Whether the button takes clicks (the component must be enabled too).</summary>
     public bool isEnabled
@@ -37,32 +36,20 @@ public class UIButton : MonoBehaviour
         }
     }
 
-    /// <summary>A click: with current set to this button, runs onClick, then sends "OnClick" to the
-    /// object's components. Does nothing while the button is disabled or its object inactive.</summary>
+    /// <summary>A click: sends "OnClick" to the object's components, this button's among them. Does
+    /// nothing while the button is disabled or its object inactive.</summary>
     public void Click()
     {
         if (!isEnabled || !gameObject.activeInHierarchy) return;
         // Clicks come in a frame's Update, after the Start of the scripts switched on in the frame before.
         EngineLoop.RunStarts();
-        UIButton previous = current;
-        current = this;
-        _clicking = true;
-        try
-        {
-            EventDelegate.Execute(onClick);
-            gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-        }
-        finally
-        {
-            _clicking = false;
-            current = previous;
-        }
+        gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
-    // An "OnClick" message sent by others clicks the button too; during Click it is ours, already handled.
+    // The "OnClick" message, from a click or sent by others: with current set to this button, runs onClick.
     void OnClick()
     {
-        if (_clicking || !isEnabled) return;
+        if (!isEnabled) return;
         UIButton previous = current;
         current = this;
         try
