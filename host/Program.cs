@@ -211,7 +211,6 @@ namespace Host
                 Touch[] touches = new Touch[starts.Length];
                 for (int finger = 0; finger < touches.Length; finger++)
                 {
-                    touches[finger].fingerId = finger;
                     touches[finger].position = starts[finger] + steps[finger] * Mathf.Min(i, frames);
                     touches[finger].deltaPosition = i == 0 || i > frames ? Vector2.zero : steps[finger];
                     touches[finger].phase = i == 0 ? TouchPhase.Began : (i <= frames ? TouchPhase.Moved : TouchPhase.Ended);

@@ -6,21 +6,13 @@ public class TweenAlpha : UITweener
     public float from = 1f;
     public float to = 1f;
 
-    float _value = 1f;
-
-    /// <summary>The alpha of the UIRect on this object (held here when there is none).</summary>
+    /// <summary>Sets the alpha of the UIRect on this object, if there is one.</summary>
     public float value
     {
-        get
-        {
-            UIRect rect = GetComponent<UIRect>();
-            return rect != null ? rect.alpha : _value;
-        }
         set
         {
             UIRect rect = GetComponent<UIRect>();
             if (rect != null) rect.alpha = value;
-            else _value = value;
         }
     }
 

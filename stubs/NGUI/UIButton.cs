@@ -12,7 +12,6 @@ public class UIButton : MonoBehaviour
     public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
     [SerializeField] bool _isEnabled = true;
-    [SerializeField] string _normalSprite;
 
     /// <summary>Whether the button takes clicks (the component must be enabled too).</summary>
     public bool isEnabled
@@ -21,13 +20,11 @@ public class UIButton : MonoBehaviour
         set { _isEnabled = value; }
     }
 
-    /// <summary>The sprite shown when idle; setting it also sets the UISprite on the object.</summary>
+    /// <summary>The sprite shown when idle; setting it sets the UISprite on the object.</summary>
     public string normalSprite
     {
-        get { return _normalSprite; }
         set
         {
-            _normalSprite = value;
             UISprite sprite = GetComponent<UISprite>();
             if (sprite != null && isEnabled)
             {

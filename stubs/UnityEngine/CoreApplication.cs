@@ -116,18 +116,7 @@ namespace UnityEngine
     public static class Random
     {
         // GAME_SEED, where set, fixes the numbers from the start, so a scripted run repeats itself.
-        private static int _seed = int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out int seed) ? seed : Environment.TickCount;
-        private static System.Random _random = new System.Random(_seed);
-
-        public static int seed
-        {
-            get { return _seed; }
-            set
-            {
-                _seed = value;
-                _random = new System.Random(value);
-            }
-        }
+        private static System.Random _random = new System.Random(int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out int seed) ? seed : Environment.TickCount);
 
         // Between min (inclusive) and max (exclusive); min when max <= min.
         public static int Range(int min, int max)

@@ -46,7 +46,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         // The movement since the last frame.
         public Vector2 deltaPosition { get; set; }

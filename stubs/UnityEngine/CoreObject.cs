@@ -102,17 +102,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, position, rotation);
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);

@@ -353,7 +353,7 @@ namespace Game.Tests
 
         private static GuiOneOfFourQuiz Quiz
         {
-            get { return UnityEngine.Object.FindObjectOfType<GuiOneOfFourQuiz>(); }
+            get { return UnityEngine.Object.FindObjectsOfType<GuiOneOfFourQuiz>()[0]; }
         }
 
         /// <summary>The nearest monster of that name; one is let into a room where the floor has none.</summary>

@@ -52,7 +52,7 @@ namespace Game.Tests
             // Each dungeon floor hooks this static event; an earlier run's floor would take the summons.
             typeof(Model.RPG.Characters.AttackAbilities.SummonAbility).GetField("HandleSummonCharacter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // One seed a run (as GAME_SEED gives the host), so a test meets the same game each time.
-            UnityEngine.Random.seed = seed;
+            typeof(UnityEngine.Random).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(seed));
             typeof(MathExtension.MathTools).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             global::MasterAudio.MasterVolumeLevel = 1f;
             global::MasterAudio.PlaylistMasterVolume = 1f;
