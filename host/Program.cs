@@ -34,10 +34,7 @@ namespace Host
                     break;
                 }
             }
-            if (!Application.quitRequested)
-            {
-                EngineLoop.SendApplicationQuit();
-            }
+            Application.Quit();
             return 0;
         }
 

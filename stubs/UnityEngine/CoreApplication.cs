@@ -17,7 +17,7 @@ namespace UnityEngine
     {
         private static string _dataFolder;
 
-        // Set by Quit (or EngineLoop.SendApplicationQuit); the host ends when it sees it.
+        // Set by Quit; the host ends when it sees it.
         public static bool quitRequested { get; private set; }
 
         // The folder the game keeps its data in: GAME_DATA, else ~/.quizdungeon; the host may set it.

@@ -78,12 +78,6 @@ namespace UnityEngine
             Broadcast("OnApplicationFocus", hasFocus);
         }
 
-        // As Application.Quit: OnApplicationQuit once to all scripts.
-        public static void SendApplicationQuit()
-        {
-            Application.Quit();
-        }
-
         public static GameObject[] GetRootObjects()
         {
             return Array.FindAll(LiveGameObjects(), go => go._transform._parent == null);

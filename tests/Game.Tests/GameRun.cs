@@ -98,10 +98,7 @@ namespace Game.Tests
         /// <summary>The program ends as the host ends it after its last command: the game hears that the application quits.</summary>
         public void Quit()
         {
-            if (!Application.quitRequested)
-            {
-                EngineLoop.SendApplicationQuit();
-            }
+            Application.Quit();
         }
 
         /// <summary>The engine's log (standard error) of this run.</summary>
