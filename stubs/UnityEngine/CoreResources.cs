@@ -29,11 +29,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(_bytes, skip, _bytes.Length - skip);
             }
         }
-
-        public override string ToString()
-        {
-            return text;
-        }
     }
 
     public static class Resources

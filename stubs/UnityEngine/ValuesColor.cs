@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine's Color and Color32 (UnityEngine): RGBA colours as floats (0..1) and as bytes (0..255).
-using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -31,16 +29,9 @@ namespace UnityEngine
 
         public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
         public static Color operator *(float d, Color a) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-
-        public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-        public override bool Equals(object obj) => obj is Color c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
-    public struct Color32 : IEquatable<Color32>
+    public struct Color32
     {
         public byte r;
         public byte g;
@@ -54,11 +45,5 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public bool Equals(Color32 other) => r == other.r && g == other.g && b == other.b && a == other.a;
-        public override bool Equals(object obj) => obj is Color32 c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Rect, Bounds, Ray, Plane and LayerMask (UnityEngine): plain geometry values.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -23,9 +22,6 @@ namespace UnityEngine
         public float xMax => Math.Max(x, x + width);
         public float yMin => Math.Min(y, y + height);
         public float yMax => Math.Max(y, y + height);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 
     /// <summary>An axis-aligned box.</summary>
@@ -39,8 +35,6 @@ namespace UnityEngine
             this.center = center;
             extents = size * 0.5f;
         }
-
-        public override string ToString() => "Center: " + center + ", Extents: " + extents;
     }
 
     public struct Ray
@@ -65,8 +59,6 @@ namespace UnityEngine
         }
 
         public Vector3 GetPoint(float distance) => _origin + _direction * distance;
-
-        public override string ToString() => "Origin: " + _origin + ", Dir: " + _direction;
     }
 
     /// <summary>The points p with Dot(normal, p) + distance == 0.</summary>

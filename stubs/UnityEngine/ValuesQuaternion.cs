@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Quaternion (UnityEngine): unit quaternions for rotations, Euler angles in degrees applied in the order z, x, y.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -140,8 +139,5 @@ namespace UnityEngine
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
         public override bool Equals(object obj) => obj is Quaternion q && Equals(q);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 }

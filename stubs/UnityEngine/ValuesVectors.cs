@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine's Vector2, Vector3 and Vector4 (UnityEngine): plain float vectors with the usual maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float x;
         public float y;
@@ -31,13 +30,6 @@ namespace UnityEngine
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-        public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
-        public override bool Equals(object obj) => obj is Vector2 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -120,12 +112,9 @@ namespace UnityEngine
         public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
         public override bool Equals(object obj) => obj is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
         public float x;
         public float y;
@@ -139,12 +128,5 @@ namespace UnityEngine
             this.z = z;
             this.w = w;
         }
-
-        public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Vector4 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2}, {3:F2})", x, y, z, w);
     }
 }
