@@ -207,7 +207,6 @@ namespace ContentServer
                 case ".json": type = "application/json; charset=utf-8"; break;
                 case ".txt": type = "text/plain; charset=utf-8"; break;
                 case ".png": type = "image/png"; break;
-                case ".jpg": type = "image/jpeg"; break;
                 default: type = "application/octet-stream"; break;
             }
             return File.ReadAllBytes(file);

@@ -11,8 +11,8 @@ namespace ContentServer
     /// A card list is UTF-8 text. Empty lines and lines starting with '#' are skipped; the first
     /// other line is the package name; "@key:text" lines are attributions; "!oneway" and
     /// "!backside" set those content flags. Every other line is a card: front TAB back, then
-    /// optional TAB-separated fields: fi=file / bi=file (image on the front / back, .png or .jpg),
-    /// fa=file / ba=file (audio, .mp3 or .ogg), with paths relative to the card list's folder, and
+    /// optional TAB-separated fields: fi=file / bi=file (image on the front / back, .png),
+    /// fa=file / ba=file (audio, .mp3), with paths relative to the card list's folder, and
     /// tags=a,b (the card's tags; the game draws wrong answers from a card's first tag).
     /// </summary>
     public static class V1Writer
@@ -115,12 +115,12 @@ namespace ContentServer
             if (images.Count > 0)
             {
                 p.Chunk("image");
-                p.Media(images, ".jpg", ".jpeg");
+                p.Media(images);
             }
             if (audios.Count > 0)
             {
                 p.Chunk("audio");
-                p.Media(audios, ".ogg", ".ogg");
+                p.Media(audios);
             }
             p.Chunk("attribution"); // last: the game's preload stops after it
             p.Strings(attributions);
@@ -183,18 +183,15 @@ namespace ContentServer
             }
 
             /// <summary>
-            /// Each file: type (0, or 1 for the second kind) shifted to the top byte with the
-            /// index, the size, then the bytes.
+            /// Each file: the index (with type 0, png or mp3, in the top byte), the size, then the bytes.
             /// </summary>
-            public void Media(List<string> files, string ext1, string ext2)
+            public void Media(List<string> files)
             {
                 I32(files.Count);
                 for (int i = 0; i < files.Count; i++)
                 {
-                    string ext = Path.GetExtension(files[i]).ToLowerInvariant();
-                    int type = ext == ext1 || ext == ext2 ? 1 : 0;
                     byte[] data = File.ReadAllBytes(files[i]);
-                    I32(type << 24 | i);
+                    I32(i);
                     I32(data.Length);
                     W.Write(data);
                 }

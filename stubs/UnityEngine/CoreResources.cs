@@ -33,8 +33,8 @@ namespace UnityEngine
 
     public static class Resources
     {
-        private static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".dgp", ".xml", "" };
-        private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg" };
+        private static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv" };
+        private static readonly string[] ImageExtensions = { ".png" };
         private static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
 
         // The folder searched: Resources beside the running program.
@@ -64,13 +64,9 @@ namespace UnityEngine
             foreach (string file in files)
             {
                 string ext = Path.GetExtension(file).ToLowerInvariant();
-                if (Path.GetFileNameWithoutExtension(file) != stem && Path.GetFileName(file) != stem)
+                if (Path.GetFileNameWithoutExtension(file) != stem)
                 {
                     continue;
-                }
-                if (Path.GetFileName(file) == stem)
-                {
-                    ext = "";
                 }
                 bool isText = Array.IndexOf(TextExtensions, ext) >= 0;
                 bool isImage = Array.IndexOf(ImageExtensions, ext) >= 0;

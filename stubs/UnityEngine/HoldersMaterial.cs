@@ -144,8 +144,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Takes the size from a PNG (IHDR) or JPEG (SOF marker) header and gives a blank picture of
-        /// that size; for other data it returns false and leaves the texture as it was.
+        /// Takes the size from a PNG (IHDR) header and gives a blank picture of that size; for other
+        /// data it returns false and leaves the texture as it was.
         /// </summary>
         public bool LoadImage(byte[] data)
         {
@@ -166,37 +166,6 @@ namespace UnityEngine
                 w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
                 h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
                 return w > 0 && h > 0;
-            }
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)
-                return false;
-            int p = 2;
-            while (p + 3 < d.Length)
-            {
-                if (d[p] != 0xFF)
-                    return false;
-                byte marker = d[p + 1];
-                if (marker == 0xFF)
-                {
-                    p++;
-                    continue;
-                }
-                if (marker == 0x01 || (marker >= 0xD0 && marker <= 0xD7))
-                {
-                    p += 2;
-                    continue;
-                }
-                if (marker == 0xD9 || marker == 0xDA)
-                    return false;
-                int len = (d[p + 2] << 8) | d[p + 3];
-                if (marker >= 0xC0 && marker <= 0xC2)
-                {
-                    if (p + 8 >= d.Length)
-                        return false;
-                    h = (d[p + 5] << 8) | d[p + 6];
-                    w = (d[p + 7] << 8) | d[p + 8];
-                    return w > 0 && h > 0;
-                }
-                p += 2 + len;
             }
             return false;
         }
