@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -16,8 +15,7 @@ using System.Threading.Tasks;
 namespace ContentServer
 {
     /// <summary>
-    /// Usage: ContentServer [--port N] [data folder]   (port default: $CONTENT_PORT, else 8765;
-    /// data default: the data folder beside the program)
+    /// Usage: ContentServer [--port N]   (port default 8765; data: the data folder beside the program)
     ///        ContentServer --write-v1 cards.txt out.bytes
     /// Package server, base http://127.0.0.1:port/packages/api/1.0/babel/ : a path is looked up
     /// as data/server/path, or data/server/path.* (babel, reachout, leaderboard/leaderboard,
@@ -35,9 +33,7 @@ namespace ContentServer
 
         public static int Main(string[] args)
         {
-            int port;
-            if (!int.TryParse(Environment.GetEnvironmentVariable("CONTENT_PORT"), out port)) port = 8765;
-            _data = Path.Combine(AppContext.BaseDirectory, "data");
+            int port = 8765;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--write-v1" && i + 2 < args.Length)
@@ -53,31 +49,18 @@ namespace ContentServer
                 {
                     i++;
                 }
-                else if (args[i].StartsWith("-"))
-                {
-                    Console.Error.WriteLine("usage: ContentServer [--port N] [data folder] | --write-v1 <cards file> <out file>");
-                    return 2;
-                }
                 else
                 {
-                    _data = Path.GetFullPath(args[i]);
+                    Console.Error.WriteLine("usage: ContentServer [--port N] | --write-v1 <cards file> <out file>");
+                    return 2;
                 }
             }
 
-            HttpListener listener = Start(port, _data);
-            ManualResetEventSlim stop = new ManualResetEventSlim();
-            Action<PosixSignalContext> onSignal = c => { c.Cancel = true; stop.Set(); };
-            using (PosixSignalRegistration.Create(PosixSignal.SIGINT, onSignal))
-            using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, onSignal))
-            {
-                Console.Error.WriteLine("content server, data " + _data);
-                Console.Error.WriteLine("package server http://127.0.0.1:" + port + PackagePrefix);
-                Console.Error.WriteLine("flashcard service http://127.0.0.1:" + port + FlashcardPrefix);
-                stop.Wait();
-            }
-            listener.Stop();
-            listener.Close();
-            Console.Error.WriteLine("content server stopped");
+            Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
+            Console.Error.WriteLine("content server, data " + _data);
+            Console.Error.WriteLine("package server http://127.0.0.1:" + port + PackagePrefix);
+            Console.Error.WriteLine("flashcard service http://127.0.0.1:" + port + FlashcardPrefix);
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
 
