@@ -1,5 +1,5 @@
 // Stand-in for the engine's old cloud analytics service (UnityEngine.Cloud.Analytics): sends
-// nothing; writes one line per custom event to stderr.
+// nothing; writes one line per custom event to the engine log.
 namespace UnityEngine.Cloud.Analytics
 {
     using System;
@@ -33,7 +33,7 @@ namespace UnityEngine.Cloud.Analytics
                 line.Append(' ').Append(pair.Key).Append('=')
                     .Append(Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             }
-            Console.Error.WriteLine(line.ToString());
+            Debug.Log(line.ToString());
             return AnalyticsResult.Ok;
         }
     }

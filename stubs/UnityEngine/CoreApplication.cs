@@ -124,7 +124,7 @@ namespace UnityEngine
             return max <= min ? min : _random.Next(min, max);
         }
 
-        // Between min and max, both inclusive.
+        // Between min (inclusive) and max (exclusive).
         public static float Range(float min, float max)
         {
             return min + (float)_random.NextDouble() * (max - min);

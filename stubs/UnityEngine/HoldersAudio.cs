@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip oneShot)
         {
-            System.Console.Error.WriteLine("audio " + oneShot.name);
+            Debug.Log("audio " + oneShot.name);
         }
     }
 }
