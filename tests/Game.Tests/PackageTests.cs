@@ -120,6 +120,9 @@ namespace Game.Tests
                 {
                     Assert.True(File.Exists(Path.Combine(ServerFolder, file)), file);
                 }
+                // a list that cannot be written is not reported as saved
+                Adapter.Server.PackageServerAdapter server = Adapter.MasterAdapter.PackageServer;
+                Assert.ThrowsAny<Exception>(() => server.DownloadAndSaveServerContent(Path.Combine(ServerFolder, "missing", "babel.dgp"), server.GetDownloadBabelAddress(), 1));
                 File.Delete(Path.Combine(ServerFolder, "content-English.dgp"));
                 run.Run(ToTopics);
                 Assert.True(File.Exists(Path.Combine(ServerFolder, "content-English.dgp")));

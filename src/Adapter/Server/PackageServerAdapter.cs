@@ -76,13 +76,13 @@ namespace Adapter.Server
 		{
 			WebRequest wreq = WebRequest.Create (address);
 
-			// The timeout is in milliseconds, so this is 2 seconds. GetResponse is called outside
-			// the try blocks, so network errors reach the caller.
+			// The timeout is in milliseconds, so this is 2 seconds. Network, read and write errors
+			// reach the caller.
 			wreq.Timeout = 2000;
 
 			wreq.AuthenticationLevel = System.Net.Security.AuthenticationLevel.MutualAuthRequired;
 
-			WebResponse wres = wreq.GetResponse ();
+			using WebResponse wres = wreq.GetResponse ();
 			int length = 0;
 			byte[] buffer = new byte[32768];
 
@@ -96,6 +96,10 @@ namespace Adapter.Server
 							writer.Write (buffer, 0, length);
 						}
 					} catch (System.Exception) {
+						// a truncated file must not pass for the content
+						writer.Close ();
+						File.Delete (filename);
+						throw;
 					}
 				}
 			} else {
@@ -115,7 +119,7 @@ namespace Adapter.Server
 					}
 					catch (System.Exception)
 					{
-					
+						throw;
 					}
 				}
 			}
