@@ -86,6 +86,7 @@ public class GameData
     string resID = string.Empty;
     try
     {
+      CreatePathRestoreIfNonExists(slotIndex);
       int[] decodedPackage;
       // The seed is derived from the main slot file's write time, not the ext file's, so both
       // files decode only while the main file keeps the time it had when saved.

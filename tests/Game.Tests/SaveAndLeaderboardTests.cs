@@ -112,6 +112,7 @@ namespace Game.Tests
                 run.Run("focus off");
                 hero = Describe(run);
                 Assert.Equal("[DGP:capitals", MasterManager.GameData.GetGameSlotPackageID(0));
+                Assert.Equal("", MasterManager.GameData.GetGameSlotPackageID(1));
                 run.Run("focus on");
                 Assert.False(File.Exists(SaveFile(folder)));
                 run.Run("focus off");
