@@ -53,6 +53,8 @@ namespace Game.Tests
                 Assert.NotEqual(shown, maki._position);
                 Assert.True((maki._position - hero._position).SquareLength < (shown - hero._position).SquareLength);
                 Assert.Contains(At(run.Run("map"), maki._position), "m ");
+                Adapter.Floors.DungeonFloorAdapter adapters = run.Game.GetFloorAdapter;
+                Assert.Same(adapters.GetPlayer, adapters.GetCharacterAdapter(maki._character).GetNearestEnemy());
             }
         }
 

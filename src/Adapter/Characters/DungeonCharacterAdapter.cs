@@ -363,7 +363,7 @@ namespace Adapter.Characters
 				DungeonFloorAdapter floorAdapter = MasterAdapter.FloorAdapter;
 				DungeonCharacterAdapter player = floorAdapter.GetPlayer;
 				int squaredLength = (this._dungeonCharacter._position - player.Position).SquareLength;
-				if (squaredLength < minimum) {
+				if (friend == null || squaredLength < minimum) {
 					friend = player;
 					minimum = squaredLength;
 				}
