@@ -656,9 +656,9 @@ namespace Core
             CurrentFloorSettings.Init();
 
             ScoreData.ClearScoreData();
-            ScoreData.ResetForNewFloor(GetDungeonFloor._currentFloor);
 
             _dungeonFloorAdapter.ClearFloorAndCharacters();
+            ScoreData.ResetForNewFloor(GetDungeonFloor._currentFloor);
 
             StopVisualEffectsBeforeNewFloor();
             

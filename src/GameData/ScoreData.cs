@@ -63,7 +63,7 @@ public class ScoreData
   {
     // This turns the player's total age into the steps taken since the floor started, which counts
     // correctly after a resumed save.
-    _stepsTaken -= Game.Instance.GetFloorAdapter.GetPlayer.GetDungeonCharacter._age; // take into account loading a previous save
+    _stepsTaken = Game.Instance.GetFloorAdapter.GetPlayer.GetDungeonCharacter._age - _stepsTaken; // take into account loading a previous save
   }
 
   public void ResetForNewFloor(int floorNumber)

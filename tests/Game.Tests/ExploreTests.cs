@@ -158,6 +158,8 @@ namespace Game.Tests
                     Assert.Contains("[BossFight]", run.Screen());
                     Assert.Contains("A boss blocks the way!", run.Screen());
                     Assert.True(new FileInfo(save).Length > 0);
+                    // the hero starts at age 2; the steps of floor 1 are his age at its end less 2
+                    Assert.Contains(" steps=" + (Core.Game.GetScoreData._stepsTaken - 2) + "\n", run.Log);
                     Assert.Contains("Troll", floor.GetBeasts.ConvertAll(b => b._character.Name));
                     Assert.True(play.Until(() => run.State == run.Game._gameStates.BossDefeated || play.Over));
                     if (play.Over)
@@ -215,6 +217,7 @@ namespace Game.Tests
                 Assert.True(play.Until(() => run.State == run.Game._gameStates.FinalResult));
                 run.Run("click OnFinishCurrentGame");
                 Assert.Same(run.Game._gameStates.Menu, run.State);
+                Assert.True(Core.Game.GetScoreData._stepsTaken > 0);
                 Assert.Contains("button OnMenuNewGame", run.Screen());
             }
         }

@@ -480,7 +480,7 @@ public class DungeonFloorAdapter
 		data.Add ("score.beasts", Game.GetScoreData._monsterPerFloor [floor]);
 		data.Add ("score.tested", Game.GetScoreData._questionsAskedPerFloor [floor]);
 		data.Add ("score.correct", Game.GetScoreData._questionsCorrectPerFloor [floor]);
-		data.Add ("steps", Game.GetScoreData._stepsTaken);
+		data.Add ("steps", _playerAdapter.GetDungeonCharacter._age - Game.GetScoreData._stepsTaken);
 
 		Analytics.CustomEvent (eventType, data);
 
