@@ -649,8 +649,8 @@ namespace GameState
 				}
 				break;
 			case ETurn.EnemiesMove:
-				// Waits for beast animations; _timer is reset to 0 each time new rounds start, so
-				// the force-finish fires on the first waiting frame.
+				// Waits for beast animations; _timer is reset to the maximum each time new rounds
+				// start, so the force-finish fires once they take longer than that.
 				if (WaitForEnemyRoundToFinish())
 				{
 					// waiting for monster animation to finish, time out if this is taking too long
@@ -669,7 +669,7 @@ namespace GameState
 					if (!DoEnemyTurnHasRoundsLeft())
 						_currentTurn = ETurn.EnemiesFinish;
 					else
-						_timer = 0f; // Reset the timer
+						_timer = _TIMER_ENEMIES_TURN_MAX_TIME; // Reset the timer
 				}
 				break;
 			case ETurn.EnemiesFinish:
