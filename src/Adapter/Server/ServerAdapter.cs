@@ -11,6 +11,7 @@ namespace Adapter.Server
 	public class ServerAdapter
 	{
 		private byte[] buffer = new byte[16384];
+		private Decoder decoder = Encoding.UTF8.GetDecoder();
 		
 		public ServerAdapter ()
 		{
@@ -26,12 +27,13 @@ namespace Adapter.Server
 		protected void LogServerResponse(string url)
 		{
 			WebRequest webrequest = WebRequest.Create(url);
-			WebResponse webresponse = webrequest.GetResponse();
+			using WebResponse webresponse = webrequest.GetResponse();
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("get request: "+url+"\n");
 			
 			String msgStr;
 			bool loop = true;
+			decoder.Reset();
 			do {
 				loop = ReadBuffer(webresponse.GetResponseStream(), out msgStr);
 				if (loop == true) {
@@ -47,9 +49,10 @@ namespace Adapter.Server
 			int count = stream.Read(buffer, 0, buffer.Length);
 			bool loop = count > 0;
 			if(loop==true) {
-				// Decodes each chunk as ASCII on its own, so non-ASCII bytes do not come out as
-				// their original characters.
-				string line = ASCIIEncoding.ASCII.GetString(buffer, 0, count);
+				// Decodes as UTF-8; a character split between two reads is kept for the next one.
+				char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
+				decoder.GetChars(buffer, 0, count, chars, 0);
+				string line = new string(chars);
 				outline = line;
 			} else {
 				outline = string.Empty;

@@ -113,10 +113,9 @@ namespace Adapter.Server.Quizlet
 			// both are empty: won't return anything, since returned stuff too large 
 			if(theme == string.Empty && creator == string.Empty) return ret;
 			
-			// Values are appended without URL escaping, so spaces or '&' in a filter change the
-			// query.
-			if(theme != string.Empty) theme = "&q="+theme;
-			if(creator != string.Empty) creator = "&creator="+creator;
+			// Values are URL-escaped, so spaces or '&' in a filter stay part of its value.
+			if(theme != string.Empty) theme = "&q="+Uri.EscapeDataString(theme);
+			if(creator != string.Empty) creator = "&creator="+Uri.EscapeDataString(creator);
 
 			// "whitespace=1" only asks for indented JSON when debugging; the parsed result is the
 			// same.
@@ -221,7 +220,7 @@ namespace Adapter.Server.Quizlet
 			WebRequest webrequest = WebRequest.Create(url );
 			// Ten seconds, in milliseconds; a timeout throws out of GetResponse.
 			webrequest.Timeout = 10000;
-			WebResponse webresponse = webrequest.GetResponse();
+			using WebResponse webresponse = webrequest.GetResponse();
 			StringBuilder stringBuilder = new StringBuilder();
 			
 			String msgStr;
