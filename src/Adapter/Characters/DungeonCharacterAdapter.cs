@@ -109,6 +109,7 @@ namespace Adapter.Characters
 			this.GetDungeonCharacter.HandleDungeonCharacterTurn -= OnDungeonCharacterTurn;
 			this.GetDungeonCharacter.HandleDungeonCharacterMove -= OnDungeonCharacterMove;
 			this.GetDungeonCharacter.HandleDungeonCharacterRemoved -= OnDungeonCharacterRemove;
+			this.GetDungeonCharacter.HandleDungeonCharacterRoundStart -= OnDungeonCharacterNextRound;
 			this.GetDungeonCharacter.HandleDungeonCharacterSteal -= OnDungeonCharacterSteal;
 			if (this.GetDungeonView != null && GetDungeonView.GetWeaponAttachments.Length > 0)
 				this.GetCharacter.HandleAttachWeapon -= OnAttachWeapon;

@@ -24,8 +24,10 @@ namespace Adapter.Characters
 		{
 			this.GetDungeonView.HideHealthStatus();
 			this.GetDungeonView._isPlayer = true;
-			// Overrides any view range that was set earlier.
+			// Overrides any view range that was set earlier, also for the field of view the base
+			// constructor drew.
 			dungeonCharacter._viewRange = 15;
+			this.UpdateVisibility();
 			dungeonCharacter.HandleDungeonCharacterMove += Game.Instance._guiPlayerStats.OnPlayerMove;
 			
 			if (!GetCharacter.HasStunningEffect())
