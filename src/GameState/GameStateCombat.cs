@@ -93,6 +93,7 @@ namespace GameState
                 // We fucked up the tutorial code, just exit combat.
                 if (!DungeonFloor.GetInstance.GetBeasts.Contains(_dcaEnemy.GetDungeonCharacter))
                 {
+                    _dcaEnemy = null; // no attack on Exit
                     Core.Game.GetGameStateStack.PopState(); //Exit combat
                     StopEffectAttackSelection();
                     return;
@@ -148,8 +149,10 @@ namespace GameState
             ShowCombatLight(false);
             // The attack is launched from Exit, so it uses the adapters and _quizResult before
             // they are cleared. Exit must only run after PreparePlayerFightWithEnemyOnPosition has
-            // set both adapters.
-            StartAttack();
+            // set both adapters; a fight whose beast has left the floor clears the enemy and
+            // launches none.
+            if (_dcaEnemy != null)
+                StartAttack();
 
             // Clear
             _dcaPlayer = _dcaEnemy = null;

@@ -353,8 +353,7 @@ namespace GameState
 				_beasts.Add(dc);
 			}
 			_beasts.Sort(delegate(DungeonCharacter x, DungeonCharacter y) {
-				// Floors the float difference, so rounds under 1 apart compare equal.
-				return Mathf.FloorToInt(y.Round - x.Round);
+				return y.Round.CompareTo(x.Round);
 			});
 			
 			_beasts.AddRange(_dungeonFloor.GetObstacles);
