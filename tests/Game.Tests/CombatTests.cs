@@ -211,6 +211,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStepBarsBordersFollowThePointsAndAnEmptyMaximumShowsNoSteps()
+        {
+            Gui.Bar.GuiStepProgressBar bar = new GameObject("Bar").AddComponent<Gui.Bar.GuiStepProgressBar>();
+            bar._sprites = Array.ConvertAll(new int[3], i => new GameObject("Step").AddComponent<UISprite>());
+            bar._leftBorderSprite = new GameObject("Left").AddComponent<UISprite>();
+            bar._rightBorderSprite = new GameObject("Right").AddComponent<UISprite>();
+            bar.Reset(new ValueClampMax(3, 3));
+            bar.Reset(new ValueClampMax(0, 3));
+            Assert.Equal("GeniusBarBorder", bar._leftBorderSprite.spriteName);
+            Assert.Equal("GeniusBarBorder", bar._rightBorderSprite.spriteName);
+            bar.Reset(new ValueClampMax(0, 0));
+            Assert.DoesNotContain(bar._sprites, s => s.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void MonstersQuizSkillsErodeAndSwapTheAnswers()
         {
             using (GameRun run = Start(1))

@@ -60,12 +60,9 @@ namespace Gui.Bar
                 _sprites[i].gameObject.SetActive(false);
             }
 
-            // The borders are only updated when the visible maximum changes, so border sprites
-            // picked for an earlier Current can stay shown.
-            if (_displayNumber == m)
-            {
-                return;
-            }
+            // The border sprites follow Current; the right border is only re-anchored when the
+            // visible maximum changes.
+            bool maxChanged = _displayNumber != m;
             _displayNumber = m;
             
             SetAnchor();
@@ -77,11 +74,11 @@ namespace Gui.Bar
             if (_rightBorderSprite != null)
             {
                 _rightBorderSprite.spriteName = (c != m) ? "GeniusBarBorder" : "GeniusBarRightBorder";
-                if (_anchor != null)
+                if (_anchor != null && maxChanged && m > 0)
                 {
 
-                    // Attaches the right border to the last visible sprite. A Max of 0 would make
-                    // m - 1 negative here.
+                    // Attaches the right border to the last visible sprite. A Max of 0 shows none,
+                    // so the border stays where it was.
                     _rightBorderSprite.leftAnchor.Set(_sprites[m - 1].transform, _anchor[0].relative, _anchor[0].absolute);
                     _rightBorderSprite.rightAnchor.Set(_sprites[m - 1].transform, _anchor[1].relative, _anchor[1].absolute);
                     _rightBorderSprite.topAnchor.Set(_sprites[m - 1].transform, _anchor[2].relative, _anchor[2].absolute);
