@@ -201,6 +201,15 @@ namespace Game.Tests
                 Assert.Contains(Progress(Core.Game.GetScoreData.GetQuizcardStatsList()), run.Screen());
                 run.Run("click OnBackPressedPopState");
                 Assert.Same(run.Game._gameStates.FinalResult, run.State);
+                // A circle set to the stored progress shows the share of cards seen, with no stats for its inner rings.
+                Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle circle = UnityEngine.GameObject.Find("FinalResult/ProgressCircle").GetComponent<Gui.PlayerInfo.FinalResult.GuiPlayerProgressCircle>();
+                circle._current = Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Cached;
+                circle.enabled = false;
+                circle.enabled = true;
+                string id = Gui.Menu.Package.GuiPackageButton._last._packageId;
+                int stored = UnityEngine.Mathf.CeilToInt(100 * ((float)MasterManager.Packages.GetPackageProgress(id) / MasterManager.Packages.GetPackageNumCards(id)));
+                Assert.Contains("Rings: " + stored + "% of the cards seen / 0% answered right / 0% always right", run.Run("wait 5", "screen"));
+                circle._current = Gui.PlayerInfo.FinalResult.GuiPlayerProgressAbstract.DisplayProgress.Total;
 
                 run.Run("click OnRetryGame", "wait 2");
                 Assert.Same(run.Game._gameStates.Explore, run.State);

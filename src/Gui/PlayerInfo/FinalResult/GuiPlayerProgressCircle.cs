@@ -20,7 +20,10 @@ namespace Gui.PlayerInfo.FinalResult {
 			int progress	= 0;
 			float correct	= 0;
 			float best		= 0;
-			// Throws when stats are null, as they are in Cached mode.
+			// Cached mode gives no stats, so only the pool ring fills.
+			if (qcstats == null) {
+				qcstats = new List<Model.Quiz.QuizSelection.QuizcardStats>();
+			}
 			foreach (Model.Quiz.QuizSelection.QuizcardStats stat in qcstats) {
 				if (stat.tested > 0) {
 					progress	+= stat.tested;
