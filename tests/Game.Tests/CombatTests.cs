@@ -66,6 +66,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMonstersStatsTextMayStartWithWords()
+        {
+            Localization.Set("English", new Dictionary<string, string> { { "monster.stats", "Its strength: $hitpoints {0}" } });
+            try
+            {
+                using (GameRun run = Start())
+                {
+                    Assert.Contains(Engage(run, Some(run, "Maki")), s => s.Contains("_characterStats: Its strength: HP:[size] [/size]2\n"));
+                }
+            }
+            finally
+            {
+                Localization.Set("English", null);
+            }
+        }
+
+        [Fact]
         public void AnswersAreMarkedCountedAndGiveGeniusPoints()
         {
             using (GameRun run = Start(1))

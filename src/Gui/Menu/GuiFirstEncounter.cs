@@ -139,9 +139,9 @@ namespace Gui.Menu
 
 			while (pos >= 0)
 			{
-				// IndexOf(' ') searches the shortened format, so each token must end at a space or
-				// at the end of the string.
-				int nextpos				= format.IndexOf(' ');
+				// The space after the token at pos ends it; without one the token runs to the end
+				// of the string.
+				int nextpos				= format.IndexOf(' ', pos);
 				string loca				= format.Substring(pos + 1, (nextpos > 0 ? nextpos : format.Length) - pos - 1);
 
 				string loc				= Localization.Get("skill." + loca);
