@@ -64,6 +64,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WhenTheSignInRunsOutOfTimeTheScoreIsNotSentAndRankingsStopTrying()
+        {
+            using (GameRun run = new GameRun())
+            {
+                // Each sign-in runs out of time before the service answers.
+                run.Game._gameServiceLogin._timeOut = 0.1f;
+                PackageTests.Play(run, PackageTests.Capitals, 2);
+                Defeat(run);
+                Assert.Contains("[FinalResult]", run.Screen());
+                Assert.False(run.Game.WasGameScoreSent);
+                Assert.Equal("The score could not be sent.", run.Game._contentManager._serverMessage._popUpMessage.GetComponentInChildren<UILabel>(true).text);
+                run.Run("click OnRankings", "wait 6");
+                Assert.False(run.Game._guiPlayerRanking.enabled);
+            }
+        }
+
+        [Fact]
         public void WithoutASignInAllLeaderboardsSayNoConnectionUntilTheLeaderboardSignsIn()
         {
             string folder;

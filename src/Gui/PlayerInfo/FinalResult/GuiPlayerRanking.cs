@@ -20,11 +20,12 @@ namespace Gui.PlayerInfo.FinalResult {
 			UM_ConnectionState connectionState = SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate;
 			bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == View.GameServiceLogin.EConnectionStates.Success;
 			
-			// While the timer is still 0, each frame retries connecting to game services until
-			// login succeeds and the service is connected.
+			// On the first frame, connecting to game services starts unless login succeeded and the
+			// service is connected; the timer then runs toward the timeout.
 			if (_timer == 0) {
 				if ((loginSuccess && SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTED) || (!loginSuccess)) {
 					Core.Game.Instance.OnConnectToGameServices();
+					_timer += Time.deltaTime;
 					return;
 				}
 			}

@@ -29,12 +29,13 @@ public class GuiPlayerSubmitScore : MonoBehaviour {
         if (Core.Game.Instance._packageWithLeaderboard != string.Empty && GamePrefs.GetInt("LeaderboardOn", 1) != 0) {
             _timer = 0;
             _timeOut = Core.Game.Instance._gameServiceLogin._timeOut;
-            _submit = false;
+            // A score already sent for this game is not sent again.
+            _submit = Core.Game.Instance.WasGameScoreSent;
         } else {
             // Without a leaderboard the timer starts at the timeout and _submit blocks any
             // submission.
             _timer = Core.Game.Instance._gameServiceLogin._timeOut;
-            _submit = !Core.Game.Instance.WasGameScoreSent;
+            _submit = true;
         }
     }
 	
@@ -45,10 +46,12 @@ public class GuiPlayerSubmitScore : MonoBehaviour {
 		}
 
         bool loginSuccess = Core.Game.Instance._gameServiceLogin.GetCurrentState == View.GameServiceLogin.EConnectionStates.Success;
-        // Connection is retried each frame until login succeeds and the service is connected.
+        // On the first frame, connecting starts unless login succeeded and the service is
+        // connected; the timer then runs toward the timeout.
         if (_timer == 0) {
             if ((loginSuccess && SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTED) || (!loginSuccess)) {
 				Core.Game.Instance.OnConnectToGameServices();
+                _timer += Time.deltaTime;
                 return;
             }
         }
