@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's WWW (UnityEngine): http(s) downloads in the background through one HttpClient, file:// reads from disk.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
@@ -7,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private static int _pending;
@@ -15,6 +16,7 @@ namespace UnityEngine
         private volatile bool _isDone;
         private byte[] _bytes = new byte[0];
         private string _error;
+        private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         // Downloads not finished yet, for a host that waits for the network.
         public static int PendingCount
@@ -59,6 +61,17 @@ namespace UnityEngine
             get { return _isDone ? _bytes : new byte[0]; }
         }
 
+        // Only the status line, as "STATUS"; empty while loading and when no answer came.
+        public Dictionary<string, string> responseHeaders
+        {
+            get { return _isDone ? _headers : new Dictionary<string, string>(); }
+        }
+
+        // Nothing is held beyond the download itself, which runs to its end.
+        public void Dispose()
+        {
+        }
+
         // A clip named after the file; nothing is decoded.
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
@@ -72,6 +85,7 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await Client.GetAsync(address))
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync();
+                    _headers["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
                     if (response.IsSuccessStatusCode)
                     {
                         _bytes = body;

@@ -184,6 +184,10 @@ namespace Game.Tests
                     Assert.Contains("Label: The server cannot be reached.", run.Screen());
                     run.Run("wait 3");
                     Assert.Same(run.Game._gameStates.Menu, run.State);
+                    // The flashcard install checks its server first and stays in Settings.
+                    run.Run("click OnMenuSettings", "click OnQuizletInstall", "wait 1");
+                    Assert.Same(run.Game._gameStates.Settings, run.State);
+                    Assert.Contains("_serverInfoLabel: The server cannot be reached.", run.Screen());
                 }
             }
             finally

@@ -76,9 +76,9 @@ namespace Gui.Menu
 		}
 
 		/// <summary>
-		/// Pushes gameState only if the server bound to the pressed button answers within about 2.5
-		/// s of real time. If the pressed button is not in _serverButtons, the state is pushed
-		/// without a check.
+		/// Pushes gameState only if the server bound to the pressed button answers, even with an
+		/// error status, within about 2.5 s of real time. If the pressed button is not in
+		/// _serverButtons, the state is pushed without a check.
 		/// </summary>
 		protected IEnumerator CheckButtonServerAccessPushState(AbstractGameState gameState)
 		{
@@ -109,6 +109,10 @@ namespace Gui.Menu
 							yield return new WaitForEndOfFrame();
 						}
 
+						// An error without any answer (the name not resolved, no connection) means
+						// the server cannot be reached.
+						isReachable = isReachable && (string.IsNullOrEmpty(www.error) || www.responseHeaders.Count > 0);
+						www.Dispose();
 						if (isReachable)
 						{
 							Game.GetGameStateStack.PushState(gameState);

@@ -245,9 +245,8 @@ namespace Gui.Menu.Package
                 bool isReachable = true;
                 string addr = MasterManager.Packages.QuizletPackagePool.GetQuizletServerAddress(quizletID);
                 WWW www = new WWW(addr);
-                // The timer starts at 0.5, so the check fails after the first frame in which the
-                // request is not done. Only a request that finishes at once counts as reachable.
-                float timer = 0.5f;
+                // A request not done within about 0.5 s of real time counts as unreachable.
+                float timer = 0.0f;
                 while (!www.isDone)
                 {
                     if (timer > 0.5f)
@@ -259,6 +258,7 @@ namespace Gui.Menu.Package
                     timer += RealTime.deltaTime;
                     yield return new WaitForEndOfFrame();
                 }
+                www.Dispose();
 
                 // No cards means not found. One to three cards means data insufficient. An
                 // unreachable server replaces both.
