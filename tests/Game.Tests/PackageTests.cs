@@ -66,6 +66,7 @@ namespace Game.Tests
                 run.Run("click KeySearch", "wait 0.5");
                 Assert.Contains("The set is installed.", run.Screen());
                 Assert.Contains("button [quizlet:1002 \"Sky: planets and the moon\"", run.Screen());
+                Assert.Equal("CloudDownload", Row("[quizlet:1002")._backgroundCircle.spriteName);
                 string file = Model.Quiz.QuizQuizletPackagePool.GetFilename("[quizlet:1002");
                 Assert.True(File.Exists(file));
                 run.Run("wait 2", "click Delete[quizlet:1002", "wait 0.5");

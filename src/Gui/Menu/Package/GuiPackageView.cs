@@ -210,7 +210,8 @@ namespace Gui.Menu.Package
 
         protected void ResetScrollViewPivotAndPosition(UIWidget.Pivot pivot, int count)
         {
-            float gridHeight = _grid.cellHeight * count;
+            // count items fill (count + maxPerLine - 1) / maxPerLine rows.
+            float gridHeight = _grid.cellHeight * ((count + _grid.maxPerLine - 1) / _grid.maxPerLine);
             // If all rows fit inside the clip height, the content is centred. If not, it is
             // anchored at the given pivot so scrolling starts at the top.
             if (gridHeight <= _scrollView.panel.baseClipRegion.w)

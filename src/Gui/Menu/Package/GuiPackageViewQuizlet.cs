@@ -74,7 +74,7 @@ namespace Gui.Menu.Package
             yield return new WaitForEndOfFrame();
 
             // The 2 accounts for the two rows that AddPackageAddButton adds above the packages.
-            ResetScrollViewPivotAndPosition(UIWidget.Pivot.Top, 2 + _topics.GetCount());
+            ResetScrollViewPivotAndPosition(UIWidget.Pivot.Top, 2 * _grid.maxPerLine + _topics.GetCount());
 
             yield return new WaitForEndOfFrame();
 
@@ -97,8 +97,8 @@ namespace Gui.Menu.Package
 
         protected override void CreateButtonsPostProcessing()
         {
-            // don't do it for last 2 entries of grid
-            for (int i = 0; i < _grid.transform.childCount - 2; ++i)
+            // don't do it for the 2 add rows at the top of the grid
+            for (int i = 2 * _grid.maxPerLine; i < _grid.transform.childCount; ++i)
             {
                 Transform childGameObject = _grid.transform.GetChild(i);
                 GuiPackageWidget guiPackage = childGameObject.GetComponent<GuiPackageWidget>();
