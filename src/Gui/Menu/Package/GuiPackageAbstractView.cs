@@ -470,9 +470,8 @@ namespace Gui.Menu.Package
 				//we cant use the API version, because it does not support full path
                 string filepath = Path.Combine(_tempPath, _audioClips[i]);
                 WWW www = new WWW("file:///" + filepath);
-                // A constructed WWW is never null, so this loop never waits, and GetAudioClip is
-                // called right away.
-                while (www == null)
+                // Waits until the file is read, so GetAudioClip gets the loaded data.
+                while (!www.isDone)
                 {
                     yield return null;
                 }
@@ -580,10 +579,17 @@ namespace Gui.Menu.Package
             old = ResizeTextureSub(old, ref w, ref h, resize);
 
             // The old texture is destroyed at once so two full-size copies are not alive together;
-            // the ref parameter hands the new texture back to the caller.
+            // the ref parameter hands the new texture back to the caller, with alpha and the old
+            // texture's wrap, filter and aniso settings.
+            TextureWrapMode wrapMode = texture.wrapMode;
+            FilterMode filterMode = texture.filterMode;
+            int anisoLevel = texture.anisoLevel;
             DestroyImmediate(texture);
             
-            texture = new Texture2D(w, h, TextureFormat.RGB24, false);
+            texture = new Texture2D(w, h, TextureFormat.ARGB32, false);
+            texture.wrapMode = wrapMode;
+            texture.filterMode = filterMode;
+            texture.anisoLevel = anisoLevel;
             texture.SetPixels32(old);
             texture.Apply();
         }
