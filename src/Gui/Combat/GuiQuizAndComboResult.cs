@@ -32,7 +32,7 @@ public class GuiQuizAndComboResult : AbstractGuiPanel
 
 		_quizResult.ResetText();
 
-		// Starts true and is cleared by every AccumulateValue call.
+		// Starts true and is cleared by the first turn that AccumulateValue gets as failed.
 		_playerMakesCombo = true;
 		_turns = 0;
 	}
@@ -83,7 +83,7 @@ public class GuiQuizAndComboResult : AbstractGuiPanel
 		_playerDealsDmg.SetValue(playerAttackDamage, _playerDealsDmg.Max + playerAttackDamage);
 		_enemyDealsDmg.SetValue(enemyAttackDamage, _enemyDealsDmg.Max + enemyAttackDamage);
 
-		_playerMakesCombo = false;
+		_playerMakesCombo &= quizResult.didSucceed;
 		_turns++;
 	}
 
