@@ -65,8 +65,8 @@ public class VersionNumber : MonoBehaviour
         if( ShowVersionDuringTheFirst20Seconds )
         {
             ShowVersionInformation = true;
-            // Removes only this component after 20 seconds; the label keeps the text it was given.
-            Destroy(this, 20.0f);
+            // Removes the label's object, and with it the version text, after 20 seconds.
+            Destroy(gameObject, 20.0f);
         }
 
         // Set just above when the 20-second option is on, so that option always shows the version.

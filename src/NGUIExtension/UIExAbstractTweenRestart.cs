@@ -58,6 +58,10 @@ namespace NGUIExtension {
 		// Reset : Reset only the tweeners
 		//
 		public void Reset() {
+			// The editor also sends Reset when the component is added, before Awake sets the tweeners.
+			if( __tweeners == null ) {
+				return;
+			}
 			foreach( var tweener in __tweeners ) {
 				tweener.ResetToBeginning();
 			}

@@ -165,7 +165,7 @@ namespace Gui.Bar
 
             // The segments are squeezed to the share of the slots in use. For example, 3 icons out
             // of 4 slots gives 0.75 of the width.
-            float factor =(float) count / _spriteSlots.Length;
+            float factor =(float) Mathf.Min(count, _spriteSlots.Length) / _spriteSlots.Length;
             
             Vector2 scaleSize = _widget.localSize;
 

@@ -15,9 +15,9 @@ namespace Gui.Menu
 		public GameObject		_settingsObjects;
 
 		/// <summary>
-		/// Sprite suffixes indexed by step 0 to 4; "Silent" is index 1.
+		/// Sprite suffixes indexed by step 0 to 4; "Mute" is step 0.
 		/// </summary>
-		private string[]    _volumeName  = new string[] { "Mute", "Silent", "Volume1", "Volume2", "Volume3", "Volume4" };
+		private string[]    _volumeName  = new string[] { "Mute", "Volume1", "Volume2", "Volume3", "Volume4" };
 		private Dictionary<GuiButton, UISprite>  _volumeSprite  = new Dictionary<GuiButton, UISprite>();
 		private const int   MaxVolume   = 4;    // 0..4
 

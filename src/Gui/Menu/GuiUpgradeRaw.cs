@@ -251,7 +251,7 @@ namespace Gui.Menu
         {
             // Jumps the running flight to its end; each skip up to two times also shortens later
             // animations by a quarter, e.g. 1.0 to 0.75 to 0.5625.
-            _t = _animationDuration;
+            _t = _durationDistBalanced;
 
             if (_supressAnimation < 2)
             {
@@ -351,9 +351,8 @@ namespace Gui.Menu
             while (state != EUpgradeState.Finish)
             {
                 _t += Time.deltaTime;
-                // Progress runs 0..1 over the distance-scaled duration; setting _t to
-                // _animationDuration from UpgradeAnimationStop only ends the run early when that
-                // is at least the scaled duration.
+                // Progress runs 0..1 over the distance-scaled duration; UpgradeAnimationStop sets
+                // _t to that duration, which ends the run.
                 float t_01 = Mathf.Clamp01(_t / (_durationDistBalanced));
                 // Cosine ease: 0.5*(1-cos(pi*t)) gives 0 at t=0, 0.5 at t=0.5 and 1 at t=1, slow
                 // at both ends.

@@ -195,10 +195,7 @@ namespace Gui.Quiz
 			specialEffectBitList |= specialEffect;
 		}
 
-		/// <summary>
-		/// The enum is passed by value, so the cleared result is not visible to the caller.
-		/// </summary>
-		protected void ClearSpecialAffect(EQuizSpecialEffects specialEffectBitList, EQuizSpecialEffects specialEffect) {
+		protected void ClearSpecialAffect(ref EQuizSpecialEffects specialEffectBitList, EQuizSpecialEffects specialEffect) {
 			specialEffectBitList &= ~specialEffect;
 		}
 
