@@ -66,6 +66,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMonstersStatsTextMayStartWithWords()
+        {
+            Localization.Set("English", new Dictionary<string, string> { { "monster.stats", "Its strength: $hitpoints {0}" } });
+            try
+            {
+                using (GameRun run = Start())
+                {
+                    Assert.Contains(Engage(run, Some(run, "Maki")), s => s.Contains("_characterStats: Its strength: HP:[size] [/size]2\n"));
+                }
+            }
+            finally
+            {
+                Localization.Set("English", null);
+            }
+        }
+
+        [Fact]
         public void AnswersAreMarkedCountedAndGiveGeniusPoints()
         {
             using (GameRun run = Start(1))
@@ -208,6 +225,21 @@ namespace Game.Tests
                 run.Run("click DungeonSkillsSkill0", "wait 3");
                 Assert.True(Hero.Geniuspoints.Current < 4);
             }
+        }
+
+        [Fact]
+        public void AStepBarsBordersFollowThePointsAndAnEmptyMaximumShowsNoSteps()
+        {
+            Gui.Bar.GuiStepProgressBar bar = new GameObject("Bar").AddComponent<Gui.Bar.GuiStepProgressBar>();
+            bar._sprites = Array.ConvertAll(new int[3], i => new GameObject("Step").AddComponent<UISprite>());
+            bar._leftBorderSprite = new GameObject("Left").AddComponent<UISprite>();
+            bar._rightBorderSprite = new GameObject("Right").AddComponent<UISprite>();
+            bar.Reset(new ValueClampMax(3, 3));
+            bar.Reset(new ValueClampMax(0, 3));
+            Assert.Equal("GeniusBarBorder", bar._leftBorderSprite.spriteName);
+            Assert.Equal("GeniusBarBorder", bar._rightBorderSprite.spriteName);
+            bar.Reset(new ValueClampMax(0, 0));
+            Assert.DoesNotContain(bar._sprites, s => s.gameObject.activeSelf);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace Gui.Menu.Package
             yield return new WaitForEndOfFrame();
 
             // The 2 accounts for the two rows that AddPackageAddButton adds above the packages.
-            ResetScrollViewPivotAndPosition(UIWidget.Pivot.Top, 2 + _topics.GetCount());
+            ResetScrollViewPivotAndPosition(UIWidget.Pivot.Top, 2 * _grid.maxPerLine + _topics.GetCount());
 
             yield return new WaitForEndOfFrame();
 
@@ -97,8 +97,8 @@ namespace Gui.Menu.Package
 
         protected override void CreateButtonsPostProcessing()
         {
-            // don't do it for last 2 entries of grid
-            for (int i = 0; i < _grid.transform.childCount - 2; ++i)
+            // don't do it for the 2 add rows at the top of the grid
+            for (int i = 2 * _grid.maxPerLine; i < _grid.transform.childCount; ++i)
             {
                 Transform childGameObject = _grid.transform.GetChild(i);
                 GuiPackageWidget guiPackage = childGameObject.GetComponent<GuiPackageWidget>();
@@ -245,9 +245,8 @@ namespace Gui.Menu.Package
                 bool isReachable = true;
                 string addr = MasterManager.Packages.QuizletPackagePool.GetQuizletServerAddress(quizletID);
                 WWW www = new WWW(addr);
-                // The timer starts at 0.5, so the check fails after the first frame in which the
-                // request is not done. Only a request that finishes at once counts as reachable.
-                float timer = 0.5f;
+                // A request not done within about 0.5 s of real time counts as unreachable.
+                float timer = 0.0f;
                 while (!www.isDone)
                 {
                     if (timer > 0.5f)
@@ -259,6 +258,7 @@ namespace Gui.Menu.Package
                     timer += RealTime.deltaTime;
                     yield return new WaitForEndOfFrame();
                 }
+                www.Dispose();
 
                 // No cards means not found. One to three cards means data insufficient. An
                 // unreachable server replaces both.
