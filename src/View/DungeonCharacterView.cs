@@ -217,10 +217,14 @@ namespace View
                 this.ShowTweetingStars();
                 if (GameState.GameStateStack.State.Explore.IsPlayerInCombat())
                 {
-                    var ani = _animator.GetCurrentAnimatorStateInfo(0);
                     // Stars last the hit clip length, at most MaxTimeToShowTweetingStars; e.g. a
-                    // 2.5 s clip gives 1 s.
-                    var len = Mathf.Min(MaxTimeToShowTweetingStars, ani.length);
+                    // 2.5 s clip gives 1 s. Without an Animator they last the whole time.
+                    var len = MaxTimeToShowTweetingStars;
+                    if (_animator != null)
+                    {
+                        var ani = _animator.GetCurrentAnimatorStateInfo(0);
+                        len = Mathf.Min(MaxTimeToShowTweetingStars, ani.length);
+                    }
                     Go.to(this, len, new GoTweenConfig().onComplete(x => { HideTweetingStars(); }));
                 }
                 else if (_tweetingStars != null)
@@ -241,11 +245,17 @@ namespace View
             {
                 this.SetAndPlayAnimation(ID_DEATH);
                 // Short delay so the Animator reports the death state when its length is read.
+                // Without an Animator there is no clip: the defeat effect starts at once.
                 Go.to(transform, 0.05f, new GoTweenConfig().onComplete(x =>
                 {
                     this.FadeOutHealthStatus();
-                    var ani = _animator.GetCurrentAnimatorStateInfo(0);
-                    this.DestroySelf(self, ani.length);
+                    float length = FullyCoveredByDeathGhostCloud;
+                    if (_animator != null)
+                    {
+                        var ani = _animator.GetCurrentAnimatorStateInfo(0);
+                        length = ani.length;
+                    }
+                    this.DestroySelf(self, length);
                 }));
             }
 

@@ -25,6 +25,9 @@ namespace Game.Tests
             using (GameRun run = Start())
             {
                 DungeonCharacter maki = Some(run, "Maki");
+                // A view without an Animator dies as well.
+                View.Characters.DungeonCharacterView makiView = run.Game.GetFloorAdapter.GetCharacterAdapter(maki._character).GetDungeonView;
+                makiView._animator = null;
                 List<string> seen = Engage(run, maki);
                 Assert.Contains(seen, s => s.StartsWith("[FirstEncounter]") && s.Contains("_characterName: Maki"));
                 Assert.Contains(seen, s => s.StartsWith("[QuestionsAdded]"));
@@ -52,6 +55,7 @@ namespace Game.Tests
                 int experience = Hero.Experience._current, score = Hero.Score, freed = Hero.AnimalsFreed, level = Hero.Level;
                 run.Run("click " + Right().name, "wait 3");
                 Assert.False(maki._alive);
+                Assert.True(makiView == null);
                 Assert.Equal(experience + 2, Hero.Experience._current);
                 Assert.Equal(level + 1, Hero.Level);
                 Assert.Equal(freed + 1, Hero.AnimalsFreed);
@@ -129,6 +133,8 @@ namespace Game.Tests
                 {
                     // Right but slow (easy: halted below a quarter of the time): a normal hit (1).
                     Assert.True(Quiz._playerTimeBar.Progress > 0f);
+                    // A view without an Animator is hit as well.
+                    run.Game.GetFloorAdapter.GetCharacterAdapter(maki._character).GetDungeonView._animator = null;
                     run.Run("click " + right.name, "wait 3");
                     Assert.Equal(correct + 1, Stats(right._cardIndex).correct);
                     Assert.Equal(1, maki._character.Hitpoints.Current);
