@@ -65,6 +65,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFreezeSequenceCallsBackAfterItsLastEffect()
+        {
+            var sequence = new GameObject("DSFreeze").AddComponent<View.VisualEffects.FreezeEffects.FreezeEffectSequence>();
+            var ice = new GameObject("IceBlock").AddComponent<VisualEffect>();
+            ice._lifeTime = 0.5f;
+            sequence._effects = new[] { ice };
+            var calls = new List<VisualEffect>();
+            sequence.StartEffect(calls.Add);
+            Frames(3);
+            Assert.Empty(calls);
+            Frames(10);
+            Assert.Equal(new VisualEffect[] { sequence }, calls);
+        }
+
+        [Fact]
         public void ForceStopAllEffectStopsEveryRunningEffectOfAnId()
         {
             var pool = MakePool(("Spark", 3), ("Glow", 1));

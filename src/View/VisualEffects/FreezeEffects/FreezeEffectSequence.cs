@@ -46,10 +46,10 @@ namespace View.VisualEffects.FreezeEffects
         public override void StartEffect(VoidVisualEffect onEffectFinishCallback)
         {
             // Starts at -1 so the first StartNextEffect moves to index 0. With an empty array this
-            // finishes at once.
+            // finishes at once, so the callback is set first.
             _currentIndex = -1;
+            SetEffectFinishCallback(onEffectFinishCallback);
             StartNextEffect();
-            SetEffectFinishCallback(null);
             gameObject.SetActive(true);
         }
 
