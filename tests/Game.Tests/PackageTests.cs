@@ -133,6 +133,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADamagedOrUnreadableBabelFileLeavesTheLanguages()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3");
+                // A file that does not decode: the bundled list stays.
+                File.WriteAllBytes(Path.Combine(ServerFolder, "babel.dgp"), new byte[64]);
+                Assert.True(Tools.Languages.LanguageSupport.SupportsLanguage("German"));
+                // Decoded but not JSON: the file is deleted and the server's list loaded again.
+                Tools.Languages.LanguageSupport.UpdateBabel(System.Text.Encoding.UTF8.GetBytes("not json"));
+                Assert.True(Tools.Languages.LanguageSupport.SupportsLanguage("German"));
+            }
+        }
+
+        [Fact]
         public void APackageWhoseVersionChangedOnTheServerDownloadsAgain()
         {
             string data = Path.Combine(AppContext.BaseDirectory, "data", "server");

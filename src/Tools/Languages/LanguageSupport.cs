@@ -65,14 +65,14 @@ namespace Tools.Languages
 				DownloadAndSaveRemoteBabel();
 			}
 			if (File.Exists(_downloadBabelFile)) {
-				// If a babel file exists, its contents fully replace the resource list.
-				_supportedLanguages.Clear();
-				_isoLocalsFile.Clear();
-				_isoLocalesVID.Clear();
+				// If a babel file exists and decodes, its contents fully replace the resource list.
 				try {
 					string txtBabel;
 					DecoderEncoder.DecodeText(_downloadBabelFile,out txtBabel,null,RuneStone);
 
+					_supportedLanguages.Clear();
+					_isoLocalsFile.Clear();
+					_isoLocalesVID.Clear();
 					ParseJsonText(txtBabel);
 				}
 				catch (Exception ex) {
@@ -147,6 +147,9 @@ namespace Tools.Languages
 		{
 			try {
 				var dict = Json.Deserialize(text) as Dictionary<string, object>;
+				if (dict == null) {
+					throw new FormatException("not a JSON object");
+				}
 				if (IsJsonHeaderOK(dict)) {
 					var babel = (List<object>)dict["babel"];
 					foreach (Dictionary<string,object> table in babel) {
