@@ -88,6 +88,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFloorMeshWithoutNormalsOrTangentsTakesTilesThatHaveThem()
+        {
+            var tile = new UnityEngine.Mesh { vertices = new UnityEngine.Vector3[3], normals = new UnityEngine.Vector3[3], tangents = new UnityEngine.Vector4[3], triangles = new[] { 0, 1, 2 } };
+            var helper = new Tools.MeshTools.MeshHelperArray(6, 6, false, false);
+            helper.AppendFromMesh(tile, 1, UnityEngine.Vector3.zero);
+            helper.AppendFromMesh(tile, UnityEngine.Quaternion.identity, UnityEngine.Vector3.zero, UnityEngine.Vector3.one);
+            var mesh = new UnityEngine.Mesh();
+            helper.CopyToMesh(mesh);
+            Assert.Equal(6, mesh.vertexCount);
+            Assert.Equal(6, mesh.triangles.Length);
+        }
+
+        [Fact]
         public void BossFloorTakesABossRoom()
         {
             using var run = new GameRun();

@@ -22,8 +22,8 @@ namespace Tools.MeshTools
             triangles = new int[numTriangles];
             vertices = new Vector3[numVertices];
             uvs = new Vector2[numVertices];
-            // Without normals or tangents the array is empty, so CopyToMesh skips it; calling the
-            // overloads that write normals or tangents then throws.
+            // Without normals or tangents the array is empty, so AppendFromMesh and CopyToMesh skip
+            // it; calling the AddVertex overloads that write normals or tangents then throws.
             normals = hasNormals ? new Vector3[numVertices] : new Vector3[0];
             tangents = hasTangents ? new Vector4[numVertices] : new Vector4[0];
         }
@@ -72,9 +72,9 @@ namespace Tools.MeshTools
                 vertices[vi + i] = vertex;
             }
 
-            // Tangents, normals and uvs are copied only when the source has one per vertex;
-            // otherwise those slots keep whatever was there before.
-            var storeTangents = mesh.vertices.Length == mesh.tangents.Length;
+            // Tangents, normals and uvs are copied only when the source has one per vertex (and
+            // this helper keeps them); otherwise those slots keep whatever was there before.
+            var storeTangents = tangents.Length == vertices.Length && mesh.vertices.Length == mesh.tangents.Length;
 
             if (storeTangents)
             {
@@ -84,7 +84,7 @@ namespace Tools.MeshTools
                 }
             }
 
-            var storeNormals = mesh.vertices.Length == mesh.normals.Length;
+            var storeNormals = normals.Length == vertices.Length && mesh.vertices.Length == mesh.normals.Length;
 
             if (storeNormals)
             {
@@ -156,7 +156,7 @@ namespace Tools.MeshTools
                 vertices[vi + i] = Rotate(mesh.vertices[i], rotate) + translate;
             }
 
-            var storeTangents = mesh.vertices.Length == mesh.tangents.Length;
+            var storeTangents = tangents.Length == vertices.Length && mesh.vertices.Length == mesh.tangents.Length;
 
             if (storeTangents)
             {
@@ -166,7 +166,7 @@ namespace Tools.MeshTools
                 }
             }
 
-            var storeNormals = mesh.vertices.Length == mesh.normals.Length;
+            var storeNormals = normals.Length == vertices.Length && mesh.vertices.Length == mesh.normals.Length;
 
             if (storeNormals)
             {
