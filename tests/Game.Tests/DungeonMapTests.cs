@@ -88,6 +88,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ItemIconsKeepTheirOwnPlaceInTheAtlas()
+        {
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = DungeonWorld.Make(1, 7);
+            var atlas = new UnityEngine.GameObject("Items").AddComponent<UIAtlas>();
+            atlas.spriteMaterial = new UnityEngine.Material(UnityEngine.Shader.Find("Unlit/Transparent")) { mainTexture = new UnityEngine.Texture2D(64, 64) };
+            atlas.spriteList.Add(new UISpriteData { name = "a", width = 32, height = 32 });
+            atlas.spriteList.Add(new UISpriteData { name = "b", x = 32, width = 32, height = 32 });
+            run.Game._itemIconAtlas = atlas;
+            var a = adapter._dungeonFloorView.CreateItem(new Model.RPG.Items.Item(new Model.RPG.Items.ItemTemplate { _iconId = "a" }));
+            var b = adapter._dungeonFloorView.CreateItem(new Model.RPG.Items.Item(new Model.RPG.Items.ItemTemplate { _iconId = "b" }));
+            Assert.Equal(0f, a.renderer.material.mainTextureOffset.x);
+            Assert.Equal(0.5f, b.renderer.material.mainTextureOffset.x);
+            Assert.NotSame(atlas.spriteMaterial.mainTexture, adapter._dungeonFloorView._goRefQuad.renderer.material.mainTexture);
+        }
+
+        [Fact]
         public void AFloorMeshWithoutNormalsOrTangentsTakesTilesThatHaveThem()
         {
             var tile = new UnityEngine.Mesh { vertices = new UnityEngine.Vector3[3], normals = new UnityEngine.Vector3[3], tangents = new UnityEngine.Vector4[3], triangles = new[] { 0, 1, 2 } };

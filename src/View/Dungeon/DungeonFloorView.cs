@@ -999,9 +999,9 @@ namespace View.Dungeon
 			// Converts the sprite's pixel rectangle to normalized UVs, which give the offset and
 			// scale of the icon within the atlas.
 			matrect = NGUIMath.ConvertToTexCoords( matrect, tex.width, tex.height );
-			// Uses the reference quad's shared material and then changes its texture and offsets;
-			// in Unity, reading renderer.material gives this instance its own copy.
-			go.renderer.material = _goRefQuad.renderer.material;
+			// Takes a copy of the reference quad's material and then changes its texture and
+			// offsets, so each icon keeps its own and the reference quad stays as it was.
+			go.renderer.material = new Material(_goRefQuad.renderer.material);
 			go.renderer.material.mainTexture = atlas.spriteMaterial.mainTexture;
 			go.renderer.material.mainTextureOffset = new Vector2(matrect.xMin, matrect.yMin);
 			go.renderer.material.mainTextureScale = new Vector2(matrect.xMax-matrect.xMin, matrect.yMax-matrect.yMin);
