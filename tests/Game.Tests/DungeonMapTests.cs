@@ -88,6 +88,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBuiltFloorFindsTheWallsAroundACell()
+        {
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = DungeonWorld.Make(2, 4711);
+            int2 start;
+            Assert.True(adapter.GetPositionOfTileType('\b', out start));
+            var around = new List<UnityEngine.MeshRenderer>();
+            for (int x = 0; x < adapter._dungeonFloor._map._width; x++)
+            {
+                around.AddRange(adapter._dungeonFloorView.GetWallsAround(new int2(x, start.y)));
+            }
+            Assert.NotEmpty(around);
+        }
+
+        [Fact]
         public void ItemIconsKeepTheirOwnPlaceInTheAtlas()
         {
             using var run = new GameRun();

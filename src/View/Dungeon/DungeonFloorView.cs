@@ -273,6 +273,15 @@ namespace View.Dungeon
 			// The rotation is multiplied onto whatever rotation the asset prefab already has, not
 			// set absolutely; rotate counts quarter turns, so 3 gives 270 degrees.
 			part.transform.localRotation *= Quaternion.Euler( 0.0f, angle, 0.0f );
+			// Walls, wall cavities and corners are recorded by cell for GetWallsAround.
+			if ( symbol.StartsWith("wall") || symbol.StartsWith("corner") )
+			{
+				if ( !_wallMeshRenderers.ContainsKey(p) )
+				{
+					_wallMeshRenderers[p] = new List<MeshRenderer>();
+				}
+				_wallMeshRenderers[p].AddRange( part.GetComponentsInChildren<MeshRenderer>() );
+			}
 			
 			return part;
 		}
@@ -1015,8 +1024,8 @@ namespace View.Dungeon
 		public List<MeshRenderer> GetWallsAround( int2 position )
 		{
 			List<MeshRenderer> walls = new List<MeshRenderer>();
-			// Only looks at cells already recorded in _wallMeshRenderers; a position with no
-			// neighbours recorded there returns an empty list.
+			// Only looks at cells recorded in _wallMeshRenderers by AddRoomItem; a position with
+			// no wall around it returns an empty list.
 			foreach (int2 dir in int2.Directions)
 			{
 				int2 pt = position + dir;
