@@ -88,6 +88,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCavernRuleX45XKeepsAWallWithFourWallNeighbours()
+        {
+            Map.ResetDelegateIsWallAt();
+            var map = new Map(5, 5, 1);
+            map.Clear(Map.Tile.DirtFloor);
+            foreach (int2 cell in new[] { new int2(2, 2), new int2(1, 2), new int2(3, 2), new int2(2, 1), new int2(2, 3) })
+            {
+                map.SetCell(cell, Map.Tile.DirtWall);
+            }
+            Assert.True(Cavern.BuildWall_CAx45x(map, 2, 2));
+            Assert.False(Cavern.BuildWall_CAx45x(map, 1, 2));
+        }
+
+        [Fact]
         public void TheBuiltFloorFindsTheWallsAroundACell()
         {
             using var run = new GameRun();

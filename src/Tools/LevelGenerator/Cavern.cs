@@ -73,6 +73,7 @@ namespace Tools.LevelGenerator
 				if (numAdjacentWalls < 4) {
 					return false;
 				}
+				return true;
 			}
 			else {
 				if (numAdjacentWalls > 5) {
