@@ -57,6 +57,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapPlansTheAutoWalkToTheTappedTile()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run(NewGame());
+                DungeonFloor floor = run.Game.GetDungeonFloor;
+                int2 hero = floor.GetLocalPlayer._position;
+                int2 tapped = hero + FreeSwipe(floor, hero).delta;
+                var walk = new Tools.InputStyle.AutoWalkInputStyle { _input = new Tap(tapped), _dungeonFloorAdapter = run.Game.GetFloorAdapter };
+                // Every other tap aims one tile beside the tapped one.
+                walk.GetGesture(hero);
+                walk.GetGesture(hero);
+                Assert.Equal(new[] { hero, tapped }, walk.OverrideWalkpath);
+            }
+        }
+
+        /// <summary>A finger on the centre of the cell.</summary>
+        private sealed class Tap : Tools.Input.AbstractInput
+        {
+            public Tap(int2 cell)
+            {
+                _newWorldPos = new UnityEngine.Vector3(cell.x, 0, cell.y);
+            }
+
+            public override Tools.Input.InputGesture GetInputGesture(int2 positionOnMap)
+            {
+                return Tools.Input.InputGesture.Click;
+            }
+        }
+
+        [Fact]
         public void PinchingZoomsTheCameraWithinItsLimits()
         {
             using (GameRun run = new GameRun())

@@ -26,7 +26,7 @@ namespace Tools.InputStyle
 			_clickPosition = GetWorldToMapPosition();
 
 			// if user taps on a position already; then enforce pickup action 
-			int2 clickPos = positionOnMap;
+			int2 clickPos = _clickPosition;
 			// for alternating pickup to avoid objects accidentally or deliberate un-picked 
 			if (_alternatePickupClick == 0) {
 				// Every other tap shifts the target one tile in x, so repeated taps alternate
