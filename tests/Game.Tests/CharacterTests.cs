@@ -79,6 +79,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHealthBarFillsUpAndNoMoreWithMoreHitPointsThanItWasBuiltFor()
+        {
+            using (CharacterWorld.Start())
+            {
+                var bar = new GameObject("HealthBar");
+                bar.AddComponent<MeshRenderer>();
+                var view = bar.AddComponent<View.Characters.HealthStatusView>();
+                view.CreateHealthStatus(3);
+                view.UpdateHealthStatus(5);
+            }
+        }
+
+        [Fact]
         public void ASleepingMonsterWaitsUntilItIsHurt()
         {
             using (CharacterWorld.Start())
