@@ -90,8 +90,8 @@ namespace View.Camera
                 float amount = _shakeAmount * _shakeCurve.Evaluate(lerp);
 
                 // Each frame jitters around the stored base position, so the shake never drifts.
-                // After it ends, the camera stays at the last jittered spot.
-                transform.position = _position + _offset + (UnityEngine.Random.insideUnitSphere * amount);
+                // Its last frame puts the camera back on the base position.
+                transform.position = _position + _offset + (UnityEngine.Random.insideUnitSphere * (_shakeTime > 0 ? amount : 0f));
             }
         }
     }
