@@ -160,8 +160,8 @@ public class SkillPanelController : MonoBehaviour
 	  Go.to(toGo, _flipSkillDuration, new GoTweenConfig()
 		.onComplete(x=>
 	  {
-		// The last parameter is ignored; this always removes the Last skill.
-		AbstractSkill ri = player.RemoveSkill(questionSkill, Player.ERemoveSkillPosition.Last);
+		// The last parameter says which skill is taken.
+		AbstractSkill ri = player.RemoveSkill(questionSkill, last);
 		bool skillRemoved = ri != null;
 		if (skillRemoved)
 		{
