@@ -33,6 +33,8 @@ namespace Tools.Input
 				switch (touch.phase)
 				{
 				case TouchPhase.Began:
+					// A new touch starts its own movement total, whatever an earlier one left.
+					this._movementTotal = 0f;
 				    this._newScreenPos = this._oldScreenPos = touch.position;
 					this._newWorldPos = AbstractInput.ScreenToGamePoint(this._newScreenPos);
 					this._oldWorldPos = AbstractInput.ScreenToGamePoint(this._oldScreenPos);
