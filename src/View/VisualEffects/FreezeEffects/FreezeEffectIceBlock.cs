@@ -26,9 +26,10 @@ namespace View.VisualEffects.FreezeEffects {
             // Keeps the original parent so the block can fall back to it when it melts.
             _parentForPoddle = transform.parent;
 
-            SetCharacterView(victim);
+            // Attached to the victim first, so a block that melts at once leaves from there.
             transform.parent = victim.GetDungeonView.transform;
             transform.position = victim.GetDungeonView.transform.position;
+            SetCharacterView(victim);
 
             gameObject.SetActive(false);
         }
