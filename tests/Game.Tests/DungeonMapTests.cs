@@ -88,6 +88,65 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCavernRuleX45XKeepsAWallWithFourWallNeighbours()
+        {
+            Map.ResetDelegateIsWallAt();
+            var map = new Map(5, 5, 1);
+            map.Clear(Map.Tile.DirtFloor);
+            foreach (int2 cell in new[] { new int2(2, 2), new int2(1, 2), new int2(3, 2), new int2(2, 1), new int2(2, 3) })
+            {
+                map.SetCell(cell, Map.Tile.DirtWall);
+            }
+            Assert.True(Cavern.BuildWall_CAx45x(map, 2, 2));
+            Assert.False(Cavern.BuildWall_CAx45x(map, 1, 2));
+        }
+
+        [Fact]
+        public void TheBuiltFloorFindsTheWallsAroundACell()
+        {
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = DungeonWorld.Make(2, 4711);
+            int2 start;
+            Assert.True(adapter.GetPositionOfTileType('\b', out start));
+            var around = new List<UnityEngine.MeshRenderer>();
+            for (int x = 0; x < adapter._dungeonFloor._map._width; x++)
+            {
+                around.AddRange(adapter._dungeonFloorView.GetWallsAround(new int2(x, start.y)));
+            }
+            Assert.NotEmpty(around);
+        }
+
+        [Fact]
+        public void ItemIconsKeepTheirOwnPlaceInTheAtlas()
+        {
+            using var run = new GameRun();
+            DungeonFloorAdapter adapter = DungeonWorld.Make(1, 7);
+            var atlas = new UnityEngine.GameObject("Items").AddComponent<UIAtlas>();
+            atlas.spriteMaterial = new UnityEngine.Material(UnityEngine.Shader.Find("Unlit/Transparent")) { mainTexture = new UnityEngine.Texture2D(64, 64) };
+            atlas.spriteList.Add(new UISpriteData { name = "a", width = 32, height = 32 });
+            atlas.spriteList.Add(new UISpriteData { name = "b", x = 32, width = 32, height = 32 });
+            run.Game._itemIconAtlas = atlas;
+            var a = adapter._dungeonFloorView.CreateItem(new Model.RPG.Items.Item(new Model.RPG.Items.ItemTemplate { _iconId = "a" }));
+            var b = adapter._dungeonFloorView.CreateItem(new Model.RPG.Items.Item(new Model.RPG.Items.ItemTemplate { _iconId = "b" }));
+            Assert.Equal(0f, a.renderer.material.mainTextureOffset.x);
+            Assert.Equal(0.5f, b.renderer.material.mainTextureOffset.x);
+            Assert.NotSame(atlas.spriteMaterial.mainTexture, adapter._dungeonFloorView._goRefQuad.renderer.material.mainTexture);
+        }
+
+        [Fact]
+        public void AFloorMeshWithoutNormalsOrTangentsTakesTilesThatHaveThem()
+        {
+            var tile = new UnityEngine.Mesh { vertices = new UnityEngine.Vector3[3], normals = new UnityEngine.Vector3[3], tangents = new UnityEngine.Vector4[3], triangles = new[] { 0, 1, 2 } };
+            var helper = new Tools.MeshTools.MeshHelperArray(6, 6, false, false);
+            helper.AppendFromMesh(tile, 1, UnityEngine.Vector3.zero);
+            helper.AppendFromMesh(tile, UnityEngine.Quaternion.identity, UnityEngine.Vector3.zero, UnityEngine.Vector3.one);
+            var mesh = new UnityEngine.Mesh();
+            helper.CopyToMesh(mesh);
+            Assert.Equal(6, mesh.vertexCount);
+            Assert.Equal(6, mesh.triangles.Length);
+        }
+
+        [Fact]
         public void BossFloorTakesABossRoom()
         {
             using var run = new GameRun();

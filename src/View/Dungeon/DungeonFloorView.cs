@@ -273,6 +273,15 @@ namespace View.Dungeon
 			// The rotation is multiplied onto whatever rotation the asset prefab already has, not
 			// set absolutely; rotate counts quarter turns, so 3 gives 270 degrees.
 			part.transform.localRotation *= Quaternion.Euler( 0.0f, angle, 0.0f );
+			// Walls, wall cavities and corners are recorded by cell for GetWallsAround.
+			if ( symbol.StartsWith("wall") || symbol.StartsWith("corner") )
+			{
+				if ( !_wallMeshRenderers.ContainsKey(p) )
+				{
+					_wallMeshRenderers[p] = new List<MeshRenderer>();
+				}
+				_wallMeshRenderers[p].AddRange( part.GetComponentsInChildren<MeshRenderer>() );
+			}
 			
 			return part;
 		}
@@ -999,9 +1008,9 @@ namespace View.Dungeon
 			// Converts the sprite's pixel rectangle to normalized UVs, which give the offset and
 			// scale of the icon within the atlas.
 			matrect = NGUIMath.ConvertToTexCoords( matrect, tex.width, tex.height );
-			// Uses the reference quad's shared material and then changes its texture and offsets;
-			// in Unity, reading renderer.material gives this instance its own copy.
-			go.renderer.material = _goRefQuad.renderer.material;
+			// Takes a copy of the reference quad's material and then changes its texture and
+			// offsets, so each icon keeps its own and the reference quad stays as it was.
+			go.renderer.material = new Material(_goRefQuad.renderer.material);
 			go.renderer.material.mainTexture = atlas.spriteMaterial.mainTexture;
 			go.renderer.material.mainTextureOffset = new Vector2(matrect.xMin, matrect.yMin);
 			go.renderer.material.mainTextureScale = new Vector2(matrect.xMax-matrect.xMin, matrect.yMax-matrect.yMin);
@@ -1015,8 +1024,8 @@ namespace View.Dungeon
 		public List<MeshRenderer> GetWallsAround( int2 position )
 		{
 			List<MeshRenderer> walls = new List<MeshRenderer>();
-			// Only looks at cells already recorded in _wallMeshRenderers; a position with no
-			// neighbours recorded there returns an empty list.
+			// Only looks at cells recorded in _wallMeshRenderers by AddRoomItem; a position with
+			// no wall around it returns an empty list.
 			foreach (int2 dir in int2.Directions)
 			{
 				int2 pt = position + dir;
