@@ -3,6 +3,7 @@ using MathExtension;
 using Model.Dungeon;
 using Model.Dungeon.AI;
 using Model.RPG.Characters;
+using Model.RPG.Characters.AttackAbilities;
 using Model.RPG.Characters.Effects;
 using Tools.LevelGenerator;
 using UnityEngine;
@@ -95,6 +96,28 @@ namespace Game.Tests
                 Assert.False(snail.NextRound());   // wakes up, acts next round
                 Assert.True(sleep.IsAwake);
                 Assert.True(snail.NextRound());
+            }
+        }
+
+        [Fact]
+        public void OnlyTheNewestFloorPlacesASummonAndARemovedObstacleIsGone()
+        {
+            using (CharacterWorld.Start())
+            {
+                CharacterWorld.Room();
+                var floor = CharacterWorld.Room();
+                var troll = CharacterWorld.Place(new Character(CharacterWorld.Beast("Troll")), 3, 3);
+                floor.AddCharacter(troll);
+                var summon = new SummonAbility("Imp", 100);
+                summon.Finish();
+                summon.Apply(troll._character, null);
+                Assert.Equal(2, floor.GetBeasts.Count);
+
+                var wisp = CharacterWorld.Place(new Character(CharacterWorld.Beast("Wisp")), 1, 1);
+                wisp.HandleDungeonCharacterRemoved += () => { };
+                floor.AddObstacle(wisp);
+                floor.RemoveCharacter(wisp._character);
+                Assert.Empty(floor.GetObstacles);
             }
         }
 

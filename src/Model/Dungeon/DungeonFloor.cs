@@ -50,8 +50,8 @@ namespace Model.Dungeon
 		List<DungeonRoom> _rooms = new List<DungeonRoom>();
 
 		/// <summary>
-		/// The last constructed floor becomes the instance; each construction also subscribes to
-		/// SummonAbility again, so older floors keep receiving summon events.
+		/// The last constructed floor becomes the instance and takes over SummonAbility's summon
+		/// events from the floor before it.
 		/// </summary>
 		static DungeonFloor _instance = null;
 
@@ -71,6 +71,9 @@ namespace Model.Dungeon
 
 		public DungeonFloor()
 		{
+			if (_instance != null) {
+				SummonAbility.HandleSummonCharacter -= _instance.OnSummonCharacter;
+			}
 			_instance = this;
 
 			SummonAbility.HandleSummonCharacter += OnSummonCharacter;
@@ -292,6 +295,7 @@ namespace Model.Dungeon
 			// The player is never in the beast list, so only beasts change the vincible count.
 			if (deadc != _localPlayer) {
 				_beastsOnMap.Remove (deadc);
+				_obstaclesOnMap.Remove (deadc);
 				if (deadc._character.IsSolid) {
 					_countVincibleBeasts--;
 				}
