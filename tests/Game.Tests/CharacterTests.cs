@@ -100,6 +100,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFastMonsterWaitsForItsStepBeforeItsNextAction()
+        {
+            using (CharacterWorld.Start())
+            {
+                CharacterTemplate template = CharacterWorld.Beast("Maki");
+                template._attr._speed = 2;
+                var maki = CharacterWorld.Place(new Character(template), 2, 2);
+                maki.RestoreSpeedRound();
+
+                Assert.True(maki.HasRoundsLeft());
+                Assert.True(maki.HasNotFinishedRound());
+                maki.HandleDungeonCharacterMoveFinished();
+                Assert.False(maki.HasNotFinishedRound());
+                Assert.True(maki.HasRoundsLeft());
+                Assert.False(maki.HasNotFinishedRound());
+            }
+        }
+
+        [Fact]
         public void OnlyTheNewestFloorPlacesASummonAndARemovedObstacleIsGone()
         {
             using (CharacterWorld.Start())

@@ -59,14 +59,14 @@ namespace Model.Dungeon
 
 		/// <summary>
 		/// Uses up one action point if at least one is whole; the fraction that remains carries
-		/// over.
+		/// over. With a whole point still left, the character waits for this action's animation.
 		/// </summary>
 		public bool HasRoundsLeft()
 		{
 			if (_round >= 1) {
 				_round--;
 				if (_round >= 1)
-					_waitForSpeedRoundAnimFinished = false;
+					_waitForSpeedRoundAnimFinished = true;
 				return true;
 			}
 			return false;
