@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Adapter.Floors;
 using MathExtension;
 using Model.Dungeon;
@@ -85,6 +86,17 @@ namespace Game.Tests
             DungeonWorld.Make(2, 4711);
             Assert.Equal(first, DungeonWorld.Cells(adapter._dungeonFloor._map));
             Assert.Equal(room, adapter._dungeonFloor.GetRooms[1]._definition._name);
+        }
+
+        [Fact]
+        public void ARoomFitsWhereItsRowsStayInsideTheMap()
+        {
+            var map = new Map(15, 11, 1);
+            map.SetBorder(Map.Tile.StoneWall);
+            var builder = new DungeonBuilderLayout(map, map._rand);
+            MethodInfo isAreaEmpty = typeof(DungeonBuilderLayout).GetMethod("IsAreaEmpty", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)isAreaEmpty.Invoke(builder, new object[] { new int2(1, 1), new int2(4, 4) }));
+            Assert.False((bool)isAreaEmpty.Invoke(builder, new object[] { new int2(1, 7), new int2(4, 4) }));
         }
 
         [Fact]

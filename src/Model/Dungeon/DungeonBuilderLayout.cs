@@ -508,9 +508,7 @@ namespace Model.Dungeon
 		private bool IsAreaEmpty(MathExtension.int2 start, MathExtension.int2 size)
 		{
 			MathExtension.int2 pos = new MathExtension.int2();
-			// The test uses start.y - size.y while the loops below go up to start.y + size.y; take
-			// care if this is changed.
-			if (start.x <= 0 || start.x + size.x >= _map._width || start.y - size.y <= 0 || start.y >= _map._height) {
+			if (start.x <= 0 || start.x + size.x >= _map._width || start.y <= 0 || start.y + size.y >= _map._height) {
 				return false;
 			}
 		/// check core
