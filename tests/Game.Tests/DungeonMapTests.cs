@@ -100,6 +100,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FloorSettingsTakeTheMonstersInAChestAlsoByTheFieldsName()
+        {
+            var values = new Dictionary<string, object> { { "NumMonstersInChest", 2 } };
+            Assert.Equal(2, DungeonFloorSettings.ReadFromDictionary(values).NumMonstersInChest);
+        }
+
+        [Fact]
         public void BossFloorTakesABossRoom()
         {
             using var run = new GameRun();

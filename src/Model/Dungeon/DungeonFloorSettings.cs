@@ -143,6 +143,7 @@ namespace Model.Dungeon
 					dfs.NumChests = Convert.ToInt32(values[key]);
 					break;
 				case "nummonsterinchest":
+				case "nummonstersinchest":
 					dfs.NumMonstersInChest = Convert.ToInt32(values[key]);
 					break;
 				case "bosstypename":
