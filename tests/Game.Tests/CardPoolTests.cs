@@ -108,6 +108,30 @@ namespace Game.Tests
         }
     }
 
+    public class QuizPackageTests
+    {
+        /// <summary>The V1 loader with one text of the given format index read.</summary>
+        private class FormatLoader : QuizPackageLoaderV1
+        {
+            public string Format(string format, string text)
+            {
+                _package = new QuizPackage();
+                _package.Texts.Add(text);
+                _formats.Add(format);
+                _indexFormat.Add(1);
+                FinalizePackageFormatTexts();
+                return _package.Texts[0];
+            }
+        }
+
+        [Fact]
+        public void AFormattedTextWithMoreCommasThanPlaceholdersKeepsTheRestAtTheEnd()
+        {
+            Assert.Equal("a = b", new FormatLoader().Format("{} = {}", "a,b"));
+            Assert.Equal("a = bc,d", new FormatLoader().Format("{} = {}", "a,b,c,d"));
+        }
+    }
+
     public class TopicListTests
     {
         [Fact]

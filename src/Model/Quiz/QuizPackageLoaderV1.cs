@@ -154,7 +154,7 @@ namespace Model.Quiz
 				{
 					string format = _formats[index];
 					string[] formSplit = format.Split (sep, System.StringSplitOptions.None);
-					string[] textSplit = _package.Texts[i].Split (',');
+					string[] textSplit = _package.Texts[i].Split (new char[]{','}, formSplit.Length);
 
 					int k=0;
 					stringBuf.Length = 0;
