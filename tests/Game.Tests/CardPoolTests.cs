@@ -130,6 +130,23 @@ namespace Game.Tests
             Assert.Equal("a = b", new FormatLoader().Format("{} = {}", "a,b"));
             Assert.Equal("a = bc,d", new FormatLoader().Format("{} = {}", "a,b,c,d"));
         }
+
+        [Fact]
+        public void ASideWithoutTextMatchesOnlyASideWithoutText()
+        {
+            QuizPackage package = QuizMediaCompound.CurrentPackage;
+            QuizMediaCompound.CurrentPackage = new QuizPackage();
+            try
+            {
+                QuizMediaCompound.CurrentPackage.Texts.Add("cat");
+                Assert.False(QuizMediaCompound.Equals(new QuizMediaCompound(0, -1, -1), new QuizMediaCompound(-1, -1, -1)));
+                Assert.True(QuizMediaCompound.Equals(new QuizMediaCompound(-1, -1, 0), new QuizMediaCompound(-1, -1, 0)));
+            }
+            finally
+            {
+                QuizMediaCompound.CurrentPackage = package;
+            }
+        }
     }
 
     public class TopicListTests

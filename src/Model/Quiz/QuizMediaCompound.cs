@@ -62,14 +62,15 @@ namespace Model.Quiz
         }
 
         /// <summary>
-        /// Text counts as equal by index or by identical string content; audio and image are
-        /// compared only by index.
+        /// Text counts as equal by index or by identical string content (a side without text
+        /// only equals another without); audio and image are compared only by index.
         /// </summary>
         public static bool Equals(QuizMediaCompound a, QuizMediaCompound b)
         {
             bool textEquals = a._textIndex == b._textIndex || 
+                  (a.HasText && b.HasText &&
                   CurrentPackage.Texts[a._textIndex]==
-                  CurrentPackage.Texts[b._textIndex];
+                  CurrentPackage.Texts[b._textIndex]);
 
             bool audioEquals = a._audioIndex == b._audioIndex;
 
