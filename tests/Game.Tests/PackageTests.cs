@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Gui.Menu.Package;
 using MathExtension;
 using Model.Dungeon;
@@ -129,6 +130,22 @@ namespace Game.Tests
                 Assert.Contains("button [DGP:numbers \"Numbers in German\"", run.Screen());
                 run.Run("click OnBackTopicPop", "wait 1", "click OnBackTopicPop", "wait 1", "click [TPC:Geography", "wait 1", "click [DGP:capitals", "wait 2", "click OnAttributionPressed", "wait 0.5");
                 Assert.Contains("Attributions: common knowledge", run.Screen());
+            }
+        }
+
+        [Fact]
+        public void AFreshServerPoolFillsItsListBeforeTellingItsListeners()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3");
+                typeof(QuizRemotePackagePool).GetField("_downloadPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                var pool = new QuizRemotePackagePool();
+                int listed = -1;
+                pool.PackageListChangedHook += () => listed = pool.PackageList.GetPackages.Count;
+                pool.RefreshPackagesList();
+                Assert.NotEqual(0, listed);
+                Assert.Equal(pool.PackageList.GetPackages.Count, listed);
             }
         }
 

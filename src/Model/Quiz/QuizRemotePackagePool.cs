@@ -42,13 +42,13 @@ namespace Model.Quiz
 			if (File.Exists(_downloadContentFile))
 			{
 				_downloadedPackages.Clear();
+				// Returns the version per package ID as listed in the content file, used to detect
+				// newer server content.
+				_packageVID = _downloadedPackages.ReadFile(PackageHeader, _downloadContentFile, RuneStone);
 				if (PackageListChangedHook != null)
 				{
 					PackageListChangedHook.Invoke();
 				}
-				// Returns the version per package ID as listed in the content file, used to detect
-				// newer server content.
-				_packageVID = _downloadedPackages.ReadFile(PackageHeader, _downloadContentFile, RuneStone);
 			}
 		}
 		public bool IsPackageInstalled(string packageID)
@@ -87,6 +87,10 @@ namespace Model.Quiz
 		}
 		private void SetContentLanguage(string language)
 		{
+			if (string.IsNullOrEmpty(_downloadPath))
+			{
+				CreatePathDownloadsIfNonExists();
+			}
 			_downloadContentFile = Path.Combine(_downloadPath, "content-" + language + ".dgp");
 		}
 
