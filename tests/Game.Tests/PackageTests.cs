@@ -49,6 +49,10 @@ namespace Game.Tests
                 Assert.Equal(1, run.Game._settings._difficultyIndex);
                 Assert.Equal("Capitals of Europe", MasterManager.Quiz.GetLoadedPackageName);
                 Assert.Contains("floor 1", run.Run("map"));
+                string first = MasterManager.Quiz.CurrentPackage.Texts[0];
+                MasterManager.Quiz.CurrentPackage.Texts[0] = "changed";
+                MasterManager.Quiz.ReloadPackage();
+                Assert.Equal(first, MasterManager.Quiz.CurrentPackage.Texts[0]);
             }
         }
 

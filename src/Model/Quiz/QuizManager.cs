@@ -316,14 +316,14 @@ namespace Model.Quiz
         }
 
         /// <summary>
-        /// Replacing the sentinel with an empty string makes IsPackageLoaded return false, so the
+        /// Setting the selected id back to the sentinel makes IsPackageLoaded return false, so the
         /// reload is not skipped.
         /// </summary>
         public void ReloadPackage()
         {
-            if (_dictionaryIdentifier == _DefaultDictionaryIdentifier)
+            if (_dictionaryIdentifier != _DefaultDictionaryIdentifier)
             {
-                _dictionaryIdentifier = string.Empty;
+                _dictionaryIdentifier = _DefaultDictionaryIdentifier;
             }
 
             LoadNewPackage(_loadedDictionaryIdentifier);
