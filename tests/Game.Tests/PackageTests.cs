@@ -104,6 +104,35 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A set of four cards on the flashcard stand-in, the first with an image at that url, for the test to delete.</summary>
+        private static string FlashcardSet(string id, string imageUrl)
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "data", "flashcards", "2.0", "sets", id + ".json");
+            File.WriteAllText(file, "{\"id\":" + id + ",\"title\":\"Set " + id + "\",\"terms\":[{\"term\":\"moon\",\"definition\":\"der Mond\",\"image\":{\"url\":\"" + imageUrl
+                + "\",\"width\":16,\"height\":16}},{\"term\":\"sun\",\"definition\":\"die Sonne\"},{\"term\":\"star\",\"definition\":\"der Stern\"},{\"term\":\"sky\",\"definition\":\"der Himmel\"}]}");
+            return file;
+        }
+
+        [Fact]
+        public void AFlashcardSetWhoseImagesAllFailIsNotInstalled()
+        {
+            string lost = FlashcardSet("1008", "images/gone.png");
+            try
+            {
+                using (GameRun run = new GameRun())
+                {
+                    run.Run(ToKeypad);
+                    run.Run("click Key1", "click Key0", "click Key0", "click Key8", "click KeySearch", "wait 0.5");
+                    Assert.DoesNotContain("The set is installed.", run.Screen());
+                    Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled("1008"));
+                }
+            }
+            finally
+            {
+                File.Delete(lost);
+            }
+        }
+
         private static string ServerFolder
         {
             get { return Path.GetDirectoryName(QuizRemotePackagePool.GetFilename("[DGP:capitals")); }

@@ -311,6 +311,7 @@ namespace Model.Quiz
 			{
 				ScreenMessageQueue.LogMessage("QuizletPackagePool.SavePackage failed:");
 				ScreenMessageQueue.LogException(exc);
+				throw;
 			}
 			finally
 			{
