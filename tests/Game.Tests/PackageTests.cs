@@ -114,9 +114,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFlashcardSetWhoseImagesAllFailIsNotInstalled()
+        public void AFlashcardSetWhoseImagesAllFailIsNotInstalledAndOneWithAJpegImageIs()
         {
             string lost = FlashcardSet("1008", "images/gone.png");
+            string jpeg = FlashcardSet("1009", "images/moon.jpeg");
+            string image = Path.Combine(AppContext.BaseDirectory, "data", "flashcards", "images", "moon.jpeg");
+            File.Copy(Path.ChangeExtension(image, ".png"), image, true);
             try
             {
                 using (GameRun run = new GameRun())
@@ -125,11 +128,15 @@ namespace Game.Tests
                     run.Run("click Key1", "click Key0", "click Key0", "click Key8", "click KeySearch", "wait 0.5");
                     Assert.DoesNotContain("The set is installed.", run.Screen());
                     Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled("1008"));
+                    run.Run("wait 2", "click leftadd", "click Key1", "click Key0", "click Key0", "click Key9", "click KeySearch", "wait 0.5");
+                    Assert.Contains("The set is installed.", run.Screen());
                 }
             }
             finally
             {
                 File.Delete(lost);
+                File.Delete(jpeg);
+                File.Delete(image);
             }
         }
 

@@ -394,7 +394,7 @@ namespace Model.Quiz
 			// The type is stored in the top byte and the image index in the low 24 bits, e.g. a
 			// .jpg with index 5 is 0x01000005.
 			int indexAndType = 0;
-			if (image.url.EndsWith(".jpg")) indexAndType = 1;
+			if (image.url.EndsWith(".jpg") || image.url.EndsWith(".jpeg")) indexAndType = 1;
 			else if (image.url.EndsWith(".png")) indexAndType = 0;
 			else throw new System.Exception("Download: image format not supported");
 
