@@ -425,6 +425,10 @@ namespace Model.Quiz
 			{
 				fstreamerror = true;
 			}
+			finally
+			{
+				response.Close();
+			}
 			// save file size
 			writer.Seek(filepos, SeekOrigin.Begin);
 			writer.Write(fstreamerror ? -size : size);
