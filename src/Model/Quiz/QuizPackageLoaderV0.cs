@@ -70,7 +70,7 @@ namespace Model.Quiz
 					_audioClips.Add (filename);
 				} // for in
 				
-				for(int i=_audioClips.Count; i<second; ++i) {
+				for(int i=_audioClips.Count; i<_package.Texts.Count; ++i) {
 					_audioClips.Add(string.Empty);
 				}
 			} // hasAudio
