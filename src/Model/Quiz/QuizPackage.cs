@@ -178,6 +178,7 @@ namespace Model.Quiz
             _quizcardTags.Clear();
             _quizcardTagCombination.Clear();
             _quizCardsByTagIndex = new List<int>[0];
+            _attributions.Clear();
 
             System.GC.Collect();
         }
