@@ -177,6 +177,7 @@ namespace Model.Quiz
 		
 		internal static string ConvertStringToPackageLine(string text)
 		{
+			text = text.Replace("\r\n", "\n");
 			text = text.Replace("\n", UnitSeparator.ToString());
 			text = text.Replace("\r", UnitSeparator.ToString());
 			text = text.Replace(":", GroupSeparator.ToString());
