@@ -108,6 +108,47 @@ namespace Game.Tests
         }
     }
 
+    public class QuizPackageTests
+    {
+        /// <summary>The V1 loader with one text of the given format index read.</summary>
+        private class FormatLoader : QuizPackageLoaderV1
+        {
+            public string Format(string format, string text)
+            {
+                _package = new QuizPackage();
+                _package.Texts.Add(text);
+                _formats.Add(format);
+                _indexFormat.Add(1);
+                FinalizePackageFormatTexts();
+                return _package.Texts[0];
+            }
+        }
+
+        [Fact]
+        public void AFormattedTextWithMoreCommasThanPlaceholdersKeepsTheRestAtTheEnd()
+        {
+            Assert.Equal("a = b", new FormatLoader().Format("{} = {}", "a,b"));
+            Assert.Equal("a = bc,d", new FormatLoader().Format("{} = {}", "a,b,c,d"));
+        }
+
+        [Fact]
+        public void ASideWithoutTextMatchesOnlyASideWithoutText()
+        {
+            QuizPackage package = QuizMediaCompound.CurrentPackage;
+            QuizMediaCompound.CurrentPackage = new QuizPackage();
+            try
+            {
+                QuizMediaCompound.CurrentPackage.Texts.Add("cat");
+                Assert.False(QuizMediaCompound.Equals(new QuizMediaCompound(0, -1, -1), new QuizMediaCompound(-1, -1, -1)));
+                Assert.True(QuizMediaCompound.Equals(new QuizMediaCompound(-1, -1, 0), new QuizMediaCompound(-1, -1, 0)));
+            }
+            finally
+            {
+                QuizMediaCompound.CurrentPackage = package;
+            }
+        }
+    }
+
     public class TopicListTests
     {
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Adapter.Floors;
 using MathExtension;
 using Model.Dungeon;
@@ -144,6 +145,24 @@ namespace Game.Tests
             helper.CopyToMesh(mesh);
             Assert.Equal(6, mesh.vertexCount);
             Assert.Equal(6, mesh.triangles.Length);
+        }
+
+        [Fact]
+        public void ARoomFitsWhereItsRowsStayInsideTheMap()
+        {
+            var map = new Map(15, 11, 1);
+            map.SetBorder(Map.Tile.StoneWall);
+            var builder = new DungeonBuilderLayout(map, map._rand);
+            MethodInfo isAreaEmpty = typeof(DungeonBuilderLayout).GetMethod("IsAreaEmpty", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)isAreaEmpty.Invoke(builder, new object[] { new int2(1, 1), new int2(4, 4) }));
+            Assert.False((bool)isAreaEmpty.Invoke(builder, new object[] { new int2(1, 7), new int2(4, 4) }));
+        }
+
+        [Fact]
+        public void FloorSettingsTakeTheMonstersInAChestAlsoByTheFieldsName()
+        {
+            var values = new Dictionary<string, object> { { "NumMonstersInChest", 2 } };
+            Assert.Equal(2, DungeonFloorSettings.ReadFromDictionary(values).NumMonstersInChest);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Gui.Menu.Package;
 using MathExtension;
 using Model.Dungeon;
@@ -48,6 +49,10 @@ namespace Game.Tests
                 Assert.Equal(1, run.Game._settings._difficultyIndex);
                 Assert.Equal("Capitals of Europe", MasterManager.Quiz.GetLoadedPackageName);
                 Assert.Contains("floor 1", run.Run("map"));
+                string first = MasterManager.Quiz.CurrentPackage.Texts[0];
+                MasterManager.Quiz.CurrentPackage.Texts[0] = "changed";
+                MasterManager.Quiz.ReloadPackage();
+                Assert.Equal(first, MasterManager.Quiz.CurrentPackage.Texts[0]);
             }
         }
 
@@ -100,6 +105,42 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A set of four cards on the flashcard stand-in, the first with an image at that url, for the test to delete.</summary>
+        private static string FlashcardSet(string id, string imageUrl)
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "data", "flashcards", "2.0", "sets", id + ".json");
+            File.WriteAllText(file, "{\"id\":" + id + ",\"title\":\"Set " + id + "\",\"terms\":[{\"term\":\"moon\",\"definition\":\"der Mond\",\"image\":{\"url\":\"" + imageUrl
+                + "\",\"width\":16,\"height\":16}},{\"term\":\"sun\",\"definition\":\"die Sonne\"},{\"term\":\"star\",\"definition\":\"der Stern\"},{\"term\":\"sky\",\"definition\":\"der Himmel\"}]}");
+            return file;
+        }
+
+        [Fact]
+        public void AFlashcardSetWhoseImagesAllFailIsNotInstalledAndOneWithAJpegImageIs()
+        {
+            string lost = FlashcardSet("1008", "images/gone.png");
+            string jpeg = FlashcardSet("1009", "images/moon.jpeg");
+            string image = Path.Combine(AppContext.BaseDirectory, "data", "flashcards", "images", "moon.jpeg");
+            File.Copy(Path.ChangeExtension(image, ".png"), image, true);
+            try
+            {
+                using (GameRun run = new GameRun())
+                {
+                    run.Run(ToKeypad);
+                    run.Run("click Key1", "click Key0", "click Key0", "click Key8", "click KeySearch", "wait 0.5");
+                    Assert.DoesNotContain("The set is installed.", run.Screen());
+                    Assert.False(MasterManager.Packages.QuizletPackagePool.IsPackageInstalled("1008"));
+                    run.Run("wait 2", "click leftadd", "click Key1", "click Key0", "click Key0", "click Key9", "click KeySearch", "wait 0.5");
+                    Assert.Contains("The set is installed.", run.Screen());
+                }
+            }
+            finally
+            {
+                File.Delete(lost);
+                File.Delete(jpeg);
+                File.Delete(image);
+            }
+        }
+
         private static string ServerFolder
         {
             get { return Path.GetDirectoryName(QuizRemotePackagePool.GetFilename("[DGP:capitals")); }
@@ -148,6 +189,22 @@ namespace Game.Tests
                 // Decoded but not JSON: the file is deleted and the server's list loaded again.
                 Tools.Languages.LanguageSupport.UpdateBabel(System.Text.Encoding.UTF8.GetBytes("not json"));
                 Assert.True(Tools.Languages.LanguageSupport.SupportsLanguage("German"));
+            }
+        }
+
+        [Fact]
+        public void AFreshServerPoolFillsItsListBeforeTellingItsListeners()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Run("wait 3");
+                typeof(QuizRemotePackagePool).GetField("_downloadPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                var pool = new QuizRemotePackagePool();
+                int listed = -1;
+                pool.PackageListChangedHook += () => listed = pool.PackageList.GetPackages.Count;
+                pool.RefreshPackagesList();
+                Assert.NotEqual(0, listed);
+                Assert.Equal(pool.PackageList.GetPackages.Count, listed);
             }
         }
 
