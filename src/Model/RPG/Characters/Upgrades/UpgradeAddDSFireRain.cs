@@ -17,12 +17,12 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 1;
+            _gpBaseCost = GP_COST;
             // The fourth argument is passed as zero.
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillFireRain(1, 1, 4, 0);
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillFireRain(GP_COST, DAMAGE, DISTANCE, MONSTERS_HIT);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 1 + "GP  " 
-                + Localization.Get("skill.damage") + 1 + "HP" + Localization.Get("skill.range") + 4;
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " 
+                + Localization.Get("skill.damage") + DAMAGE + "HP" + Localization.Get("skill.range") + DISTANCE;
         }
     }
 }

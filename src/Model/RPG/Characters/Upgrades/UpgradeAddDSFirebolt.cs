@@ -21,12 +21,11 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 4;
-            // Range comes from DISTANCE while cost and damage are literal numbers.
-            _skill = new DungeonSkillFirebolt(4, 3, DISTANCE);
+            _gpBaseCost = GP_COST;
+            _skill = new DungeonSkillFirebolt(GP_COST, DAMAGE, DISTANCE);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 4 + "GP  " 
-                + Localization.Get("skill.damage") + 3 + "HP" + Localization.Get("skill.range") + DISTANCE;
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " 
+                + Localization.Get("skill.damage") + DAMAGE + "HP" + Localization.Get("skill.range") + DISTANCE;
         }
     }
 }

@@ -16,12 +16,12 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 2;
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillFreeze(2, 2, DISTANCE);
+            _gpBaseCost = GP_COST;
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillFreeze(GP_COST, ROUND_FROZEN, DISTANCE);
             SetParameters("combat");
             // Round count is labelled with the HP suffix in this text.
-            _parameters = Localization.Get("skill.cost") + 2 + "GP  " 
-                + Localization.Get("skill.rounds") + 2 + "HP" + Localization.Get("skill.range") + DISTANCE;
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " 
+                + Localization.Get("skill.rounds") + ROUND_FROZEN + "HP" + Localization.Get("skill.range") + DISTANCE;
         }
     }
 }

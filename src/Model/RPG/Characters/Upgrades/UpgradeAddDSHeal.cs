@@ -20,10 +20,10 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 3;
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillHeal(3, 1);
+            _gpBaseCost = GP_COST;
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillHeal(GP_COST, HP_HEALED);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 3 + "GP  " + Localization.Get("skill.heals") + 1 + "HP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " + Localization.Get("skill.heals") + HP_HEALED + "HP";
         }
     }
 }

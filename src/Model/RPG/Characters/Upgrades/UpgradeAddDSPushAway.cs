@@ -11,7 +11,7 @@ namespace Model.RPG.Characters.Upgrades
     internal class UpgradeAddDSPushAway : UpgradeAddDSAbstract
     {
         private const int GP_COST = 2;
-        private const int NUMBER = 1;
+        private const int PUSH_RANGE = 1;
 
         public UpgradeAddDSPushAway()
         {
@@ -20,11 +20,11 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 2;
+            _gpBaseCost = GP_COST;
             // Range one; the skill's own limit allows upgrades to three.
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillPushAway(2, 1);
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillPushAway(GP_COST, PUSH_RANGE);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 2 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }

@@ -16,12 +16,12 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 3;
+            _gpBaseCost = GP_COST;
             // Range one is a 3x3 square around the caster.
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillRingOfFire(3, 1, 1);
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillRingOfFire(GP_COST, DAMAGE, DISTANCE);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 3 + "GP  " 
-                + Localization.Get("skill.damage") + 1 + "HP  " + Localization.Get("skill.range") + 1;
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " 
+                + Localization.Get("skill.damage") + DAMAGE + "HP  " + Localization.Get("skill.range") + DISTANCE;
         }
     }
 }

@@ -18,11 +18,11 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 3;
+            _gpBaseCost = GP_COST;
             // Cost and damage match the parameter text.
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillRowOfFire(3, 1);
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillRowOfFire(GP_COST, DAMAGE);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 3 + "GP  " + Localization.Get("skill.damage") + 1 + "HP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP  " + Localization.Get("skill.damage") + DAMAGE + "HP";
         }
     }
 }

@@ -16,11 +16,11 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 1;
+            _gpBaseCost = GP_COST;
             // The wait skill can never be upgraded.
-            _skill = new Model.RPG.Characters.Skills.DungeonSkillWait(1);
+            _skill = new Model.RPG.Characters.Skills.DungeonSkillWait(GP_COST);
             SetParameters("combat");
-            _parameters = Localization.Get("skill.cost") + 1 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }

@@ -17,10 +17,10 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 4;
-            _skill = new Model.RPG.Characters.Skills.QuestionSkillFreezeTimer(4);
+            _gpBaseCost = GP_COST;
+            _skill = new Model.RPG.Characters.Skills.QuestionSkillFreezeTimer(GP_COST);
             SetParameters("quiz");
-            _parameters = Localization.Get("skill.cost") + 4 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }

@@ -16,11 +16,10 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            // Cost and the parameter text both use three.
-            _gpBaseCost = 3;
-            _skill = new QuestionSkillFullTime(3);
+            _gpBaseCost = GP_COST;
+            _skill = new QuestionSkillFullTime(GP_COST);
             SetParameters("quiz");
-            _parameters = Localization.Get("skill.cost") + 3 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }

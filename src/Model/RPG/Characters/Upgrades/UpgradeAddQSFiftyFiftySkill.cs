@@ -17,10 +17,10 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 2;
-            _skill = new Model.RPG.Characters.Skills.QuestionSkillFiftyFifty(2);
+            _gpBaseCost = GP_COST;
+            _skill = new Model.RPG.Characters.Skills.QuestionSkillFiftyFifty(GP_COST);
             SetParameters("quiz");
-            _parameters = Localization.Get("skill.cost") + 2 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }

@@ -16,10 +16,10 @@ namespace Model.RPG.Characters.Upgrades
 
         public override void Init()
         {
-            _gpBaseCost = 5;
-            _skill = new Model.RPG.Characters.Skills.QuestionSkillShowAnswer(5);
+            _gpBaseCost = GP_COST;
+            _skill = new Model.RPG.Characters.Skills.QuestionSkillShowAnswer(GP_COST);
             SetParameters("quiz");
-            _parameters = Localization.Get("skill.cost") + 5 + "GP";
+            _parameters = Localization.Get("skill.cost") + GP_COST + "GP";
         }
     }
 }
