@@ -343,8 +343,7 @@ namespace Model.Dungeon
 
 		public bool MoveCharacterAhead(DungeonCharacter character) {
 			int direction = character._direction;
-			var res = MoveCharacterIntoDirection(character, direction);
-			return res;
+			return MoveCharacterIntoDirection(character, direction);
 		}
 
 		public bool MoveCharacterIntoDirection(DungeonCharacter character, int direction) {
@@ -531,8 +530,7 @@ namespace Model.Dungeon
 
 		public float GetFloorHeightAtPosition (int2 position)
 		{
-			float res = 0f;
-			return res;
+			return 0f;
 		}
 
 		public float GetObstacleHeightAtPosition (int2 position)
@@ -566,8 +564,7 @@ namespace Model.Dungeon
 			while (room.IsCorridor) {
 				room = GetRooms [RandomValue (1, GetRooms.Count-1)];
 			}
-			DungeonCharacter character = CreateCharacterInRoom (characterTemplate, room, playerFreeSpace);
-			return character;
+			return CreateCharacterInRoom (characterTemplate, room, playerFreeSpace);
 		}
 
 		/// <summary>

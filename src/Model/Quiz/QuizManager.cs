@@ -513,8 +513,7 @@ namespace Model.Quiz
 
         protected QuizcardId GenerateRandomQuestion(int minTestStartIndex, bool ignoreForbidden)
         {
-            QuizcardId cardIndex = _quizcardPool.GetRandomIndex(minTestStartIndex, ignoreForbidden);
-            return cardIndex;
+            return _quizcardPool.GetRandomIndex(minTestStartIndex, ignoreForbidden);
         }
 
         private List<QuizcardId> _internalResults =	new List<QuizcardId>(8);

@@ -51,7 +51,7 @@ namespace Model.Quiz
 			_versionMinor = reader.ReadUInt16();
 
 			_tempPath = temporaryPath;
-			_tempImgPath = Path.Combine(_tempPath, "img");
+			_tempImgPath = Path.Combine(_tempPath, QuizPackageManager.ImagePath);
 
 
 			_package = quizpackage;
@@ -73,11 +73,9 @@ namespace Model.Quiz
 		{
 			 ReadMarkerString(reader, msg, comparemarker, compareindex);
 
-			int second, temp;
-			
-			second = temp = CheckedCount(reader, reader.ReadInt32(), msg);
-			_package.Tags.Capacity = second;
-			for(int i=0; i<temp; i++) {
+			int numTags = CheckedCount(reader, reader.ReadInt32(), msg);
+			_package.Tags.Capacity = numTags;
+			for(int i=0; i<numTags; i++) {
 				string tagname = reader.ReadString ();
 				_package.Tags.Add(tagname);
 			}

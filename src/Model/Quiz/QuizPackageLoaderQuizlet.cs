@@ -34,7 +34,7 @@ namespace Model.Quiz
 			
 			// check if raw unicode
 			bool unicode = false;
-			if(reader.ReadByte() == (int)'D') {
+			if(reader.ReadByte() == 'D') {
 				unicode = true;
 			} 
 			

@@ -166,8 +166,7 @@ namespace Model.Quiz
 						stringBuf.Append(formSplit[k]);
 					}
 
-					string result = stringBuf.ToString();
-					_package.Texts[i] = result;
+					_package.Texts[i] = stringBuf.ToString();
 				}
 			}
 
@@ -181,7 +180,7 @@ namespace Model.Quiz
 			_package.Texts.Capacity = numEntries;
 			
 			for(int i=0; i<numEntries; ++i) {				
-				_indexFormat.Add ( (int)reader.ReadByte() );
+				_indexFormat.Add ( reader.ReadByte() );
 				_package.Texts.Add(QuizPackageLoaderQuizlet.ConvertPackageLineToString( reader.ReadString() ));
 			}
 		}
@@ -305,8 +304,7 @@ namespace Model.Quiz
 			int image = reader.ReadInt16 ();
 			int audio = reader.ReadInt16 ();
 			
-			QuizMediaCompound mediaCompound = new QuizMediaCompound(text, audio, image);
-			return mediaCompound;
+			return new QuizMediaCompound(text, audio, image);
 		}
 		
 		private void ReadTagCombinationDataBlock(BigEndianReader reader)

@@ -441,8 +441,7 @@ namespace Model.Quiz
 		public static bool ReadBuffer(System.IO.Stream stream, ref byte[] buffer, ref int length)
 		{
 			length = stream.Read(buffer, 0, buffer.Length);
-			var result = length > 0;
-			return result;
+			return length > 0;
 		}
 
 	}

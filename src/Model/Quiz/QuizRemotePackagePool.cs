@@ -114,8 +114,7 @@ namespace Model.Quiz
 		public string GetDownloadPackageAddress(string packageID)
 		{
 			string wwwRequestContentPackage = GetPackageID(packageID);
-			string link = Adapter.MasterAdapter.PackageServer.GetDownloadPackageAddress(wwwRequestContentPackage);
-			return link;
+			return Adapter.MasterAdapter.PackageServer.GetDownloadPackageAddress(wwwRequestContentPackage);
 		}
 		public bool SaveWWWPackage(string packageID, WWW data)
 		{

@@ -17,8 +17,7 @@ namespace Model.RPG.Characters.Skills
         public static AbstractSkill CreateSkill(string skillId)
         {
             // Returns the shared registered instance, not a new one, or null for an unknown id.
-            var skill = MasterManager.Skills.GetSkillByName(skillId);
-            return skill;
+            return MasterManager.Skills.GetSkillByName(skillId);
         }
     }
 }
