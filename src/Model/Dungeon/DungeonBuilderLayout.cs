@@ -481,11 +481,11 @@ namespace Model.Dungeon
 		protected DungeonRoomBuilder GetRoomBuilder(bool buildRoom)
 		{
 			DungeonRoomDefinition nextRoomDef = null;
-			int num = _random.Next(100);
+			int chance = _random.Next(100);
 			if (buildRoom) {
-				nextRoomDef = DungeonRoomDefinition.GetCommonRoomInFloor(_floorIndex, num);
+				nextRoomDef = DungeonRoomDefinition.GetCommonRoomInFloor(_floorIndex, chance);
 			} else {
-				nextRoomDef = DungeonRoomDefinition.GetCommonCorridorInFloor(_floorIndex, num);
+				nextRoomDef = DungeonRoomDefinition.GetCommonCorridorInFloor(_floorIndex, chance);
 			}
 			DungeonRoomBuilder nextRoom = new DungeonRoomBuilder(nextRoomDef);
 			Common.QRDebug.ScreenMessageQueue.LogMessage("---------\n  " + nextRoomDef._name);

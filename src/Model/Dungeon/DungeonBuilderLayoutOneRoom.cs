@@ -14,7 +14,7 @@ namespace Model.Dungeon
 			: base(map, random)
 		{}
 
-		public override void MakeDungeon(int floorIndex, int ignored1, bool ignored2, bool bossDungeon)
+		public override void MakeDungeon(int floorIndex, int numberOfRooms, bool erode, bool bossDungeon)
 		{
 			_floorIndex = floorIndex;
 			_map.Clear(Tools.LevelGenerator.Map.Tile.Unused);

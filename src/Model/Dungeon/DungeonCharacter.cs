@@ -88,15 +88,15 @@ namespace Model.Dungeon
 		{
 			_age++;
 
-			// Despite its name, true here means the character may act: it is past its first round,
-			// not stunned, not attacked and not defeated.
-			var stun = _age > 1 && !_character.HasStunningEffect()
+			// True when the character may act: it is past its first round, not stunned, not
+			// attacked and not defeated.
+			var canAct = _age > 1 && !_character.HasStunningEffect()
 				&& !_character.WasAttacked() && !_character.IsDefeated();
 			_character.ApplyEffects();
 			_movementAI.PrepareStep(this);
 			Events.Helper.InvokeIfExists(HandleDungeonCharacterRoundStart);
 
-			if (!stun)
+			if (!canAct)
 			{
 				// A character that may not act loses all its whole action points for this round.
 				FinishSpeedRound();

@@ -287,8 +287,8 @@ namespace Model.Dungeon
 			// Other beasts drop their references to the dead one before it is taken out of the
 			// lists.
 			if (deadc._refCount > 0) {
-				foreach (DungeonCharacter obj in GetBeasts) {
-					obj.Unref (deadc);
+				foreach (DungeonCharacter beast in GetBeasts) {
+					beast.Unref (deadc);
 				}
 			}
 			
@@ -727,9 +727,9 @@ namespace Model.Dungeon
 			}
 		}
 
-		public bool IsFloorPathAt(int2 x)
+		public bool IsFloorPathAt(int2 position)
 		{
-			Map.Tile cell = _map.GetCell(x.x, x.y);
+			Map.Tile cell = _map.GetCell(position.x, position.y);
 			return ((cell != Map.Tile.DirtWall) && (cell != Map.Tile.StoneWall) && (cell != Map.Tile.Through) && (cell != Map.Tile.Solid));
 		}
 

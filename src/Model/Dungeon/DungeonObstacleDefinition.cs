@@ -25,7 +25,7 @@ namespace Model.Dungeon
 		{
 		}
 		
-		public void GenerateObstacles (int2 zero, RandomExt rand)
+		public void GenerateObstacles (int2 roomPosition, RandomExt rand)
 		{
 			DungeonFloor dungeonfloor = Core.Game.Instance.GetFloorAdapter._dungeonFloor;
 			foreach (DungeonObstacleTemplate ot in _obstacleDefinitions) {
@@ -33,13 +33,13 @@ namespace Model.Dungeon
 				// capped by the permutation length.
 				var perm = MathTools.CreateRandomPermutation (ot._positions.Count, rand);
 				for (int i = 0; i < ot._use && i < perm.Count; ++i) {
-					int pitch = perm [i];
-					int2 position = zero + ot._positions [pitch];
+					int positionIndex = perm [i];
+					int2 position = roomPosition + ot._positions [positionIndex];
 					var bestiaryRef = MasterPool.CharacterTemplatePool.GetBestiaryByType (ot._beastType);
-					RPG.Characters.Character pf = new RPG.Characters.Character (bestiaryRef.GetRandomTemplate (rand));
-					DungeonCharacter newOne = new DungeonCharacter (pf, position);
+					RPG.Characters.Character character = new RPG.Characters.Character (bestiaryRef.GetRandomTemplate (rand));
+					DungeonCharacter newOne = new DungeonCharacter (character, position);
 					if (newOne != null) {
-						string aiExtended = newOne._character._internalTemplate._attr._AI +  ot._aiextension[pitch];
+						string aiExtended = newOne._character._internalTemplate._attr._AI +  ot._aiextension[positionIndex];
 						string aiAttackId = newOne._character._internalTemplate._attr._attackAI;
 						AI.DungeonAIFactory.CreateAIBehaviour(newOne, aiExtended, aiAttackId);
 						// An obstacle on an occupied cell is skipped after its AI is built;
