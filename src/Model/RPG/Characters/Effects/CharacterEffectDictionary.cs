@@ -46,9 +46,9 @@ namespace Model.RPG.Characters.Effects
 		/// </summary>
 		public int ConsumeEffectIntValue(string name)
 		{
-			int tmp = (int)_effectvalues[name];
+			int value = (int)_effectvalues[name];
 			_effectvalues[name] = 0;
-			return tmp;
+			return value;
 		}
 
 		public void AddSpecialEffectValue(string name, object value)

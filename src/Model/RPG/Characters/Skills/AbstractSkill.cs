@@ -101,9 +101,9 @@ namespace Model.RPG.Characters.Skills
 					case "cost":
 					{
 						content = Localization.Get("skill.cost") + ":[size] [/size]" + up._gpCost;
-						int test = up._gpCost - self._gpCost;
-						if(upgrade && test != 0)
-							content += (test > 0 ? badColor + "(+" : goodColor + "(") + test + ")[-]";
+						int costChange = up._gpCost - self._gpCost;
+						if(upgrade && costChange != 0)
+							content += (costChange > 0 ? badColor + "(+" : goodColor + "(") + costChange + ")[-]";
 					}
 					break;
 					default:

@@ -88,7 +88,7 @@ namespace Model.RPG.Characters.Skills
             var iterator = fireLineStart;
 
             // cache if we are a player or a monster
-            bool doIHitMe = !(agentDC._character is Player);
+            bool casterIsMonster = !(agentDC._character is Player);
 
             // Runs from the start tile up to, but not including, the end tile; the caster's own
             // tile is passed through and skipped by the agent check.
@@ -99,9 +99,9 @@ namespace Model.RPG.Characters.Skills
                 if (characterDC != null && characterDC != agentDC)
                 {
                     // cache if we are a player or a monster
-                    bool isCharacterHittable = !(characterDC._character is Player);
+                    bool targetIsMonster = !(characterDC._character is Player);
                     // monsters don't hit other monsters
-                    if (doIHitMe && isCharacterHittable)
+                    if (casterIsMonster && targetIsMonster)
                     {
                         // A non-player caster skips non-player targets, so only the player can be
                         // hit by it.
