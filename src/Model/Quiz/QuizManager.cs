@@ -476,10 +476,10 @@ namespace Model.Quiz
 
             ScreenMessageQueue.LogMessage("Save package progress <" + _loadedDictionaryIdentifier + ">.");
 
-            int nc = MasterManager.Quiz.CurrentPackage.Cards.Count;
+            int numCards = MasterManager.Quiz.CurrentPackage.Cards.Count;
 
             // not save progress if no cards are loaded
-            if (nc > 0)
+            if (numCards > 0)
             {
                 int numLearned = MasterManager.Quiz.GetQuizcardStatsList().Count;
                 MasterManager.Packages.UpdatePackageProgress(	_loadedDictionaryIdentifier, numLearned	);
@@ -521,16 +521,16 @@ namespace Model.Quiz
 
         /// <summary>
         /// Returns the shared _internalResults list, which the next call clears, so callers must
-        /// copy it to keep it. With 1 question and 4 answers, a=4 and b=1: one card is picked from
-        /// the pool, then three same-tag distractors.
+        /// copy it to keep it. With 1 question and 4 answers, numCards=4 and numFromPool=1: one
+        /// card is picked from the pool, then three same-tag distractors.
         /// </summary>
         public List<QuizcardId> GenerateNewQuestions(	int numQuestions, 
             int numAnswers, 
             bool allowAmbiguity, 
             bool ignoreForbidden	)
         {
-            int a = Mathf.Max(numQuestions, numAnswers);
-            int b = Mathf.Min(numQuestions, numAnswers);
+            int numCards = Mathf.Max(numQuestions, numAnswers);
+            int numFromPool = Mathf.Min(numQuestions, numAnswers);
 
             _internalResults.Clear();
             _internalIndices.Clear();
@@ -538,7 +538,7 @@ namespace Model.Quiz
             // Shared across all distractor picks; once more than 100 tag-based draws have been
             // made, ambiguous distractors are accepted.
             int ambiguity = 100;
-            for (int i = 0; i < a; i++)
+            for (int i = 0; i < numCards; i++)
             {
                 QuizcardId qi = new QuizcardId( -1 );
 
@@ -547,7 +547,7 @@ namespace Model.Quiz
                 int numLoops = 100;
 
                 // ask on several answers -> don't repeat
-                if (i < b)
+                if (i < numFromPool)
                 {
                     do
                     {
@@ -609,10 +609,10 @@ namespace Model.Quiz
         /// </summary>
         private bool Contains(List<QuizcardId> indices, QuizcardId index, bool allowAmbiguity)
         {
-            bool b = indices.Contains(index);
+            bool found = indices.Contains(index);
 
             // check on ambiguity
-            if (!b && !allowAmbiguity)
+            if (!found && !allowAmbiguity)
             {
                 QuizCard card = CurrentPackage.Cards[(int)index];
 
@@ -622,13 +622,13 @@ namespace Model.Quiz
 
                     if (QuizCard.DoesOneSideMatch(card, c))
                     {
-                        b = true;
+                        found = true;
                         break;
                     }
                 }
             }
 
-            return b;
+            return found;
         }
 
         public bool IsUntested(QuizcardId selectionIndex)
@@ -675,19 +675,20 @@ namespace Model.Quiz
 
                     // Replay order: wrong answers come after correct ones, and the final correct
                     // run is replayed last, so it stays the latest streak. With tested 5, correct
-                    // 3 and correctRun 2: c=1 and f=3, so 1 correct, then 2 wrong, then 2 correct.
-                    int c = stats.correct - stats.correctRun;
-                    int f = stats.tested - stats.correctRun;
+                    // 3 and correctRun 2: correctBeforeRun=1 and testedBeforeRun=3, so 1 correct,
+                    // then 2 wrong, then 2 correct.
+                    int correctBeforeRun = stats.correct - stats.correctRun;
+                    int testedBeforeRun = stats.tested - stats.correctRun;
                     int i = 0;
 
                     AddCardToPool(index);
 
-                    for (; i < c; i++)
+                    for (; i < correctBeforeRun; i++)
                     {
                         _quizcardPool.UpdateStats(index, true);
                     }
 
-                    for (; i < f; i++)
+                    for (; i < testedBeforeRun; i++)
                     {
                         _quizcardPool.UpdateStats(index, false);
                     }

@@ -152,8 +152,8 @@ namespace Model.Quiz
 
 		protected string ReadImageData(BigEndianReader reader, int index)
 		{
-			int type, indutz;
-			GetIndexAndType (reader.ReadInt32 (), out indutz, out type);
+			int type, storedIndex;
+			GetIndexAndType (reader.ReadInt32 (), out storedIndex, out type);
 
 			return ReadImageDataInternal (reader, index, type);
 		}

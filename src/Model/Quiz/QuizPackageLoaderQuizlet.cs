@@ -145,8 +145,8 @@ namespace Model.Quiz
 
 		protected string ReadAudioData(BigEndianReader reader, int index)
 		{
-			int index2, type;
-			GetIndexAndType (reader.ReadInt32 (), out index2, out type);
+			int storedIndex, type;
+			GetIndexAndType (reader.ReadInt32 (), out storedIndex, out type);
 			
 			return ReadAudioDataInternal (reader, index, type);
 		}

@@ -45,22 +45,22 @@ namespace Model.Quiz
 		{
 			ReadMarkerString(reader, msg, comparemarker, compareindex);
 			
-			int second, temp;
+			int numTexts, count;
 			
 			// text
-			second = temp = reader.ReadInt32(); // Anzahl Str…ge
-			CheckedCount(reader, second, msg);
-			_package.Texts.Capacity = _package.Texts.Count+second;
-			for(int i=0; i<temp; i++) {
+			numTexts = count = reader.ReadInt32(); // Anzahl Str…ge
+			CheckedCount(reader, numTexts, msg);
+			_package.Texts.Capacity = _package.Texts.Count+numTexts;
+			for(int i=0; i<count; i++) {
 				_package.Texts.Add ( reader.ReadString() );
 			} // for in
 			
 			// audioclips
 			if(_hasAudio)
 			{
-				temp = reader.ReadInt32(); // Anzahl Audioclips
-				_audioClips.Capacity = _audioClips.Count+second;
-				for(int i=0; i<temp; i++) {
+				count = reader.ReadInt32(); // Anzahl Audioclips
+				_audioClips.Capacity = _audioClips.Count+numTexts;
+				for(int i=0; i<count; i++) {
 					int index;
 					string filename = ReadAudioData(reader, out index);
 					
@@ -84,11 +84,11 @@ namespace Model.Quiz
 		{
 			ReadMarkerString(reader, msg, comparemarker, compareindex);
 			
-			int second = CheckedCount(reader, reader.ReadInt32 (), msg);
+			int numCards = CheckedCount(reader, reader.ReadInt32 (), msg);
 			
 			// Cards ...
-			_package.Cards.Capacity = second;
-			for(int i=0; i<second; i++) {
+			_package.Cards.Capacity = numCards;
+			for(int i=0; i<numCards; i++) {
 				
 				int frontIndex = reader.ReadInt32 ();
 				int backIndex = shiftindex + reader.ReadInt32 ();

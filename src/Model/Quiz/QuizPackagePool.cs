@@ -312,14 +312,14 @@ namespace Model.Quiz
 								string[] arguments = line.Split(GroupSeparator);
 								// Records are told apart by their first character only; anything
 								// else is skipped silently.
-								var checkedFirstCharactrer = arguments[0];
-								if (!string.IsNullOrEmpty(checkedFirstCharactrer))
+								var firstField = arguments[0];
+								if (!string.IsNullOrEmpty(firstField))
 								{
-									if (checkedFirstCharactrer[0] == '[')
+									if (firstField[0] == '[')
 									{
-										SetPackageProgress(checkedFirstCharactrer, arguments);
+										SetPackageProgress(firstField, arguments);
 									}
-									else if (checkedFirstCharactrer[0] == recentPackListID[0])
+									else if (firstField[0] == recentPackListID[0])
 									{
 										LoadRecentList(arguments);
 									}

@@ -69,15 +69,15 @@ namespace Model.Quiz
 				List<string> pool = new List<string>();
 				pool.Add(QuizletTopicRootName);
 				int i = 1;
-				foreach (var firstLine in lines)
+				foreach (var line in lines)
 				{
-					var colon = firstLine.IndexOf(':');
+					var colon = line.IndexOf(':');
 					try
 					{
 						// A line without ':' gives IndexOf -1, so Substring throws and only that
 						// line is logged and skipped.
-						string packageId = firstLine.Substring(0, colon);
-						string packageName = firstLine.Substring(colon + 1);
+						string packageId = line.Substring(0, colon);
+						string packageName = line.Substring(colon + 1);
 						
 						_downloadedPackages.AddTopic(_quizletID, packageId, packageName, pool);
 					}
@@ -119,10 +119,10 @@ namespace Model.Quiz
 			Dictionary<string, int> lineNumberPerPackage = new Dictionary<string, int>();
 			for (int i = 0; i < lines.Length; ++i)
 			{
-				var firstLine = lines[i];
+				var line = lines[i];
 				// Every line must contain ':' and have a distinct ID, or Substring or Add throws
 				// and the whole removal aborts.
-				var packageId = firstLine.Substring(0, firstLine.IndexOf(':'));
+				var packageId = line.Substring(0, line.IndexOf(':'));
 				lineNumberPerPackage.Add(packageId, i);
 			}
 			foreach (var serverId in quizletPackageIDs)
@@ -348,9 +348,9 @@ namespace Model.Quiz
 				writer.WriteLine("data:image");
 				// Four bytes are reserved here and later overwritten with the number of images
 				// attempted, failed ones included.
-				int serverIDpos = (int)writer.BaseStream.Length;
-				int serverID = 0;
-				writer.Write(serverID);
+				int imageCountPos = (int)writer.BaseStream.Length;
+				int imageCount = 0;
+				writer.Write(imageCount);
 				foreach (var image in images)
 				{
 					try
@@ -368,9 +368,9 @@ namespace Model.Quiz
 						imageIndex++;
 					}
 				}
-				//write server ID in
-				writer.Seek(serverIDpos, SeekOrigin.Begin);
-				serverID = imageIndex; writer.Write(serverID);
+				//write image count in
+				writer.Seek(imageCountPos, SeekOrigin.Begin);
+				imageCount = imageIndex; writer.Write(imageCount);
 				writer.Seek(0, SeekOrigin.End);
 				writer.Close();
 			}

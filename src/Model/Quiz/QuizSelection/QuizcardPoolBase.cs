@@ -176,13 +176,13 @@ namespace Model.Quiz.QuizSelection
 
         public int GetNumCardsAtProficiency(int proficiency)
         {
-            int num = 0;
+            int count = 0;
             foreach (QuizcardStats stats in _stats)
             {
                 if (GetProficiency(stats) == proficiency)
-                    num++;
+                    count++;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
