@@ -129,8 +129,7 @@ namespace Gui.Quiz
 			} else {
 				n += 48;
 			}
-			char c = (char)n;
-			return c;
+			return (char)n;
 		}
 
 		private void InitErosion() {
@@ -185,21 +184,21 @@ namespace Gui.Quiz
 				return true;
 			}
 
-			int season	= GuiButton.UnitSeparator.Length;
+			int separatorLength	= GuiButton.UnitSeparator.Length;
 			// Besides NGUI symbols, accepts a UnitSeparator starting with '/' followed by a digit
 			// 0 to 2, consuming separator plus digit.
-			if (index + season + 1 > text.Length ||
+			if (index + separatorLength + 1 > text.Length ||
 				text[index] != '/') {
 				return false;
 			}
 
-			if (text[index+season] < '0' || text[index+season] > '2') {
+			if (text[index+separatorLength] < '0' || text[index+separatorLength] > '2') {
 				return false;
 			}
 
-			string str	= text.Substring(index, season);
-			if (str == GuiButton.UnitSeparator) {
-				index	+= (season + 1);
+			string separator	= text.Substring(index, separatorLength);
+			if (separator == GuiButton.UnitSeparator) {
+				index	+= (separatorLength + 1);
 				return true;
 			}
 
