@@ -223,9 +223,9 @@ namespace Gui.Quiz.Matching
         {
             InitView();
 
-            TweenScale tibi = GetComponent<TweenScale>();
-            tibi.ResetToBeginning();
-            tibi.enabled = true;
+            TweenScale tweenScale = GetComponent<TweenScale>();
+            tweenScale.ResetToBeginning();
+            tweenScale.enabled = true;
             StopAllCoroutines();
             StartCoroutine(ShowButtonLabelsAndStartTimeBar());
         }

@@ -272,9 +272,9 @@ namespace Gui.Quiz.OneOfFour
             InitView();
 
             // fade in / restart tweenscale
-            TweenScale tibi = GetComponent<TweenScale>();
-            tibi.ResetToBeginning();
-            tibi.enabled = true;
+            TweenScale tweenScale = GetComponent<TweenScale>();
+            tweenScale.ResetToBeginning();
+            tweenScale.enabled = true;
             StopAllCoroutines();
             StartCoroutine(ShowButtonLabelsAndStartTimeBar());
         }
@@ -409,7 +409,7 @@ namespace Gui.Quiz.OneOfFour
                 return;
             }
             // Checks single-bit flags from 1 through 32, which covers six effect bits.
-            int max = 64;
+            int max = (int)EQuizSpecialEffects.MaxEffects;
             for (int i = 1; i < max; i = i << 1)
             {
                 EQuizSpecialEffects flagToCheck = (EQuizSpecialEffects)i;
@@ -579,7 +579,7 @@ namespace Gui.Quiz.OneOfFour
                     }
                     // Targets are read while other tweens may already be running. Every tween is
                     // 0.75 s, which is shorter than the time between swaps.
-                    GoTween tween = Go.to(_answerButtons[i].transform, 0.75f, new GoTweenConfig().localPosition(_answerButtons[next].transform.localPosition, false) );
+                    Go.to(_answerButtons[i].transform, 0.75f, new GoTweenConfig().localPosition(_answerButtons[next].transform.localPosition, false) );
                 }
                 yield return new WaitForSeconds(_swapABTimeToNextSwap);
             }
