@@ -94,17 +94,15 @@ public class GuiSkillButton : AbstractUpdateView
 
 	protected bool IsActive()
 	{
-		bool playable = GeniusPointsNeeded >= 0;
-		return playable;
+		return GeniusPointsNeeded >= 0;
 	}
 
 	public void EnableGPNeededIcons(bool enabled)
 	{
-		// Despite the name, this is true while the player is alive and false once defeated.
-		bool dead = true;
+		bool alive = true;
 		if (Game.Instance.GetDungeonFloor.GetLocalPlayer != null && Game.Instance.GetDungeonFloor.GetLocalPlayer._character.IsDefeated())
 		{
-			dead = false;
+			alive = false;
 		}
 
 		int gpsPlayer = GetPlayerGeniusPoints;
@@ -114,10 +112,10 @@ public class GuiSkillButton : AbstractUpdateView
 			NGUITools.SetActive(icon.gameObject, i < _geniusPointsNeeded ? enabled : false);
 			icon.spriteName = i < gpsPlayer ? _activeGpLedName : _inactiveGpLedName;
 			// Lit LEDs turn grey once the player is defeated; all others stay white.
-			icon.color = i < gpsPlayer ? dead ? Color.white : _grey : Color.white;
+			icon.color = i < gpsPlayer ? alive ? Color.white : _grey : Color.white;
 		}
 
-		if (gpsPlayer < _geniusPointsNeeded || !dead)
+		if (gpsPlayer < _geniusPointsNeeded || !alive)
 		{
 			_skillIcon.color = _grey;
 			_gpLevelReached = false;
