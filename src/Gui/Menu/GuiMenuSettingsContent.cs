@@ -308,10 +308,10 @@ namespace Gui.Menu
 		{
 			// The label reads the light found by name, not _graphicsLight, so both must refer to
 			// the same light for the text to match.
-			GameObject others = GameObject.Find("Light and Shadow");
-			if (others != null)
+			GameObject lightObject = GameObject.Find("Light and Shadow");
+			if (lightObject != null)
 			{
-				Light light = others.GetComponent<Light>();
+				Light light = lightObject.GetComponent<Light>();
 				UILocalize localize = _graphicsDetail.GetComponent<UILocalize>();
 				switch (light.shadows)
 				{

@@ -36,13 +36,13 @@ namespace Gui.Menu
                 // The bar splits the timebar characters by normal-damage share, rounded up: a
                 // 10-character bar at 0.25 gives 3 blue and 7 red. A share above 1 makes Substring
                 // throw.
-                int num = Mathf.CeilToInt(_timebar.Length * gameSettings._difficultySettings[i]._percentNormalDamage);
-                int numGreen = _timebar.Length - num;
+                int blueLength = Mathf.CeilToInt(_timebar.Length * gameSettings._difficultySettings[i]._percentNormalDamage);
+                int redLength = _timebar.Length - blueLength;
 
                 string loc = Localization.Get(gameSettings._difficultySettings[i]._name);
                 string name = loc + "\n" +
-                              "[0000ff]" + _timebar.Substring(0, num) + "[-]" +
-                              "[ff0000]" + _timebar.Substring(num, numGreen) + "[-]";
+                              "[0000ff]" + _timebar.Substring(0, blueLength) + "[-]" +
+                              "[ff0000]" + _timebar.Substring(blueLength, redLength) + "[-]";
 
                 _buttons[i].SetLabel(name);
                 _buttons[i].Highlight(index == i);

@@ -34,8 +34,8 @@ namespace Gui.Menu
 				// GetComponentsInChildren includes the button's own sprite, so the icon is
 				// whichever of the first two entries is not the background.
 				bool backgroundfirst		= (sprites[0] == gb.GetComponent<UISprite>());
-				UISprite sound				= sprites[(backgroundfirst ? 1 : 0)];
-				_volumeSprite[gb]			= sound;
+				UISprite icon				= sprites[(backgroundfirst ? 1 : 0)];
+				_volumeSprite[gb]			= icon;
 			}
 		}
 
@@ -57,14 +57,14 @@ namespace Gui.Menu
 		private void SetVolumeText(GuiButton button, float volume)
 		{
 			// Volume 0..1 is rounded up to steps 0..MaxVolume, so 0.3 shows step 2.
-			int			num				= Mathf.CeilToInt(MaxVolume * volume);
-			_volumeSprite[button].spriteName = "Audio" + _volumeName[num];
+			int			step			= Mathf.CeilToInt(MaxVolume * volume);
+			_volumeSprite[button].spriteName = "Audio" + _volumeName[step];
 		}
 
 		public void OnMenuSoundSettingsButtonPressed()
 		{
 			GuiButton	button			= null;
-			int			num				= 0;
+			int			step			= 0;
 			int			set				= 0;
 			button						= _music;
 			if (UIButton.current == _sound.GetUIButton)
@@ -81,25 +81,25 @@ namespace Gui.Menu
 			switch(set)
 			{
 				default:
-					num					= Mathf.CeilToInt(MaxVolume * MasterAudio.PlaylistMasterVolume);
+					step				= Mathf.CeilToInt(MaxVolume * MasterAudio.PlaylistMasterVolume);
 					break;
 				case 1:
-					num					= Mathf.CeilToInt(MaxVolume * MasterAudio.MasterVolumeLevel);
+					step				= Mathf.CeilToInt(MaxVolume * MasterAudio.MasterVolumeLevel);
 					break;
 				case 2:
-					num					= Mathf.CeilToInt(MaxVolume * Core.Game.MediaVolume);
+					step				= Mathf.CeilToInt(MaxVolume * Core.Game.MediaVolume);
 					break;
 			}
 
 			// Each press lowers the volume one step, wrapping from 0 back to full (1.0). A button
 			// that is neither sound nor media falls to music.
-			num--;
-			if (num < 0)
+			step--;
+			if (step < 0)
 			{
-				num						= MaxVolume;
+				step					= MaxVolume;
 			}
 
-			float volume				= (float) num / (float) MaxVolume;
+			float volume				= (float) step / (float) MaxVolume;
 			SetVolumeText(button, volume);
 			switch(set)
 			{
