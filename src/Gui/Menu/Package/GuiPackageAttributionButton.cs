@@ -11,8 +11,8 @@ namespace Gui.Menu.Package
 		void OnEnable()
 		{
 			// The button is shown only when there is at least one preloaded attribution line.
-			bool noattrib = (MasterManager.Quiz.AttributionPreloaded.Count > 0);
-			NGUITools.SetActive(gameObject, noattrib);
+			bool hasAttributions = (MasterManager.Quiz.AttributionPreloaded.Count > 0);
+			NGUITools.SetActive(gameObject, hasAttributions);
 		}
 		
 		public void Reset()

@@ -172,11 +172,11 @@ namespace Gui.Menu.Package
 
         protected virtual void CreateButtonsAndSetLabel()
         {
-            Model.Quiz.TopicList pacman1 = MasterManager.Packages.RemotePackagePool.PackageList;
-            Model.Quiz.TopicList pacman2 = MasterManager.Packages.QuizletPackagePool.PackageList;
+            Model.Quiz.TopicList remotePackages = MasterManager.Packages.RemotePackagePool.PackageList;
+            Model.Quiz.TopicList quizletPackages = MasterManager.Packages.QuizletPackagePool.PackageList;
             // Remote and imported packages are merged into one tree, so both show up together at
             // the root.
-            _topics = Model.Quiz.TopicList.Merge(pacman1, pacman2);
+            _topics = Model.Quiz.TopicList.Merge(remotePackages, quizletPackages);
 
             _currentTopic.Clear();
             _currentTopic.Push(new PackageEntry(_topics));

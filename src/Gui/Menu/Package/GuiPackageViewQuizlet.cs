@@ -50,12 +50,12 @@ namespace Gui.Menu.Package
 
         protected override void CreateButtonsAndSetLabel()
         {
-            Dictionary<string, Model.Quiz.TopicList.TopicEntry> list = MasterManager.Packages.QuizletPackagePool.PackageList.GetTopicList._topics;
-            if (list != null)
+            Dictionary<string, Model.Quiz.TopicList.TopicEntry> quizletTopics = MasterManager.Packages.QuizletPackagePool.PackageList.GetTopicList._topics;
+            if (quizletTopics != null)
             {
                 // All imported sets sit under the Quizlet topic. The lookup expects that key
                 // whenever the topic dictionary is not null.
-                _topics = list["Quizlet"];
+                _topics = quizletTopics["Quizlet"];
             }
             else
             {
@@ -100,8 +100,8 @@ namespace Gui.Menu.Package
             // don't do it for the 2 add rows at the top of the grid
             for (int i = 2 * _grid.maxPerLine; i < _grid.transform.childCount; ++i)
             {
-                Transform childGameObject = _grid.transform.GetChild(i);
-                GuiPackageWidget guiPackage = childGameObject.GetComponent<GuiPackageWidget>();
+                Transform child = _grid.transform.GetChild(i);
+                GuiPackageWidget guiPackage = child.GetComponent<GuiPackageWidget>();
                 if (guiPackage != null)
                 {
                     guiPackage._backgroundCircle.spriteName = "CloudDownload";

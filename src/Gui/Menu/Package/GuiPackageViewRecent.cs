@@ -20,8 +20,8 @@ namespace Gui.Menu.Package
         //----------------------------
         protected override void CreateButtonsAndSetLabel()
         {
-            Model.Quiz.TopicList pool1 = MasterManager.Packages.RemotePackagePool.PackageList;
-            Model.Quiz.TopicList pool2 = MasterManager.Packages.QuizletPackagePool.PackageList;
+            Model.Quiz.TopicList remotePackages = MasterManager.Packages.RemotePackagePool.PackageList;
+            Model.Quiz.TopicList quizletPackages = MasterManager.Packages.QuizletPackagePool.PackageList;
 
             _topics = new Model.Quiz.TopicList.TopicEntry();
             _topics._packages = new System.Collections.Generic.Dictionary<string, string>();
@@ -31,10 +31,10 @@ namespace Gui.Menu.Package
             {
                 // Remote names are preferred over imported names. IDs found in neither pool are
                 // logged and skipped.
-                if (pool1.GetPackages.ContainsKey(packageID))
-                    _topics._packages.Add(packageID, pool1.GetPackages[packageID]);
-                else if (pool2.GetPackages.ContainsKey(packageID))
-                    _topics._packages.Add(packageID, pool2.GetPackages[packageID]);
+                if (remotePackages.GetPackages.ContainsKey(packageID))
+                    _topics._packages.Add(packageID, remotePackages.GetPackages[packageID]);
+                else if (quizletPackages.GetPackages.ContainsKey(packageID))
+                    _topics._packages.Add(packageID, quizletPackages.GetPackages[packageID]);
                 else
                     Common.QRDebug.ScreenMessageQueue.LogMessage("package not found in any list " + packageID);
             }
