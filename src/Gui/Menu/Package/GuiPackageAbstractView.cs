@@ -70,7 +70,6 @@ namespace Gui.Menu.Package
             if (packageButton != null)
             {
                 GuiPackageButton._last = packageButton;
-                string package = packageButton._packageId;
                 StartCoroutine(SelectPackageCR(packageButton));
             }
         }
@@ -545,8 +544,8 @@ namespace Gui.Menu.Package
 
         if (imageCount > 0)
         {
-            string usage = String.Format("{0:0.00}", (double)texMemoryUsage / (double)(1024.0 * 1024.0));
-            string redusage = String.Format("{0:0.00}", (double)texRedMemoryUsage / (double)(1024.0 * 1024.0));
+            string usage = String.Format("{0:0.00}", (double)texMemoryUsage / (1024.0 * 1024.0));
+            string redusage = String.Format("{0:0.00}", (double)texRedMemoryUsage / (1024.0 * 1024.0));
 
             Common.QRDebug.ScreenMessageQueue.LogMessage("Texture est. GPU memory usage: orignial " + usage + " reduced " + redusage);
         }

@@ -89,7 +89,6 @@ namespace Gui.Menu.Package
 
                 GuiPackageButton._last = packageButton;
 
-                string packageID = packageButton._packageId;
                 yield return StartCoroutine(PackageLoadCoroutine(packageButton, false));
             }
         }
