@@ -13,7 +13,7 @@ public class GuiButton : MonoBehaviour
 
 	protected UIButton _button;
 	protected UILabel _label;
-	protected UILabel _label2;
+	protected UILabel _sublabel;
 	protected UISprite _sprite;
 
 	private string[] _colorstate = new string[] {"R", "G", "B"};
@@ -40,9 +40,9 @@ public class GuiButton : MonoBehaviour
 		int index = label.IndexOf(UnitSeparator);
 		if (index < 0)
 		{
-			if (_label2 != null)
+			if (_sublabel != null)
 			{
-				_label2.gameObject.SetActive(false);
+				_sublabel.gameObject.SetActive(false);
 			}
 
 			return label;
@@ -68,18 +68,18 @@ public class GuiButton : MonoBehaviour
 		}
 
 		// Skips the three separator chars and the pivot digit.
-		string newLabel2 = label.Substring(index + 4, label.Length - index - 4);
+		string newSublabel = label.Substring(index + 4, label.Length - index - 4);
 		string newLabel = label.Substring(0, index);
-		_label2.text = newLabel2;
-		_label2.pivot = pivot;
-		_label2.gameObject.SetActive(true);
+		_sublabel.text = newSublabel;
+		_sublabel.pivot = pivot;
+		_sublabel.gameObject.SetActive(true);
 
 		return newLabel;
 	}
 
 	void CreateSublabel()
 	{
-		if (_label2 == null)
+		if (_sublabel == null)
 		{
 			// Cloned from the main label once and reused, at three quarters of its font size (for
 			// example 40 becomes 30).
@@ -88,9 +88,9 @@ public class GuiButton : MonoBehaviour
 			labelGo.transform.parent = _label.transform.parent;
 			labelGo.transform.localPosition = _label.transform.localPosition;
 			labelGo.transform.localScale = _label.transform.localScale;
-			_label2 = labelGo.GetComponent<UILabel>();
-			_label2.fontStyle = FontStyle.Italic;
-			_label2.fontSize = _label.fontSize*3/4;
+			_sublabel = labelGo.GetComponent<UILabel>();
+			_sublabel.fontStyle = FontStyle.Italic;
+			_sublabel.fontSize = _label.fontSize*3/4;
 		}
 	}
 
