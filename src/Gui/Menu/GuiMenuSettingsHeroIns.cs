@@ -62,8 +62,8 @@ namespace Gui.Menu
 				// Only save slot 0 is checked for resuming.
 				if (b2h._playerType == Game.Settings.PlayerType.ResumeGame)
 				{
-					int i				= 0;
-					bool canResume		= MasterManager.GameData.CheckGameSlotReady(i);
+					int slot			= 0;
+					bool canResume		= MasterManager.GameData.CheckGameSlotReady(slot);
 					b2h._button.gameObject.SetActive(canResume);
 				}
 			}

@@ -22,9 +22,9 @@ namespace Gui.Menu
 		/// </summary>
 		public void OnCheckResume()
 		{
-			int i				= 0;
-			bool save			= MasterManager.GameData.CheckGameSlotReady(i);
-			string packageID	= MasterManager.GameData.GetGameSlotPackageID(i);
+			int slot			= 0;
+			bool save			= MasterManager.GameData.CheckGameSlotReady(slot);
+			string packageID	= MasterManager.GameData.GetGameSlotPackageID(slot);
 			save				= (save && Model.Quiz.QuizPackageManager.CheckFileExistsLocally(packageID));
 			_resumeGame.SetActive(save);
 		}

@@ -39,14 +39,14 @@ namespace Gui.PlayerInfo.FinalResult {
 				List<Model.Quiz.QuizSelection.QuizcardStats> statsCurrent = Core.Game.GetScoreData.GetQuizcardStatsList();
 				qcstats = new List<Model.Quiz.QuizSelection.QuizcardStats>();
 				foreach (Model.Quiz.QuizSelection.QuizcardStats statT in statsTotal) {
-					bool found = true;
+					bool missingFromCurrent = true;
 					foreach (Model.Quiz.QuizSelection.QuizcardStats statC in statsCurrent) {
 						if (statC.cardIndex == statT.cardIndex) {
-							found = false;
+							missingFromCurrent = false;
 							break;
 						}
 					}
-					if (found) {
+					if (missingFromCurrent) {
 						qcstats.Add(statT);
 					}
 				}
