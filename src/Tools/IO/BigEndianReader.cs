@@ -27,11 +27,11 @@ namespace Tools.IO
 			// 0x01020304.
 			if (BitConverter.IsLittleEndian)
 			{
-				ushort num = (ushort)(value >> 16);
-				ushort num2 = (ushort)(value & 0xffff);
-				num = (ushort)(((int)num << 8) | (int)((ushort)(num >> 8)));
-				num2 = (ushort)(((int)num2 << 8) | (int)((ushort)(num2 >> 8)));
-				value = (uint)(num | ((uint)num2 << 16));
+				ushort high = (ushort)(value >> 16);
+				ushort low = (ushort)(value & 0xffff);
+				high = (ushort)((high << 8) | (high >> 8));
+				low = (ushort)((low << 8) | (low >> 8));
+				value = high | ((uint)low << 16);
 			}
 			return value;
 		}
@@ -46,7 +46,7 @@ namespace Tools.IO
 			ushort value = base.ReadUInt16();
 			if (BitConverter.IsLittleEndian)
 			{
-				value = (ushort)(((int)value >> 8) | ((int)value << 8));
+				value = (ushort)((value >> 8) | (value << 8));
 			}
 			return value;
 		}
@@ -60,9 +60,9 @@ namespace Tools.IO
 		{
 			// The first four bytes hold the high half, so 8 bytes 00 00 00 01 00 00 00 02 give
 			// 0x0000000100000002.
-			ulong num = this.ReadUInt32();
-			ulong num2 = this.ReadUInt32();
-			return (ulong)((num << 32) | num2);
+			ulong high = this.ReadUInt32();
+			ulong low = this.ReadUInt32();
+			return (high << 32) | low;
 		}
 
 		public override long ReadInt64()
@@ -87,8 +87,8 @@ namespace Tools.IO
 			{
 				stringBuilder[j] = this.ReadChar();
 			}
-			string text = stringBuilder.ToString();
-			if (text != checkString)
+			string marker = stringBuilder.ToString();
+			if (marker != checkString)
 			{
 				// The message carries the expected marker and the stream position after the read.
 				throw new Exception("wrong marker (" + checkString + "/" + this.BaseStream.Position + ")");

@@ -21,13 +21,13 @@ namespace Tools.IO
 		{
 			if (BitConverter.IsLittleEndian)
 			{
-				ushort num = (ushort)(value >> 16);
-				ushort num2 = (ushort)(value & 0xffff);
-				uint num3 = (ushort)(((int)num >> 8) | ((int)num << 8));
-				uint num4 = (ushort)(((int)num2 >> 8) | ((int)num2 << 8));
+				ushort high = (ushort)(value >> 16);
+				ushort low = (ushort)(value & 0xffff);
+				uint swappedHigh = (ushort)((high >> 8) | (high << 8));
+				uint swappedLow = (ushort)((low >> 8) | (low << 8));
 				// On little-endian hosts the four bytes are reversed before the base writer emits
 				// them.
-				value = (num4 << 16) | num3;
+				value = (swappedLow << 16) | swappedHigh;
 			}
 			base.Write(value);
 		}
@@ -41,7 +41,7 @@ namespace Tools.IO
 		{
 			if (BitConverter.IsLittleEndian)
 			{
-				value = (ushort)(((int)value >> 8) | ((int)value << 8));
+				value = (ushort)((value >> 8) | (value << 8));
 			}
 			base.Write(value);
 		}
@@ -76,11 +76,10 @@ namespace Tools.IO
 		/// </summary>
 		public void WriteString(string word)
 		{
-			char[] array = word.ToCharArray();
-			for (int i = 0; i < array.Length; i++)
+			char[] characters = word.ToCharArray();
+			for (int i = 0; i < characters.Length; i++)
 			{
-				char value = array[i];
-				base.Write(value);
+				base.Write(characters[i]);
 			}
 		}
 
@@ -89,7 +88,7 @@ namespace Tools.IO
 			// Appending a char to a string yields a string, so this goes through
 			// BinaryWriter.Write(string) with its length prefix, which is what ReadLine's UTF-8
 			// branch reads back.
-			this.Write(line + '\n');
+			this.Write(line + Newline);
 		}
 	}
 }
