@@ -81,13 +81,12 @@ namespace Tools.Input
 
 		public static Vector3 ScreenToGamePoint(Vector2 screenPoint)
 		{
-			Camera main = Camera.main;
-			float num;
+			float distance;
 			// Intersects the pick ray with a plane through the origin whose normal is
 			// View.ModelToView.up.
-			Ray ray = main.ScreenPointToRay(screenPoint);
-			new Plane(View.ModelToView.up, 0f).Raycast(ray, out num);
-			return ray.GetPoint(num);
+			Ray ray = Camera.main.ScreenPointToRay(screenPoint);
+			new Plane(View.ModelToView.up, 0f).Raycast(ray, out distance);
+			return ray.GetPoint(distance);
 		}
 
 		public abstract InputGesture GetInputGesture(int2 positionOnMap);

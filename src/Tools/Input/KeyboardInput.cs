@@ -11,30 +11,30 @@ namespace Tools.Input
 		public override InputGesture GetInputGesture(int2 characterPos)
 		{
 			// Old and new both start at the character so opposite keys held together cancel out.
-			this._newWorldPos = (this._oldWorldPos = new Vector3((float)characterPos.x, (float)characterPos.y));
-			bool flag = false;
+			this._newWorldPos = (this._oldWorldPos = new Vector3(characterPos.x, characterPos.y));
+			bool directionKeyHeld = false;
 			if (UnityEngine.Input.GetKey(KeyCode.A) || UnityEngine.Input.GetKey(KeyCode.Keypad4) || UnityEngine.Input.GetKey(KeyCode.Keypad1) || UnityEngine.Input.GetKey(KeyCode.Keypad7) || UnityEngine.Input.GetKey(KeyCode.LeftArrow))
 			{
 				this._newWorldPos.x -= 1f;
-				flag = true;
+				directionKeyHeld = true;
 			}
 			if (UnityEngine.Input.GetKey(KeyCode.D) || UnityEngine.Input.GetKey(KeyCode.Keypad6) || UnityEngine.Input.GetKey(KeyCode.Keypad9) || UnityEngine.Input.GetKey(KeyCode.Keypad3) || UnityEngine.Input.GetKey(KeyCode.RightArrow))
 			{
 				this._newWorldPos.x += 1f;
-				flag = true;
+				directionKeyHeld = true;
 			}
 			if (UnityEngine.Input.GetKey(KeyCode.W) || UnityEngine.Input.GetKey(KeyCode.Keypad8) || UnityEngine.Input.GetKey(KeyCode.Keypad9) || UnityEngine.Input.GetKey(KeyCode.Keypad7) || UnityEngine.Input.GetKey(KeyCode.UpArrow))
 			{
 				this._newWorldPos.y += 1f;
-				flag = true;
+				directionKeyHeld = true;
 			}
 			if (UnityEngine.Input.GetKey(KeyCode.S) || UnityEngine.Input.GetKey(KeyCode.Keypad2) || UnityEngine.Input.GetKey(KeyCode.Keypad1) || UnityEngine.Input.GetKey(KeyCode.Keypad3) || UnityEngine.Input.GetKey(KeyCode.DownArrow))
 			{
 				this._newWorldPos.y -= 1f;
-				flag = true;
+				directionKeyHeld = true;
 			}
 			// Any held direction key counts as a click, repeated every frame while held.
-			if (flag)
+			if (directionKeyHeld)
 			{
 				return InputGesture.Click;
 			}

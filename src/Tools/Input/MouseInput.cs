@@ -32,8 +32,7 @@ namespace Tools.Input
                 this._newScreenPos = UnityEngine.Input.mousePosition;
 				this._newWorldPos = AbstractInput.ScreenToGamePoint(this._newScreenPos);
 				this._worldDirection = this._newWorldPos - this._oldWorldPos;
-				float sqrMagnitude = this._worldDirection.sqrMagnitude;
-				this._movementTotal += sqrMagnitude;
+				this._movementTotal += this._worldDirection.sqrMagnitude;
 				// A short press and release reports Start, Click or End together in one value.
 				if (mouseButtonUp && this._movementTotal <= AbstractInput.PanJitterThreshold * Camera.main.orthographicSize)
 				{
