@@ -27,8 +27,8 @@ namespace Tools.InputStyle
 		{
 			// Adds half a tile before truncating so positions round to the nearest tile; negative
 			// positions truncate toward zero.
-			Vector3 vector = this._input.CurrentWorldPos + this.half;
-			return new int2((int)vector.x, (int)vector.z);
+			Vector3 worldPos = this._input.CurrentWorldPos + this.half;
+			return new int2((int)worldPos.x, (int)worldPos.z);
 		}
 
 		public abstract InputGesture GetGesture(int2 positionOnMap);
@@ -39,8 +39,7 @@ namespace Tools.InputStyle
 		{
 			// Steps the path index back only when the previous entry equals the given position;
 			// otherwise it stays put.
-			bool flag = this._walkpath.Index > 0;
-			if (flag)
+			if (this._walkpath.Index > 0)
 			{
 				this._walkpath.Index--;
 				if (nextPositionOnMap != this._walkpath.GetAtIndex)
