@@ -7,32 +7,31 @@ namespace Tools.IO
 	public static class FileExtension
 	{
 		/// <summary>
-		/// Despite the name this holds the line-feed character only, so carriage returns stay in
-		/// the split lines.
+		/// The line-feed character only, so carriage returns stay in the split lines.
 		/// </summary>
-		public static char[] CR = new char[]
+		public static char[] LF = new char[]
 		{
 			'\n'
 		};
 
 		public static string[] ReadAllLines(string path)
 		{
-			string str = FileExtension.ReadAllText(path, null);
+			string text = FileExtension.ReadAllText(path, null);
 			// Empty lines are dropped, so line numbers in the result can differ from the file's.
-			return str.Split(FileExtension.CR, StringSplitOptions.RemoveEmptyEntries);
+			return text.Split(FileExtension.LF, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		public static string ReadAllText(string path, Encoding encoding = null)
 		{
-			byte[] array = FileExtension.ReadAllBytes(path);
+			byte[] bytes = FileExtension.ReadAllBytes(path);
 			string result;
 			if (encoding != null)
 			{
-				result = encoding.GetString(array, 0, array.Length);
+				result = encoding.GetString(bytes, 0, bytes.Length);
 			}
 			else
 			{
-				result = Encoding.UTF8.GetString(array, 0, array.Length);
+				result = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 			}
 			return result;
 		}
