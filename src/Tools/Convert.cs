@@ -122,12 +122,11 @@ namespace Tools {
         //
         // Convert a string object like 2,12 to a 2d vector.
         //
-        public static int2 ToInt2(object obj)
+        public static int2 ToInt2(object value)
         {
-            var vals = System.Convert.ToString(obj).Split(',');
+            var vals = System.Convert.ToString(value).Split(',');
             // Exactly "x,y" is expected; a missing second part throws.
-            var x = new int2(System.Convert.ToInt32(vals[0]), System.Convert.ToInt32(vals[1]));
-            return x;
+            return new int2(System.Convert.ToInt32(vals[0]), System.Convert.ToInt32(vals[1]));
         }
 
         //
