@@ -196,7 +196,7 @@ namespace View.Dungeon
 			// Scales the 0..1 colour channels to 0..255 so they fit Color32 bytes; alpha carries
 			// the visibility state instead of opacity.
 			Color tile_color = UnityEngine.Camera.main.backgroundColor*255.0f;
-			Color32 default_color_32 = new Color32((byte)tile_color.r, (byte)tile_color.g, (byte)tile_color.b, (byte)Color32Map.Visibility.Unknown );
+			Color32 default_color_32 = new Color32((byte)tile_color.r, (byte)tile_color.g, (byte)tile_color.b, Color32Map.Visibility.Unknown );
 			_visibilityColorMap = new Color32Map(floor._map);
 			_visibilityColorMap.ClearValue( default_color_32 );
 			_visibilityColorMap.UpdateVisibilityMap();
