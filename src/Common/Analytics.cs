@@ -13,9 +13,7 @@ namespace Common
             /// </summary>
             public static AnalyticsResult CustomEvent(string eventName, IDictionary<string, object> eventData)
             {
-                AnalyticsResult result = UnityAnalytics.CustomEvent(eventName, eventData);
-        
-                return result;
+                return UnityAnalytics.CustomEvent(eventName, eventData);
             }
 	}
 }

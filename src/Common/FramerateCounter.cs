@@ -66,7 +66,7 @@ namespace Common
 		   _totalFrameCount++;
 			// Instant rate from this frame's time, e.g. deltaTime 0.04 gives 25 fps; a zero
 			// deltaTime gives infinity.
-			float curFrameRate = (float)(1.0f / Time.deltaTime);
+			float curFrameRate = 1.0f / Time.deltaTime;
 			if(curFrameRate < 20.0f)
 				_totalFrameCountBelow20fps++;
 			

@@ -69,8 +69,8 @@ namespace Common
 			int cpu = SystemInfo.systemMemorySize/10;
 			cpu = cpu*10;
 			
-			string gpuStr = "gpu_"+((gpu));
-			string cpuStr = "cpu_"+((cpu));
+			string gpuStr = "gpu_"+gpu;
+			string cpuStr = "cpu_"+cpu;
 			string osStr = "<os>";
 			// The OS label is always "android" whatever the platform.
 			osStr = "android";

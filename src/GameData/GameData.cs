@@ -196,8 +196,7 @@ public class GameData
   int evaluate()
   {
     DateTime d = File.GetLastWriteTime(_filenameBySlotIndex);
-    int i = ((( (d.Year*12071 + d.DayOfYear)*1013 + d.Hour)*97 + d.Minute)/4)*11;
-    return i;
+    return ((( (d.Year*12071 + d.DayOfYear)*1013 + d.Hour)*97 + d.Minute)/4)*11;
   }
   public void SaveGameData(DungeonFloorAdapter floorAdapter, int slotIndex)
   {
@@ -468,8 +467,7 @@ public class GameData
 
   DungeonCharacter ReadDungeonPlayerData(BigEndianReader reader, int versionMinor)
   {
-    DungeonCharacter player = CharacterRWData.ReadPlayerData(reader, versionMinor);
-    return player;
+    return CharacterRWData.ReadPlayerData(reader, versionMinor);
   }
   
   void WritePlayerData(BigEndianWriter writer, DungeonFloorAdapter floorAdapter)

@@ -21,8 +21,7 @@ namespace Adapter.Server
             // which means the end of the stream.
             length = stream.Read(buffer, 0, buffer.Length);
             
-            bool result = length > 0; 
-            return result;
+            return length > 0;
         }
 
         #region address

@@ -52,8 +52,7 @@ namespace Adapter.Server
 				// Decodes as UTF-8; a character split between two reads is kept for the next one.
 				char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
 				decoder.GetChars(buffer, 0, count, chars, 0);
-				string line = new string(chars);
-				outline = line;
+				outline = new string(chars);
 			} else {
 				outline = string.Empty;
 			}

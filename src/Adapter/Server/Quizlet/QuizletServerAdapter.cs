@@ -245,8 +245,7 @@ namespace Adapter.Server.Quizlet
 			if(loop==true) {
 				char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
 				decoder.GetChars(buffer, 0, count, chars, 0);
-				string line = new string(chars);
-				outline = line;
+				outline = new string(chars);
 			} else {
 				outline = string.Empty;
 			}
