@@ -328,9 +328,9 @@ public class DungeonFloorAdapter
 
 		if (settings.hasLimit) {
 			// On a floor with a limit, the exit cell is made Solid so it blocks movement, and a
-			// door part is placed on it. The result of the search is ignored, so if no tab tile
+			// door part is placed on it. The result of the search is ignored, so if no NextFloor tile
 			// exists the door goes at (0,0).
-			GetPositionOfTileType ('\t', out settings.exit);
+			GetPositionOfTileType ((char)Tools.LevelGenerator.Map.Tile.NextFloor, out settings.exit);
 			_dungeonFloor._map.SetCell (settings.exit, Tools.LevelGenerator.Map.Tile.Solid);
 			GameObject floorLayout = GameObject.Find ("Floor Layout");
 			DungeonFloorSettings._door = _dungeonFloorView.AddRoomPart (floorLayout, "door_element", settings.exit, 2);
@@ -353,7 +353,7 @@ public class DungeonFloorAdapter
 		// This repeats the exit setup from PopulateDungeon, because a loaded floor is not
 		// populated again but still needs its exit door.
 		if (settings.hasLimit) {
-			GetPositionOfTileType ('\t', out settings.exit);
+			GetPositionOfTileType ((char)Tools.LevelGenerator.Map.Tile.NextFloor, out settings.exit);
 			_dungeonFloor._map.SetCell (settings.exit, Tools.LevelGenerator.Map.Tile.Solid);
 			GameObject floorLayout = GameObject.Find ("Floor Layout");
 			DungeonFloorSettings._door = _dungeonFloorView.AddRoomPart (floorLayout, "door_element", settings.exit, 2);
@@ -509,13 +509,13 @@ public class DungeonFloorAdapter
 			if (!wasBossFloor)
 				Game.Instance._musicController.StartPlaylist ("BossFight");
 
-			CreateBossFloorForPlayer (player, '\b');
+			CreateBossFloorForPlayer (player, (char)Tools.LevelGenerator.Map.Tile.PrevFloor);
 			Game.GetGameStateStack.PushState (GameState.GameStateStack.State.BossFight);
 		} else {
 			if (wasBossFloor)
 				Game.Instance._musicController.StartPlaylist ("Explore");
 
-			CreateNewFloorForPlayer (player, '\b');
+			CreateNewFloorForPlayer (player, (char)Tools.LevelGenerator.Map.Tile.PrevFloor);
 			
 		}
 
@@ -588,10 +588,10 @@ public class DungeonFloorAdapter
 		// wall test used for pathfinding on a dungeon level
 
 		Tools.LevelGenerator.Map.Tile tile = map.GetCell (x, y);
-			// Tile value 0 is treated as a wall, as are the named wall and Solid tiles.
+			// Unused tiles are treated as walls, as are the named wall and Solid tiles.
 			return tile == Tools.LevelGenerator.Map.Tile.DirtWall
 			|| tile == Tools.LevelGenerator.Map.Tile.StoneWall
-			|| tile == 0
+			|| tile == Tools.LevelGenerator.Map.Tile.Unused
 			|| tile == Tools.LevelGenerator.Map.Tile.Solid;
 			
 	}
