@@ -12,10 +12,10 @@ namespace Common
 		{
 			// Endianness logged as eight hex digits: 00000001 little-endian, 00000000 big-endian.
 			int isSmallEndian = BitConverter.IsLittleEndian ? 1 : 0;
-			string str = isSmallEndian.ToString("X8");
+			string endianHex = isSmallEndian.ToString("X8");
 			
 			ScreenMessageQueue.LogLine ();
-			ScreenMessageQueue.LogMessage("Application: start @ "+System.DateTime.Now+" ("+str+")");
+			ScreenMessageQueue.LogMessage("Application: start @ "+System.DateTime.Now+" ("+endianHex+")");
 		}
 
 		public static void ClearLog()

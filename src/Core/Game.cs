@@ -1395,8 +1395,8 @@ namespace Core
             {
                 // After the tutorial, stored keys starting with "Monster." plus the language are
                 // removed before the real game begins.
-                string msg = "Monster." + GamePrefs.GetString("Language");
-                GamePrefs.DeleteKeyStartsWith(msg);
+                string keyPrefix = "Monster." + GamePrefs.GetString("Language");
+                GamePrefs.DeleteKeyStartsWith(keyPrefix);
                 _wasTutorialWatched = false;
             }
 

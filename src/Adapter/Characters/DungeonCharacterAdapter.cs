@@ -60,10 +60,10 @@ namespace Adapter.Characters
 				// We don't have enough questions, show aura
 				if (CurrentQuestionCount < CardCountSoFar || CardCountSoFar == 0)
 				{
-					GameObject legendMusicale = Game.Instance._visualEffectPool.CreateGraphicAssetByID("ScrollOverlay");
-					legendMusicale.name = "ScrollOverlay";
-					legendMusicale.transform.parent = this.GetDungeonView.transform;
-					legendMusicale.transform.localPosition = Vector3.zero;
+					GameObject scrollOverlay = Game.Instance._visualEffectPool.CreateGraphicAssetByID("ScrollOverlay");
+					scrollOverlay.name = "ScrollOverlay";
+					scrollOverlay.transform.parent = this.GetDungeonView.transform;
+					scrollOverlay.transform.localPosition = Vector3.zero;
 				}
 			}			
 		}
@@ -138,8 +138,8 @@ namespace Adapter.Characters
 			// The bar is created lazily once, sized to maximum hitpoints, and reused afterwards.
 			if (this.GetDungeonView.GetHealthStatusView == null) {
 				GameObject template = MasterDungeonCharacterAdapter.TemplateCharacterStatusBar;
-				int healValue = this.GetCharacter.Hitpoints.Max;
-				GetDungeonView.CreateHealthStatus(template, healValue);
+				int maxHitpoints = this.GetCharacter.Hitpoints.Max;
+				GetDungeonView.CreateHealthStatus(template, maxHitpoints);
 			}
 			GetDungeonView.ShowHealthStatus();
 		}
@@ -358,18 +358,18 @@ namespace Adapter.Characters
 		
 		public virtual DungeonCharacterAdapter GetNearestEnemy()
 		{
-			DungeonCharacterAdapter friend = null;
+			DungeonCharacterAdapter enemy = null;
 			if (MasterAdapter.FloorAdapter._dungeonFloorView._visibilityColorMap.IsVisibleAt(this._dungeonCharacter._position)) {
 				int minimum = 0;
 				DungeonFloorAdapter floorAdapter = MasterAdapter.FloorAdapter;
 				DungeonCharacterAdapter player = floorAdapter.GetPlayer;
 				int squaredLength = (this._dungeonCharacter._position - player.Position).SquareLength;
-				if (friend == null || squaredLength < minimum) {
-					friend = player;
+				if (enemy == null || squaredLength < minimum) {
+					enemy = player;
 					minimum = squaredLength;
 				}
 			}
-			return friend;
+			return enemy;
 		}
 
 		/// <summary>

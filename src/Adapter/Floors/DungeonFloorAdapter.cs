@@ -597,14 +597,14 @@ public class DungeonFloorAdapter
 	}
 	
 	// Only used for caverns	
-	public bool IsPathCaveFloorAndVisible (int2 x)
+	public bool IsPathCaveFloorAndVisible (int2 position)
 	{
-		return _dungeonFloor._map.IsCell (x.x, x.y, Tools.LevelGenerator.Map.Tile.DirtFloor) && !(_dungeonFloorView._visibilityColorMap.GetCellValue (x.x, x.y).a == Tools.LevelGenerator.Color32Map.Visibility.Unknown);
+		return _dungeonFloor._map.IsCell (position.x, position.y, Tools.LevelGenerator.Map.Tile.DirtFloor) && !(_dungeonFloorView._visibilityColorMap.GetCellValue (position.x, position.y).a == Tools.LevelGenerator.Color32Map.Visibility.Unknown);
 	}
 
-	public bool IsPathDungeonFloorAndVisible (int2 x)
+	public bool IsPathDungeonFloorAndVisible (int2 position)
 	{
-		return _dungeonFloor.IsFloorPathAt (x) && !(_dungeonFloorView._visibilityColorMap.GetCellValue (x.x, x.y).a == Tools.LevelGenerator.Color32Map.Visibility.Unknown);
+		return _dungeonFloor.IsFloorPathAt (position) && !(_dungeonFloorView._visibilityColorMap.GetCellValue (position.x, position.y).a == Tools.LevelGenerator.Color32Map.Visibility.Unknown);
 	}
 	
 	#endregion

@@ -121,12 +121,12 @@ namespace Adapter.Server.Quizlet
 			// same.
 			string request = _serverBaseAddress+"2.0/search/sets?client_id="+_clientID+theme+creator+(debugOutput?"&whitespace=1":string.Empty);
 			if(debugOutput) DebugLogResponse(request+"\n");
-			string str = GetServerResponse(request);
-			if(debugOutput) DebugLogResponse(request+"\n"+str);
+			string response = GetServerResponse(request);
+			if(debugOutput) DebugLogResponse(request+"\n"+response);
 			
 			// Throws if the response lacks "sets" or is not a JSON object; network errors from
 			// GetServerResponse propagate too.
-			Dictionary<string, object> dict = Json.Deserialize (str) as Dictionary<string, object>;
+			Dictionary<string, object> dict = Json.Deserialize (response) as Dictionary<string, object>;
 			List<object> arr = (List<object>)dict["sets"];
 			// Every element of "sets" must be an object, or the foreach cast throws.
 			foreach(Dictionary<string, object> o in arr)
@@ -167,10 +167,10 @@ namespace Adapter.Server.Quizlet
 			string request;
 			request = GetQuizletAddrById(id)+(debugOutput?"&whitespace=1":string.Empty);
 			if(debugOutput) DebugLogResponse(request+"\n");
-			string str = GetServerResponse(request);
-			if(debugOutput) DebugLogResponse(request+"\n"+str);
+			string response = GetServerResponse(request);
+			if(debugOutput) DebugLogResponse(request+"\n"+response);
 			
-			Dictionary<string, object> dict = Json.Deserialize (str) as Dictionary<string, object>;
+			Dictionary<string, object> dict = Json.Deserialize (response) as Dictionary<string, object>;
 			List<object> arr = (List<object>)dict["terms"];
 			// packageName is set from "title" before any card is read, so it is written even if a
 			// later term fails to parse.
