@@ -175,13 +175,13 @@ namespace GameData
 			// The obstacles created here are matched to the saved stubs by index, which only works
 			// if generation places them in the same order each time.
 			floorAdapter.ObstructDungeon();
-			foreach(DungeonCharacter beast in _obstacles)
+			foreach(DungeonCharacter storedObstacle in _obstacles)
 			{
 				DungeonCharacter obstacle = floorAdapter._dungeonFloor.GetObstacles[index];
-				obstacle._direction = beast._direction;
-				obstacle._position = beast._position;
-				obstacle._age = beast._age;
-				int special = beast._delta.y;
+				obstacle._direction = storedObstacle._direction;
+				obstacle._position = storedObstacle._position;
+				obstacle._age = storedObstacle._age;
+				int special = storedObstacle._delta.y;
 				if(obstacle._character._internalTemplate._attr._AI.StartsWith("special"))
 				{
 					DungeonSpecialAI specialAI = obstacle.MovementAI as DungeonSpecialAI;
@@ -281,13 +281,13 @@ namespace GameData
 			reader.ReadAndCheckString(FloorMarker);
 			// Five ints are counted as the core header, so any larger value marks extra ints for
 			// newer fields, which are skipped.
-			int extraBytes = reader.ReadInt32()-5;
+			int extraInts = reader.ReadInt32()-5;
 			_mapSeed = reader.ReadInt32();
 			_mapWidth = reader.ReadInt32();
 			_mapHeight = reader.ReadInt32();
 			_mapType = reader.ReadInt32();
 			_mapErode = reader.ReadInt32();
-			for(;extraBytes>0;extraBytes--)
+			for(;extraInts>0;extraInts--)
 			{
 				reader.ReadInt32();
 			}

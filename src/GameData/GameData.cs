@@ -77,9 +77,9 @@ public class GameData
   /// </summary>
   private string GetGameDataExtended()
   {
-    string s = Path.GetFileName(_filenameBySlotIndex);
-    s = "ext" + s.Substring(s.IndexOf('.'));
-    return Path.Combine(_pathRestore, s);
+    string fileName = Path.GetFileName(_filenameBySlotIndex);
+    fileName = "ext" + fileName.Substring(fileName.IndexOf('.'));
+    return Path.Combine(_pathRestore, fileName);
   }
   public string GetGameDataPackageID(int slotIndex)
   {
@@ -90,7 +90,7 @@ public class GameData
       int[] decodedPackage;
       // The seed is derived from the main slot file's write time, not the ext file's, so both
       // files decode only while the main file keeps the time it had when saved.
-      int seed = evaluate();
+      int seed = SeedFromSlotFileTime();
       DecoderEncoder.Decode(GetGameDataExtended(), out decodedPackage, null, seed);
 
       // Decoded ints are rewritten big-endian into a stream so the big-endian reader can parse
@@ -154,7 +154,7 @@ public class GameData
     try
     {
       int[] decodedPackage;
-      int seed = evaluate();
+      int seed = SeedFromSlotFileTime();
       DecoderEncoder.Decode(_filenameBySlotIndex, out decodedPackage, null, seed);
 
       var ms = new MemoryStream(4*decodedPackage.Length);// make big enough
@@ -193,7 +193,7 @@ public class GameData
   /// multiplied by 11. The int arithmetic can overflow and wrap, which is harmless as long as
   /// encode and decode compute it the same way.
   /// </summary>
-  int evaluate()
+  int SeedFromSlotFileTime()
   {
     DateTime d = File.GetLastWriteTime(_filenameBySlotIndex);
     return ((( (d.Year*12071 + d.DayOfYear)*1013 + d.Hour)*97 + d.Minute)/4)*11;
@@ -213,7 +213,7 @@ public class GameData
           // encoder must then leave the write time within the same minute bucket, or decoding will
           // use a different seed.
           File.Create(_filenameBySlotIndex).Close(); // touch
-          seed = evaluate();
+          seed = SeedFromSlotFileTime();
           DecoderEncoder.Encode(ms, _filenameBySlotIndex, floorAdapter._dungeonFloor._map._rand, seed);
           ms.Close();
         }
@@ -421,9 +421,9 @@ public class GameData
       for (int i = 0; i < len; ++i)
       {
         string key = reader.ReadString();
-        int val = reader.ReadInt32();
+        int count = reader.ReadInt32();
         // Add throws on a duplicate key, which makes the whole load fail and deletes the slot.
-        settings.CurrentPopulation.Add(key, val);
+        settings.CurrentPopulation.Add(key, count);
       }
     }
     else

@@ -403,9 +403,9 @@ namespace GameState
 		
 		private void DoEnemyFinishTurn()
 		{		
-			DungeonPlayerAdapter _player = Game.Instance.GetFloorAdapter.GetPlayer;
-			DungeonFloor _dungeonFloor = DungeonFloor.GetInstance;
-			if (_player.GetCharacter.IsDefeated())
+			DungeonPlayerAdapter player = Game.Instance.GetFloorAdapter.GetPlayer;
+			DungeonFloor dungeonFloor = DungeonFloor.GetInstance;
+			if (player.GetCharacter.IsDefeated())
 			{
 				Game.Instance.OnFinalResultDelay();
 			}
@@ -415,16 +415,16 @@ namespace GameState
 				// If so, play the danger animation
 				foreach (DungeonCharacter beast in _beasts)
 				{
-					if (beast._character.IsSolid && beast.IsInLineOfSight(_player.Position))
+					if (beast._character.IsSolid && beast.IsInLineOfSight(player.Position))
 					{
-						int2 dir = (_player.Position - beast._position).Sign();
+						int2 dir = (player.Position - beast._position).Sign();
 						bool obstacle = false;
 						// Walks tile by tile in the Sign direction; this ends on the player only
 						// for straight or exact diagonal lines, which IsInLineOfSight is expected
 						// to ensure.
-						for (int2 position = beast._position + dir; position != _player.Position; position += dir)
+						for (int2 position = beast._position + dir; position != player.Position; position += dir)
 						{
-							if (!_dungeonFloor.IsFloorPathAt(position))
+							if (!dungeonFloor.IsFloorPathAt(position))
 							{
 								obstacle = true;
 								break;
@@ -433,7 +433,7 @@ namespace GameState
 						if (obstacle)
 							continue;
 						
-						_player.GetDungeonView.PlayIdleDanger();
+						player.GetDungeonView.PlayIdleDanger();
 						break;
 					}
 				}
@@ -450,7 +450,7 @@ namespace GameState
 			if(_roundsToNewMonster == 0)
 			{
 				_roundsToNewMonster = Game.Instance.CurrentFloorSettings.RoundsToNewMonster;
-				Game.Instance.CurrentFloorSettings.CreateMonsterFromPopulation(_dungeonFloor, false);
+				Game.Instance.CurrentFloorSettings.CreateMonsterFromPopulation(dungeonFloor, false);
 			}
 			else if(MasterManager.Quiz.NumberOfCardsInPool() > 0) {
 				--_roundsToNewMonster;
@@ -565,16 +565,16 @@ namespace GameState
 						int2 playerPos = player._position;
 						int2 mapPos = _inputStyle.GetWorldToMapPosition();
 						int2 diff = (mapPos - playerPos).Sign();
-						bool check = false;
+						bool isZeroDirection = false;
 						// Diagonal or zero direction: zero yields no swipe hint; a diagonal is
 						// reduced to a horizontal hint.
 						if (Mathf.Abs(diff.x) == Mathf.Abs(diff.y))
 						{
-							check = diff.x == 0;
+							isZeroDirection = diff.x == 0;
 							diff.y = 0;
 						}
 
-						if (!check)
+						if (!isZeroDirection)
 						{
 							SwipeView sv = Game.Instance._swipeView;
 							sv._position = sv.UIScreenPos(playerPos + new int2(0, 1)); // offset somehow
